@@ -1,0 +1,9 @@
+namespace JALLEREN.Module
+{
+    /// <summary>
+    /// 断面比较
+    /// </summary>
+    public class Section_Compare
+    {
+    }
+}

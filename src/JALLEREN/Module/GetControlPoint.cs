@@ -1,0 +1,14 @@
+using TOUModel;
+using Newtonsoft.Json;
+
+namespace JALLEREN.Module
+{
+    public class GetControlPoint
+    {
+      
+        public GetControlPoint()
+        {
+        }
+      
+    }
+}
