@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Schema;
-using SYVIRENModel;
+using TOUModel;
 
 namespace JALLEREN.Module
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using TOUModel;
-using TOUPublic.Resource;
 using System.Windows;
 using TOUModel;
 using Math_House;

@@ -6,7 +6,6 @@ using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Interop;
-using Point = JALLEREN.Tool.Point;
 
 namespace JALLEREN.Cloud
 {

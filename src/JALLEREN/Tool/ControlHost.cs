@@ -2,7 +2,6 @@ using System;
 using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows.Interop;
-using Point = JALLEREN.Tool.Point;
 
 /// <summary>
 /// win32控件宿主，继承自 HwndHost

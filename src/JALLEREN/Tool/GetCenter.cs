@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using SYVIREN_ZY.FlyGo;
-using SYVIRENModel;
-using DSPCG;
-using Faro;
+using TOUModel;
 
 namespace JALLEREN.Tool
 {

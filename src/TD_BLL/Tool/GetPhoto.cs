@@ -4,7 +4,7 @@ using System.Windows;
 using System.Linq; 
 using SYVIREN_ZY.FlyGo;
 using OpenCvSharp.CPlusPlus;
-using SYVIRENModel;
+using TOUModel;
 using Point = OpenCvSharp.CPlusPlus.Point;
 using Size = OpenCvSharp.CPlusPlus.Size;
 

@@ -1,4 +1,3 @@
-using EnumForUse;
 using Math_House;
 using Newtonsoft.Json;
 using System.Windows;
@@ -9,6 +8,8 @@ using TOUPublic.UI.Form;
 
 namespace JALLEREN.UserPageBLL
 {
+    public delegate void DAUpdatePro(long value);
+    public delegate void Updatephoto(string path);
     public class DataAnalysisBLL : NotityHelper
     {
         #region text

@@ -1,4 +1,3 @@
-using Csharp_Math_House;
 using Math_House;
 using Newtonsoft.Json;
 using System.Windows;

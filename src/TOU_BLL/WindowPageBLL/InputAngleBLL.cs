@@ -3,6 +3,7 @@ using TOUPublic.Public.Tool;
 
 namespace JALLEREN.WindowPageBLL
 {
+    public delegate void UpdateDFM(string dfm);
     public class InputAngleBLL : NotityHelper
     {
         public event UpdateDFM updateDFM_even;

@@ -7,10 +7,10 @@ using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
 using JALLEREN.Module;
-using SYVIRENModel;
-using SYVIRENPublic.Communication;
-using SYVIRENPublic.Protocol;
-using SYVIRENPublic.Public.Tool;
+using TOUModel;
+using TOUPublic.Communication;
+using TOUPublic.Protocol;
+using TOUPublic.Public.Tool;
 
 namespace JALLEREN.UserPageBLL
 {
@@ -76,7 +76,7 @@ namespace JALLEREN.UserPageBLL
         public bool Open()
         {
 
-            comm = new SerialPortManager(false, SYVIRENPublic.Public.Public.ProtocolType.Comm, spParam, OpenCallBack, GUIDChangedCallBack);
+            comm = new SerialPortManager(false, TOUPublic.Public.Public.ProtocolType.Comm, spParam, OpenCallBack, GUIDChangedCallBack);
             comm.BeginPassiveReceive(BeginPassiveReceive_NOW);
             Thread.Sleep(1000);
             if (comm == null)
@@ -104,8 +104,8 @@ namespace JALLEREN.UserPageBLL
         public bool Open(SerialPortParmeter serialPort)
         {
             spParam = serialPort;
-            comm = new SerialPortManager(false, SYVIRENPublic.Public.Public.ProtocolType.Comm, spParam, OpenCallBack, GUIDChangedCallBack);
-            baseProtocolBLL = new SokiaBLL(comm, SYVIRENPublic.Public.Public.ProtocolType.Comm);
+            comm = new SerialPortManager(false, TOUPublic.Public.Public.ProtocolType.Comm, spParam, OpenCallBack, GUIDChangedCallBack);
+            baseProtocolBLL = new SokiaBLL(comm, TOUPublic.Public.Public.ProtocolType.Comm);
             comm.BeginPassiveReceive(BeginPassiveReceive_NOW);
             if (comm == null)
                 return false;
