@@ -9,6 +9,7 @@ namespace JALLEREN.Tests
         [Fact]
         public void Start_CreatesWorkspaceFiles()
         {
+            TestFolder.Use();
             var main = new MainWindowBLL();
             main.Ini();
             Assert.True(File.Exists(PublicResource.ParameterPath + "Project.tou"));
