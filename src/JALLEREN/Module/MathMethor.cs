@@ -174,6 +174,7 @@ namespace JALLEREN.Module
         /*方阵行列式*/
         public static void MatrixDeterminant(double[,] A, out double result)
         {
+            A = (double[,])A.Clone();
             int number;
             number = A.GetLength(0);
             int i, j, k, l;
@@ -343,7 +344,7 @@ namespace JALLEREN.Module
                     int N = 1;
                     if ((i + j) % 2 == 1)
                         N = -N;
-                    B[i, j] = N * m / det;
+                    B[j, i] = N * m / det;
                 }
             }
         }
