@@ -89,6 +89,8 @@ namespace JALLEREN
 				ReadJsonFile.ReadSettingParameter(jToken, out Setting);
 				if (Setting.OU_ColorMap == null || Setting.ThemeName == null)
 					IniSetting();
+				else
+					LCP = Setting.OU_ColorMap;
 			}
 
 			if (LCP.Count == 0)

@@ -16,12 +16,12 @@ namespace JALLEREN.WindowPageBLL
                 EndM = mmax;
                 Height_Start = hmin;
 
-                WorkPlus = PublicResource.MeasureNote;
-                Company = PublicResource.MeasureCompany;
-                Person = PublicResource.MeasurePerson;
+                WorkPlus = PublicResource.Setting.MeasureMessage;
+                Company = PublicResource.Setting.MeasureCompany;
+                Person = PublicResource.Setting.MeasurePerson;
 
-                Deta_Q = PublicResource.Deta_Quantity;
-                Deta_S = PublicResource.Deta_Section;
+                Deta_Q = PublicResource.Setting.MileageUnit_Quantity;
+                Deta_S = PublicResource.Setting.MileageUnit_Section;
             }
             catch
             {

@@ -18,10 +18,10 @@ namespace JALLEREN.UserPageBLL
             PeriodModel = new List<Period_Model>();
             Model_Ds = new List<string>();
             SecSet_All = new List<SectionSet_Unit>();
-            if (PublicResource.PeriodModels.Count > 0)
+            if (PublicResource.WorldClass.Period_Models.Count > 0)
             {
-                PeriodModel = PublicResource.PeriodModels;
-                for (int i = 0; i < PublicResource.PeriodModels.Count; i++)
+                PeriodModel = PublicResource.WorldClass.Period_Models;
+                for (int i = 0; i < PublicResource.WorldClass.Period_Models.Count; i++)
                 {
                     string Name = PeriodModel[i].Model_Name;
                     Model_Ds.Add(Name);
