@@ -1001,7 +1001,7 @@ namespace JALLEREN.Tool
                 }
             }
             l1 = l1.OrderBy(e => e).ToList();
-            double[] resulte = new double[l1.Count - 3];
+            double[] resulte = new double[Math.Max(0, l1.Count - 3)];
             bool befores = true;
             List<double> donglu = new List<double>();
             for (int i = 0; i < l1.Count - 3; i++)

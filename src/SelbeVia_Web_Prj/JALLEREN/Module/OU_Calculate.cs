@@ -14,6 +14,11 @@ namespace JALLEREN.Module
         public List<Plane_ce> PCE;
         public List<Vertical_ce> VCE;
         public Section_Unit SU;
+        /// <summary>Cal_Quantity 的断面报告、失败里程信息与断面图文件夹；Cal_SecOU 的方量表</summary>
+        public List<SectionReport> SPS;
+        public string strMessage;
+        public string[,] table;
+        public string SavePath = "D://Test";
         /// <summary>
         /// 计算岔缺
         /// </summary>
@@ -96,11 +101,11 @@ namespace JALLEREN.Module
         public void Cal_Quantity(NTunnel_point NT_ps, SectionReport SPM, double m1, double m2, double ms, double h0)
         {
             var n = NT_ps.Num;
-            string savePath = "D://Test";
-            string strMessage = "获取断面失败里程：";
+            string savePath = SavePath;
+            strMessage = "获取断面失败里程：";
             var m = m1;
             var DP = new DrawPhoto();
-            List<SectionReport> SPS = new List<SectionReport>();
+            SPS = new List<SectionReport>();
             List<List<OU_point>> lpss = new List<List<OU_point>>();
             var ms1 = new List<double>();
             int index = 0;
@@ -220,7 +225,7 @@ namespace JALLEREN.Module
             int rowCount = (int)Math.Ceiling(ms / mq) + 1;
 
             //Excel
-            string[,] table = new string[rowCount + 1, 9];
+            table = new string[rowCount + 1, 9];
             double s_last=0, pm_last=0, wj_last=0, s = 0, m_last = 0;
             double[] a = new double[9];
             var m = m1;
