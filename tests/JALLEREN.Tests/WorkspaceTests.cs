@@ -71,5 +71,17 @@ namespace JALLEREN.Tests
             Assert.True(double.IsPositiveInfinity(PublicResource.LCP[1].right_limit));
             Assert.Equal(255, PublicResource.LCP[1].B);
         }
+
+        [Fact]
+        public void Settings_WithoutThemeOrColourMap_AreReplacedByTheDefaults()
+        {
+            TestFolder.Use();
+            File.WriteAllText(PublicResource.SettingPath, "{\"MeasureCompany\":\"X\",\"MeasurePerson\":\"Y\"}");
+            PublicResource.CheckSetting();
+            Assert.Equal("White", PublicResource.Setting.ThemeName);
+            Assert.Equal("示例测绘公司", PublicResource.Setting.MeasureCompany);
+            Assert.Equal(14, PublicResource.LCP.Count);
+            Assert.Contains("示例测绘公司", File.ReadAllText(PublicResource.SettingPath));
+        }
     }
 }
