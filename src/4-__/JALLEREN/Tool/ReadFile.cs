@@ -633,9 +633,9 @@ namespace JALLEREN.Tool
                                     }
                                 }else if (str_header == "Cloud.XYZC.fffb")
                                 {
-                                    p.x = br.ReadDouble() - PY[0];
-                                    p.y = br.ReadDouble() - PY[1];
-                                    p.z = br.ReadDouble() - PY[2];
+                                    p.x = br.ReadSingle() - PY[0];
+                                    p.y = br.ReadSingle() - PY[1];
+                                    p.z = br.ReadSingle() - PY[2];
                                     if (num == 0)
                                     {
                                         if (Math.Abs(p.x) > 10000 || Math.Abs(p.y) > 10000 || Math.Abs(p.z) > 10000)
