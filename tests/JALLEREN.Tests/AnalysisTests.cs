@@ -60,6 +60,88 @@ namespace JALLEREN.Tests
             }
         }
 
+        // ---------- 图片 ----------
+
+        static int Rgb(int r, int g, int b) => Color.FromArgb(r, g, b).ToArgb();
+
+        [Fact]
+        public void GetPic_WritesTheGreyPicture_ScaledTo36By15Steps_OrAsItIs()
+        {
+            string root = TestFolder.Use();
+            // 18×15 灰度图（行 = 高）：左半 0、右半 200
+            var c = new byte[15, 18];
+            for (int r = 0; r < 15; r++)
+                for (int k = 0; k < 18; k++)
+                    c[r, k] = (byte)(k < 9 ? 0 : 200 + r);
+            var gp = new GetPhoto();
+            string p1 = Path.Combine(root, "g1.png"), p2 = Path.Combine(root, "g2.bmp");
+            gp.GetPic(c, 18, 15, p1, out double xs, out double ys);
+            gp.GetPic(c, 18, 15, p2);
+
+            // index = max(18/36, 15/15) = 1 → 36×15，xScale = 36/18 = 2，yScale = 1
+            Assert.Equal(2, xs);
+            Assert.Equal(1, ys);
+            using (var b = new Bitmap(p1))
+            {
+                Assert.Equal(new[] { 36, 15 }, new[] { b.Width, b.Height });
+                Assert.Equal(Rgb(0, 0, 0), b.GetPixel(0, 7).ToArgb());
+                Assert.Equal(Rgb(207, 207, 207), b.GetPixel(35, 7).ToArgb());
+            }
+            using (var b = new Bitmap(p2))
+            {
+                Assert.Equal(new[] { 18, 15 }, new[] { b.Width, b.Height });
+                Assert.Equal(Rgb(0, 0, 0), b.GetPixel(8, 3).ToArgb());
+                Assert.Equal(Rgb(203, 203, 203), b.GetPixel(9, 3).ToArgb());
+            }
+        }
+
+        [Fact]
+        public void GetCQPic_ColoursEachPointByTheSettingsColourMap_AndLeavesOutOfRangeValuesWhite()
+        {
+            string root = TestFolder.Use();
+            PublicResource.LCP_Ini();
+            PublicResource.Setting.OU_ColorMap = PublicResource.LCP;
+            // 范围 x 0..2、里程 100..101，放大 10 → 21×11；点 (0.5,100.2) 0.1、(1,100.5) 0（右界不含）、(1.5,100.8) 5（超出 ωMax）、(2,101) -2
+            string path = Path.Combine(root, "cq.png");
+            new GetPhoto().GetCQPic(path, new float[] { 0.5f, 1f, 1.5f, 2f }, new double[] { 100.2, 100.5, 100.8, 101 }, new float[] { 0.1f, 0f, 5f, -2f },
+                new float[] { 0, 100, 2, 101, 4 }, -3, 3, 10);
+            using (var b = new Bitmap(path))
+            {
+                Assert.Equal(new[] { 21, 11 }, new[] { b.Width, b.Height });
+                Assert.Equal(Rgb(175, 210, 99), b.GetPixel(5, 2).ToArgb());   // [0.075, 0.125)
+                Assert.Equal(Rgb(46, 139, 87), b.GetPixel(10, 5).ToArgb());   // [0, 0.05)
+                Assert.Equal(Rgb(255, 255, 255), b.GetPixel(15, 8).ToArgb());
+                Assert.Equal(Rgb(128, 28, 33), b.GetPixel(20, 10).ToArgb());  // (-∞, -1)
+                Assert.Equal(Rgb(255, 255, 255), b.GetPixel(0, 0).ToArgb());
+            }
+        }
+
+        [Theory]
+        [InlineData(0.1f, 175, 210, 99)]    // ≤ 0.125 → [0.075, 0.125)
+        [InlineData(0.125f, 175, 210, 99)]  // 等于左界 0.125 → 仍是前一段
+        [InlineData(0f, 255, 255, 71)]      // ≤ 0 → [-0.025, 0)
+        [InlineData(3f, 28, 46, 97)]        // 超过最后的左界 2.7 → 最后一段
+        [InlineData(-5f, 128, 28, 33)]
+        [InlineData(999f, 255, 255, 255)]   // 999 = 无对比数据，留白
+        public void GetComparePic_ColoursByTheBandWhoseNextLeftLimitIsNotBelowTheValue(float ds, int r, int g, int b)
+        {
+            string root = TestFolder.Use();
+            PublicResource.LCP_Ini();
+            var d = new float[3, 2];
+            for (int x = 0; x < 3; x++)
+                for (int y = 0; y < 2; y++)
+                    d[x, y] = 999;
+            d[2, 1] = ds;
+            string path = Path.Combine(root, "cmp.png");
+            new GetPhoto().GetComparePic(path, 3, 2, d, PublicResource.LCP);
+            using (var bmp = new Bitmap(path))
+            {
+                Assert.Equal(new[] { 4, 3 }, new[] { bmp.Width, bmp.Height });
+                Assert.Equal(Rgb(r, g, b), bmp.GetPixel(2, 1).ToArgb());
+                Assert.Equal(Rgb(255, 255, 255), bmp.GetPixel(1, 1).ToArgb());
+            }
+        }
+
         // ---------- 断面图 ----------
 
         [Fact]
