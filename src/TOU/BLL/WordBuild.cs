@@ -183,7 +183,7 @@ namespace JALLEREN.Tool
                 //杀死进程，防止已有Word进程未释放
                 this.killWinWordProcess();
 
-                this.wordApp = (Activator.CreateInstance(Marshal.GetTypeFromCLSID(new Guid("000209FF-0000-0000-C000-000000000046"))) as Microsoft.Office.Interop.Word.Application);
+                this.wordApp = new Microsoft.Office.Interop.Word.Application();
                 this.wordApp.DisplayAlerts = Microsoft.Office.Interop.Word.WdAlertLevel.wdAlertsNone; // 暂不警告
                 this.wordApp.Visible = false;
                 object missing = System.Reflection.Missing.Value;
