@@ -29,6 +29,7 @@ namespace JALLEREN.Tests
         {
             var pm = TwoPeriods();
             var section = new Section_Unit { ID = 0, Section_Name = "S1", Sec_elementes = new List<Section_element> { new Section_element { Start_x = -5, End_x = -5, End_y = 4 } } };
+            ParameterAdjust.Sec_check(section.Sec_elementes[0]);
             return new Project
             {
                 ID = 7,
