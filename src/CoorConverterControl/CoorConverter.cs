@@ -350,9 +350,9 @@ namespace JALLEREN.Module
             SevenParameter.dy = dy;
             SevenParameter.dz = dz;
             SevenParameter.k = k * 1e6;
-            SevenParameter.α = α;
+            SevenParameter.α = γ;   // 解算中 γ 为绕x轴、α 为绕z轴的转角（R_γ 由 α 组成），按 GetR 的约定（α 绕x、γ 绕z）存放
             SevenParameter.β = β;
-            SevenParameter.γ = γ;
+            SevenParameter.γ = α;
 
         }
 
