@@ -2,16 +2,217 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using JALLEREN.Module;
 using JALLEREN.Tool;
+using JALLEREN.UserPageBLL;
 using JALLEREN.WindowPageBLL;
+using SYVIREN_ZY.FlyGo;
 using TOUModel;
+using TOUPublic.Public.Tool;
 using Xunit;
 
 namespace JALLEREN.Tests
 {
     public class ScannerTests
     {
+        // 状态栏消息（静态广播）与消息框（页面广播）
+        sealed class Listen : IDisposable
+        {
+            public readonly List<string> Lines = new List<string>();
+            public readonly List<string> Boxes = new List<string>();
+            public readonly ManualResetEventSlim Box = new ManualResetEventSlim();
+            public Listen(NotityHelper page)
+            {
+                NotityHelper.MsgBroadCastWithoutSenderEvent += OnLine;
+                page.MessageBoxBroadCastEvent += (s, m) => { lock (Boxes) Boxes.Add(m); Box.Set(); };
+            }
+            void OnLine(string m) { lock (Lines) Lines.Add(m); }
+            public void Dispose() => NotityHelper.MsgBroadCastWithoutSenderEvent -= OnLine;
+        }
+
+        // 像添加扫描仪窗口那样收集一台扫描仪，存进 ScannerKey.tou，再由新打开的扫描页读出并选中
+        static ScanControlPageBLL SavedScanner(string key, string ip)
+        {
+            var add = new AddScannerBLL();
+            add.Ini();
+            add.ScannerName = "隧道1号";
+            add.Key = key;
+            add.IP = ip;
+            var writer = new ScanControlPageBLL();
+            writer.LSP.Add(new ScannerConnectParam { ID = 1, ScannerName = add.ScannerName, Type = add.Type, Key = add.Key, IP = add.IP });
+            writer.UpdateScanner();
+            var page = new ScanControlPageBLL();
+            page.Ini();
+            page.Scanner_Type = ScannerType.Linux;
+            return page;
+        }
+
+        [Fact]
+        public void ScanPage_Ini_ListsTheSavedScanners()
+        {
+            TestFolder.Use();
+            var page = SavedScanner("K-1", "127.0.0.1");
+            Assert.True(File.Exists(PublicResource.DataPath + "ScannerKey.tou"));
+            Assert.Equal(new[] { ScannerType.BIM360, ScannerType.Linux }, page.Scanner_TypeDs.ToArray());
+            Assert.Equal(new[] { "隧道1号" }, page.ScannerNameDs);
+            Assert.Equal("隧道1号", page.ScannerName);
+            var sp = Assert.Single(page.LSP);
+            Assert.Equal(("K-1", "127.0.0.1", 1), (sp.Key, sp.IP, sp.ID));
+        }
+
+        [Fact]
+        public void ScanPage_UnknownScanner_SaysItDoesNotExist()
+        {
+            TestFolder.Use();
+            var page = SavedScanner("K-1", "127.0.0.1");
+            page.ScannerName = "没有这台";
+            using (var l = new Listen(page))
+            {
+                page.ConnectScaner();
+                page.ConnectScaner_must();
+                Assert.Equal(new[] { "扫描仪不存在，请重新选择", "扫描仪不存在，请重新选择" }, l.Boxes);
+                Assert.False(page.isConnect);
+            }
+        }
+
+        [Theory]
+        [InlineData("K-1", "127.0.0.1", "连接成功", true)]
+        [InlineData("", "127.0.0.1", "Unknown Key", false)]        // 空密钥：SDK 代码 22
+        [InlineData("K-1", "scanner-1", "Not Connected", false)]   // 不是地址：SDK 代码 3
+        public void ScanPage_Connect_RunsOnThePoolAndReports(string key, string ip, string codeLine, bool connected)
+        {
+            TestFolder.Use();
+            var page = SavedScanner(key, ip);
+            using (var l = new Listen(page))
+            {
+                page.ConnectScaner();
+                Assert.True(l.Box.Wait(5000));
+                Assert.Equal(connected ? "连接成功" : "连接失败", Assert.Single(l.Boxes));
+                Assert.Equal(connected, page.isConnect);
+                lock (l.Lines)
+                {
+                    Assert.Contains("正在连接，请等待...", l.Lines);
+                    Assert.Contains(codeLine, l.Lines);
+                    if (!connected)
+                        Assert.True(l.Lines.IndexOf("连接失败") > l.Lines.IndexOf(codeLine));
+                }
+            }
+        }
+
+        [Fact]
+        public void ScanPage_ConnectMust_MarksConnected()
+        {
+            TestFolder.Use();
+            var page = SavedScanner("", "");
+            using (var l = new Listen(page))
+            {
+                page.ConnectScaner_must();
+                Assert.True(page.isConnect);
+                Assert.Equal(new[] { "手动连接" }, l.Lines);
+                Assert.Equal(new[] { "手动连接成功" }, l.Boxes);
+            }
+        }
+
+        [Fact]
+        public void ScanPage_Scan_ShowsItsStatusLines()
+        {
+            TestFolder.Use();
+            var page = SavedScanner("K-1", "127.0.0.1");
+            using (var l = new Listen(page))
+            {
+                page.Faro_Initialize_onekey();                 // 没有初始化参数：什么都不做
+                page.Connect("K-1", "127.0.0.1");
+                page.InitializeParam = new Faro_Control.InitializeParam { RemoteScanStoragePath = "D:\\Scans", ScanBaseName = "Tunnel" };
+                page.Faro_Initialize_onekey();
+                page.Start_onekey();
+                page.Pause();
+                page.Stop();
+                string[] ends = { "连接成功", "初始化成功", "    文件路径：D:\\Scans\\Tunnel001.fls", "成功启动镜头", "正在启动扫描...", "暂停扫描", "停止扫描" };
+                Assert.Equal(ends.Length, l.Lines.Count);
+                for (int i = 0; i < ends.Length; i++)
+                    Assert.EndsWith(ends[i], l.Lines[i]);
+            }
+        }
+
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void ScanPage_AfterShutDownOrDispose_StartFailsAfterThreeTries(bool shutDown)
+        {
+            TestFolder.Use();
+            var page = SavedScanner("K-1", "127.0.0.1");
+            page.Connect("K-1", "127.0.0.1");
+            page.InitializeParam = new Faro_Control.InitializeParam { RemoteScanStoragePath = "D:\\Scans", ScanBaseName = "Tunnel" };
+            using (var l = new Listen(page))
+            {
+                if (shutDown)
+                    page.ShutDown();
+                else
+                    page.Dispose();
+                page.Faro_Initialize_onekey();
+                page.Start_onekey();
+                string[] ends = { "初始化失败", "无响应...第1次重新启动镜头", "无响应...第2次重新启动镜头", "启动镜头失败" };
+                Assert.Equal(ends.Length, l.Lines.Count);
+                for (int i = 0; i < ends.Length; i++)
+                    Assert.EndsWith(ends[i], l.Lines[i]);
+            }
+        }
+
+        // 整周扫描 1440 列：每像素 2π/1440 弧度。半径 0.0728 m 的球，球面距离 ρ 时像素半径 = asin(0.0728/(ρ+0.0728)) / (2π/1440)：
+        // ρ=2 → 8.05，ρ=3 → 5.43，ρ=5 → 3.29
+        [Fact]
+        public void BallFinding_GetPic_FindsTheThreeBalls()
+        {
+            TestFolder.Use();
+            int w = 1440, h = 500;
+            var color = new byte[h, w];
+            var range = new double[h, w];
+            for (int y = 0; y < h; y++)
+                for (int x = 0; x < w; x++)
+                {
+                    color[y, x] = (byte)(30 + (x * 7 + y * 13) % 20);
+                    range[y, x] = 6;
+                }
+            void Disc(double cx, double cy, double r, double rho)
+            {
+                for (int y = 0; y < h; y++)
+                    for (int x = 0; x < w; x++)
+                        if ((x - cx) * (x - cx) + (y - cy) * (y - cy) <= r * r)
+                        {
+                            color[y, x] = 230;
+                            range[y, x] = rho;
+                        }
+            }
+            Disc(300, 120, 8.05, 2);
+            Disc(700.5, 260, 5.43, 3);
+            Disc(1100, 400.5, 3.29, 5);
+            Disc(500, 380, 30, 2);                 // 太大：2 m 处约 0.3 m 的球
+            for (int x = 900; x < 960; x++)        // 细长的亮条（面积合乎 2 m 处的球，但不圆）
+                for (int y = 100; y < 104; y++)
+                {
+                    color[y, x] = 230;
+                    range[y, x] = 2;
+                }
+            string path = PublicResource.DataPath + "scan.png";
+            new GetPhoto().GetPic(color, w, h, range, path, out double xScale, out double yScale, out List<ball> balls);
+
+            var found = balls.OrderBy(b => b.X).ToList();
+            Assert.Equal(3, found.Count);
+            double[,] expected = { { 300, 120, 8.05, 2 }, { 700.5, 260, 5.43, 3 }, { 1100, 400.5, 3.29, 5 } };
+            for (int i = 0; i < 3; i++)
+            {
+                Assert.InRange(found[i].X, expected[i, 0] - 0.3, expected[i, 0] + 0.3);
+                Assert.InRange(found[i].Y, expected[i, 1] - 0.3, expected[i, 1] + 0.3);
+                Assert.InRange(found[i].PixelR, expected[i, 2] - 0.5, expected[i, 2] + 0.5);
+                Assert.Equal(expected[i, 3], found[i].Range);
+            }
+            // index = max(1440/36, 500/15) = 40 → 1440×600
+            Assert.Equal((1.0, 1.2), (xScale, yScale));
+            using (var bmp = new System.Drawing.Bitmap(path))
+                Assert.Equal((1440, 600), (bmp.Width, bmp.Height));
+        }
+
         // 扫描坐标系中的五个靶球（两两距离各不相同，相差都在 0.3 m 以上）
         static readonly double[][] Scan =
         {
