@@ -130,6 +130,7 @@ namespace JALLEREN.Module
                     {
                         hh.l_r = L_R.左;
                     }
+                    if (hh.l_r == L_R.左) directionDiffer = -directionDiffer;//左偏方向角减小
                     if (directionDiffer < 0)
                     {
                         directionDiffer += 2 * Math.PI;
