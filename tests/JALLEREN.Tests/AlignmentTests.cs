@@ -30,15 +30,15 @@ namespace JALLEREN.Tests
 <Alignments>
 <Alignment name=""A1"" length=""610"" staStart=""0"">
 <CoordGeom>
-<Line dir=""0.5"" dirStart=""0.5"" length=""100"" staStart=""0""><Start>3000.0000 5000.0000</Start><End>3087.7583 5047.9426</End></Line>
+<Line dir=""0.5"" length=""100"" staStart=""0""><Start>3000.0000 5000.0000</Start><End>3087.7583 5047.9426</End></Line>
 <Spiral length=""60"" radiusStart=""INF"" radiusEnd=""300"" rot=""cw"" spiType=""clothoid"" staStart=""100"" dirStart=""0.5"" dirEnd=""0.6""><Start>3087.7583 5047.9426</Start><End>3139.4024 5078.4332</End></Spiral>
 <Curve rot=""cw"" radius=""300"" length=""60"" staStart=""160"" dirStart=""0.6"" dirEnd=""0.8""><Start>3139.4024 5078.4332</Start><Center>2970.0097 5326.0339</Center><End>3185.2165 5117.0219</End></Curve>
 <Spiral length=""60"" radiusStart=""300"" radiusEnd=""INF"" rot=""cw"" spiType=""clothoid"" staStart=""220"" dirStart=""0.8"" dirEnd=""0.9""><Start>3185.2165 5117.0219</Start><End>3224.0414 5162.7322</End></Spiral>
-<Line dir=""0.9"" dirStart=""0.9"" length=""80"" staStart=""280""><Start>3224.0414 5162.7322</Start><End>3273.7701 5225.3984</End></Line>
+<Line dir=""0.9"" length=""80"" staStart=""280""><Start>3224.0414 5162.7322</Start><End>3273.7701 5225.3984</End></Line>
 <Spiral length=""50"" radiusStart=""INF"" radiusEnd=""250"" rot=""ccw"" spiType=""clothoid"" staStart=""360"" dirStart=""0.9"" dirEnd=""0.8""><Start>3273.7701 5225.3984</Start><End>3306.1242 5263.4903</End></Spiral>
 <Curve rot=""ccw"" radius=""250"" length=""50"" staStart=""410"" dirStart=""0.8"" dirEnd=""0.6""><Start>3306.1242 5263.4903</Start><Center>3485.4632 5089.3136</Center><End>3344.3026 5295.6475</End></Curve>
 <Spiral length=""50"" radiusStart=""250"" radiusEnd=""INF"" rot=""ccw"" spiType=""clothoid"" staStart=""460"" dirStart=""0.6"" dirEnd=""0.5""><Start>3344.3026 5295.6475</Start><End>3387.3394 5321.0564</End></Spiral>
-<Line dir=""0.5"" dirStart=""0.5"" length=""100"" staStart=""510""><Start>3387.3394 5321.0564</Start><End>3475.0977 5368.9990</End></Line>
+<Line dir=""0.5"" length=""100"" staStart=""510""><Start>3387.3394 5321.0564</Start><End>3475.0977 5368.9990</End></Line>
 </CoordGeom>
 </Alignment>
 </Alignments>

@@ -77,6 +77,7 @@ namespace JALLEREN.Tool
                             case "staStart":
                                 ce.Mileage = Convert.ToDouble(name);
                                 break;
+                            case "dir"://直线方向（LandXML 的 Line 写作 dir）
                             case "dirStart"://圆曲线线路方向
                                 ce.dirStart = Convert.ToDouble(name);
                                 break;
