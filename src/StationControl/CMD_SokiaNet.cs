@@ -1,14 +1,20 @@
-using System;
+using TOUPublic.Protocol;
 
 namespace StationControl
 {
+    /// <summary>直接写给全站仪的命令（应答由被动接收收到），行格式见 SokiaBLL</summary>
     public class CMD_SokiaNet
     {
-        public string CMD_GetStationNEZ { get { throw new NotImplementedException("[station]"); } }
+        /// <summary>读测站坐标：应答 NEZ,N,E,Z</summary>
+        public string CMD_GetStationNEZ
+        {
+            get { return SokiaBLL.Line("NEZ"); }
+        }
 
+        /// <summary>转动望远镜到水平角 har、竖直角 var（dddmmss 或 ddd.mmss）</summary>
         public string CMD_Look(string har, string var)
         {
-            throw new NotImplementedException("[station]");
+            return SokiaBLL.Line("GOTO", har, var);
         }
     }
 }

@@ -165,7 +165,7 @@ namespace JALLEREN.Module
         }
         public double GetXL5(double Li, double Z0, double Ti0)
         {
-            return Li + Z0 - Ti0;
+            return (deg2deg(Li + Z0 - Ti0 + 180) - 180) * 3600;
         }
         //天顶距方程
         public double GetXK1(double Xi, double Xs0, double Zi, double Zs0, double Si0, double Di0)
@@ -182,7 +182,7 @@ namespace JALLEREN.Module
         }
         public double GetXK5(double Di0, double Ai, double Ai0)
         {
-            return rou * Di0 * K / 2 / R + (Ai - Ai0);
+            return rou * Di0 * K / 2 / R + (Ai - Ai0) * 3600;
         }
         //虚测站点坐标计算
         public double GetX0(double Xi, double Si, double Ai, double Ti)

@@ -830,7 +830,7 @@ namespace JALLEREN.UserPageBLL
         private double DHI(double dfm)
         {
             double deg = Math.Floor(dfm);//获取度数
-            double minT = Math.Floor((dfm - deg) * 100);
+            double minT = Math.Floor(Math.Round((dfm - deg) * 100, 6));
             double s = ((dfm - deg) * 10000) - (minT * 100);//获取秒
             return deg + minT / 60 + s / 3600;//DFM转换为DHI
         }
@@ -909,6 +909,7 @@ namespace JALLEREN.UserPageBLL
             if (Lsp.Count < 2)
             {
                 RisMessageBoxBroadCastEvent("必须有两个已知点才可进行建站");
+                return;
             }
             StaPointManager m = Lsp.Find((l) => l.name == "S");
             if (m == null)
@@ -1061,8 +1062,8 @@ namespace JALLEREN.UserPageBLL
         {
             double dZ = sd * Math.Cos(SupportMath.Deg2Rad(var));
             double disXoY = sd * Math.Sin(SupportMath.Deg2Rad(var));
-            double dX = disXoY * Math.Cos(SupportMath.Deg2Rad(har - StaPoint.TranAngle));
-            double dY = disXoY * Math.Sin(SupportMath.Deg2Rad(har - StaPoint.TranAngle));
+            double dX = disXoY * Math.Cos(SupportMath.Deg2Rad(har + StaPoint.TranAngle));
+            double dY = disXoY * Math.Sin(SupportMath.Deg2Rad(har + StaPoint.TranAngle));
             StaMessage sm = new StaMessage()
             {
                 x = (StaPoint.x + dX),
