@@ -13,6 +13,193 @@ namespace JALLEREN.Tests
 {
     public class AnalysisTests
     {
+        // ---------- 中线、断面与测量数据 ----------
+
+        /// <summary>
+        /// 中线：K1000 自 (5000, 3000) 向北（方位角 0）的直线 100 m，接 K1100 起右偏 R = 500 的圆曲线 100 m；
+        /// 纵断面 (1000, 100) → (1300, 106)，坡度 2%。断面：左墙 (-5,0)→(-5,1.5)，拱 R = 5（圆心 (0,1.5)）到 (5,1.5)，右墙 (5,1.5)→(5,0)，
+        /// 轮廓长 L = 3 + 5π = 18.708，设计面积 10·1.5 + π·25/2 = 54.270，形心 y = (15·0.75 + 39.270·(1.5 + 20/3π))/54.270 = 2.8283。
+        /// </summary>
+        static OU_Calculate Ou()
+        {
+            var su = new Section_Unit
+            {
+                Sec_elementes = new List<Section_element>
+                {
+                    new Section_element { Start_x = -5, Start_y = 0, End_x = -5, End_y = 1.5 },
+                    new Section_element { kind = Kind_se.cicur, Start_x = -5, Start_y = 1.5, End_x = 5, End_y = 1.5, R = 5 },
+                    new Section_element { Start_x = 5, Start_y = 1.5, End_x = 5, End_y = 0 },
+                }
+            };
+            su.Ds = DesignSection.Authorize_Ds(su.Sec_elementes);
+            return new OU_Calculate
+            {
+                SU = su,
+                PCE = ParameterAdjust.Plane_ce_generate(new List<Plane_ce>
+                {
+                    new Plane_ce { Kind = Kind_pc.L, Mileage = 1000, X = 5000, Y = 3000, Azimuthan = 0 },
+                    new Plane_ce { Kind = Kind_pc.C, Mileage = 1100, X = 5100, Y = 3000, Azimuthan = 0, R1 = 500, R2 = 500, l_r = 1, Ls = 100 },
+                }),
+                VCE = ParameterAdjust.Vertical_ce_generate(new List<Vertical_ce> { new Vertical_ce { Mileage = 1000, h = 100 }, new Vertical_ce { Mileage = 1300, h = 106 } }),
+            };
+        }
+
+        static readonly double L = 3 + 5 * Math.PI;
+
+        /// <summary>扫描点：里程 m、断面坐标 (xs, ys) 处的大地坐标</summary>
+        static Tunnel_point Cq(OU_Calculate ou, double m, double xs, double ys, double[] limit = null)
+        {
+            Curve_element_calculation.Get_NEZ(ou.PCE, ou.VCE, m, xs, ys, out double x, out double y, out double z);
+            var p = new Faro_point { X = x, Y = y, Z = z };
+            double mm = 0;
+            int i1 = 0, i2 = 0, i3 = 0;
+            return limit == null ? ou.Cal_CQ(p, ref mm, ref i1, ref i2, ref i3) : ou.Cal_CQ(p, limit, ref mm, ref i1, ref i2, ref i3);
+        }
+
+        /// <summary>轮廓上沿长 s 处向外偏 d 的点</summary>
+        static void Contour(double s, double d, out double x, out double y)
+        {
+            if (s <= 1.5) { x = -5 - d; y = s; }
+            else if (s <= 1.5 + 5 * Math.PI) { double a = Math.PI - (s - 1.5) / 5; x = (5 + d) * Math.Cos(a); y = 1.5 + (5 + d) * Math.Sin(a); }
+            else { x = 5 + d; y = L - s; }
+        }
+
+        /// <summary>
+        /// 一次测量：每个 (里程, 外偏 d, 点数 n) 断面取 s = 0, 0.1, …, 18.7 与 L 处的点（n = 189 为整圈），
+        /// 经 Cal_CQ 算出后用 WriteCQW 写成 .cqw，再由 ReadCQW 读回
+        /// </summary>
+        static NTunnel_point Survey(OU_Calculate ou, string path, params double[][] sections)
+        {
+            var l = new List<Tunnel_point>();
+            foreach (var sec in sections)
+                for (int k = 0; k < sec[2]; k++)
+                {
+                    Contour(Math.Min(0.1 * k, L), sec[1], out double x, out double y);
+                    l.Add(Cq(ou, sec[0], x, y));
+                }
+            WriteToFile.WriteCQW(path, l.Count, l.Select(t => (float)t.Xs).ToArray(), l.Select(t => (float)t.Ys).ToArray(), l.Select(t => (float)t.xe).ToArray(),
+                l.Select(t => t.Mileage).ToArray(), l.Select(t => (float)t.ds).ToArray());
+            ReadFile.ReadCQW(path, out int num, out float[] xs, out float[] ys, out float[] xe, out double[] mileage, out float[] ds);
+            return new NTunnel_point { Num = num, Xs = xs, Ys = ys, xe = xe, Mileage = mileage, ds = ds };
+        }
+
+        static Data_Message Message(NTunnel_point t)
+        {
+            return new Data_Message
+            {
+                lp_num = t.Num, lp_M = t.Mileage, lp_Xs = t.Xs, lp_Ys = t.Ys, lp_Xe = t.xe, lp_Ds = t.ds,
+                xmin_all = t.xe.Min(), xmax_all = t.xe.Max(), ymin_all = t.Mileage.Min(), ymax_all = t.Mileage.Max(),
+            };
+        }
+
+        /// <summary>1000–1004 各 189 点，外偏 0.1（1002 为 0.2）；1005 只有 6 点</summary>
+        static readonly double[][] Sections =
+        {
+            new double[] { 1000, 0.1, 189 }, new double[] { 1001, 0.1, 189 }, new double[] { 1002, 0.2, 189 },
+            new double[] { 1003, 0.1, 189 }, new double[] { 1004, 0.1, 189 }, new double[] { 1005, 0.1, 6 },
+        };
+
+        /// <summary>外偏 d 时 y ≥ 0 的实测面积 (10 + 2d)·1.5 + π(5 + d)²/2（点间 0.1 m 的弦少算 157·(5+d)²·(0.02³/6)/2 ≈ 0.003）</summary>
+        static double AreaReal(double d) => (10 + 2 * d) * 1.5 + Math.PI * (5 + d) * (5 + d) / 2;
+
+        // ---------- 逐点超欠挖 ----------
+
+        [Theory]
+        [InlineData(1050, 2.575, 5.960004, 0.15, 11.971976)]  // 直线段，拱上 60° 处外 0.15：xe = 1.5 + 5·(π − π/3)
+        [InlineData(1150, -4.9, 1.0, -0.10, 1.0)]              // 圆曲线段，左墙内 0.1
+        [InlineData(1180, 5.15, 0.5, 0.15, 18.207963)]         // 圆曲线段，右墙外 0.15：xe = 1.5 + 5π + 1
+        public void Cal_CQ_GivesMileageSectionCoordinatesAndSignedDistance(double m, double xs, double ys, double ds, double xe)
+        {
+            var ou = Ou();
+            foreach (var t in new[] { Cq(ou, m, xs, ys), Cq(ou, m, xs, ys, new double[] { 1000, 1200 }) })
+            {
+                Assert.Equal(m, t.Mileage, 3);
+                Assert.Equal(xs, t.Xs, 4);
+                Assert.Equal(ys, t.Ys, 4);
+                Assert.Equal(ds, t.ds, 4);
+                Assert.Equal(xe, t.xe, 4);
+            }
+        }
+
+        [Theory]
+        [InlineData(1150, 2.0, 1000, 1120)]   // 里程在 M_limit 之外
+        [InlineData(990, 2.0, 900, 1300)]     // 在中线起点之前
+        [InlineData(1210, 2.0, 900, 1300)]    // 在中线终点之后
+        [InlineData(1050, 7.0, 900, 1300)]    // 超挖 2 m > OMax = 1
+        public void Cal_CQ_GivesAnEmptyPoint_OutsideTheLimits_OffTheAlignment_OrBeyondOMax(double m, double xs, double m1, double m2)
+        {
+            var t = Cq(Ou(), m, xs, 5, new[] { m1, m2 });
+            Assert.Equal(new double[] { 0, 0, 0, 0 }, new[] { t.Mileage, t.Xs, t.Ys, t.ds });
+        }
+
+        // ---------- 断面报告与方量表 ----------
+
+        [Fact]
+        public void Cal_Quantity_GivesOneReportAndPicturePerSection_AndNamesTheSparseOne()
+        {
+            string root = TestFolder.Use();
+            var ou = Ou();
+            var nt = Survey(ou, Path.Combine(root, "a.cqw"), Sections);
+            ou.SavePath = Path.Combine(root, "断面图");
+            var head = new SectionReport { Project = "一号隧道", Road = "主线", ProMessage = "上台阶", DoPerson = "张三", DoCompany = "示例测绘公司", DoDate = "2026-12-10", DoMessage = "无" };
+            ou.Cal_Quantity(nt, head, 1000, 1005, 1, -0.01);
+
+            Assert.Equal(new double[] { 1000, 1001, 1002, 1003, 1004 }, ou.SPS.Select(r => r.Mileage));
+            Assert.Contains(" 1005", ou.strMessage);
+            Assert.DoesNotContain("1004", ou.strMessage);
+            foreach (var r in ou.SPS)
+            {
+                double d = r.Mileage == 1002 ? 0.2 : 0.1;
+                Assert.Equal(new[] { "一号隧道", "主线", "上台阶", "张三", "示例测绘公司", "2026-12-10", "无" }, new[] { r.Project, r.Road, r.ProMessage, r.DoPerson, r.DoCompany, r.DoDate, r.DoMessage });
+                Assert.Equal(54.270, r.Area_Design, 3);
+                Assert.Equal(AreaReal(d), r.Area_Real, 0.005);              // 0.1 → 56.156，0.2 → 58.074
+                Assert.Equal(AreaReal(d) - 54.270, r.Area_More, 0.005);
+                Assert.Equal(0, r.Area_Less, 3);
+                Assert.Equal(L, r.Perimeter_Design, 3);                     // 18.708
+                Assert.Equal(3 + Math.PI * (5 + d), r.Perimeter_Real, 0.005); // 0.1 → 19.022
+                Assert.Equal(d, r.CQ_mean, 4);
+                Assert.Equal(d, r.C_max, 4);
+                Assert.Equal(0, r.Q_max);
+                Assert.Equal(Path.Combine(root, "断面图") + "//里程：" + r.Mileage + ".tiff", r.SavePhotoPath);
+                using (var b = new Bitmap(r.SavePhotoPath))
+                    Assert.True(b.Width > 600 && b.Height > 300);
+            }
+        }
+
+        [Fact]
+        public void Cal_SecOU_GivesTheVolumeTable_ByTheTrapezoidRule_WithATotalRow()
+        {
+            string root = TestFolder.Use();
+            var ou = Ou();
+            ou.Cal_SecOU(Survey(ou, Path.Combine(root, "a.cqw"), Sections), 1000, 1004, 1, -0.01);
+            var t = ou.table;
+            Assert.Equal(6, t.GetLength(0));
+            Assert.Equal(9, t.GetLength(1));
+            double s1 = AreaReal(0.1), s2 = AreaReal(0.2), c = 54.2699;   // 56.156、58.074
+            var rows = new[]
+            {
+                // 里程, S, 设计, 超挖, 欠挖, 长度, 体积 (S前+S)/2·1, 超挖体积
+                new double[] { 1000, s1, c, s1 - c, 0 },
+                new double[] { 1001, s1, c, s1 - c, 0, 1, s1, s1 - c },
+                new double[] { 1002, s2, c, s2 - c, 0, 1, (s1 + s2) / 2, (s1 + s2) / 2 - c },
+                new double[] { 1003, s1, c, s1 - c, 0, 1, (s1 + s2) / 2, (s1 + s2) / 2 - c },
+                new double[] { 1004, s1, c, s1 - c, 0, 1, s1, s1 - c },
+            };
+            for (int k = 0; k < 5; k++)
+                for (int j = 0; j < 9; j++)
+                {
+                    if (j < rows[k].Length)
+                        Assert.Equal(rows[k][j], double.Parse(t[k, j]), 0.006);
+                    else if (j < 8)
+                        Assert.Null(t[k, j]);
+                }
+            Assert.Equal("0.000", t[1, 8].TrimStart('-'));
+            Assert.Equal("合计", t[5, 0]);
+            var total = new[] { 4 * s1 + s2, 5 * c, 4 * s1 + s2 - 5 * c, 0, 4, 2 * s1 + (s1 + s2), 2 * (s1 - c) + (s1 + s2) - 2 * c };
+            for (int j = 1; j < 8; j++)
+                Assert.Equal(total[j - 1], double.Parse(t[5, j]), 0.02);
+        }
+
         // ---------- 孔洞查找 ----------
 
         /// <summary>
