@@ -122,13 +122,13 @@ namespace JALLEREN.Tests
         }
 
         [Theory]
-        [InlineData(1150, 2.0, 1000, 1120)]   // 里程在 M_limit 之外
+        [InlineData(1150, 2.0, 1000, 1120)]   // 里程在 M_limit 之外（点 (2, 6) 本身在拱内 5 − √(4 + 4.5²) = 0.076）
         [InlineData(990, 2.0, 900, 1300)]     // 在中线起点之前
         [InlineData(1210, 2.0, 900, 1300)]    // 在中线终点之后
-        [InlineData(1050, 7.0, 900, 1300)]    // 超挖 2 m > OMax = 1
+        [InlineData(1050, 7.0, 900, 1300)]    // (7, 6) 超挖 √(49 + 4.5²) − 5 = 3.32 > OMax = 1
         public void Cal_CQ_GivesAnEmptyPoint_OutsideTheLimits_OffTheAlignment_OrBeyondOMax(double m, double xs, double m1, double m2)
         {
-            var t = Cq(Ou(), m, xs, 5, new[] { m1, m2 });
+            var t = Cq(Ou(), m, xs, 6, new[] { m1, m2 });
             Assert.Equal(new double[] { 0, 0, 0, 0 }, new[] { t.Mileage, t.Xs, t.Ys, t.ds });
         }
 
@@ -198,6 +198,79 @@ namespace JALLEREN.Tests
             var total = new[] { 4 * s1 + s2, 5 * c, 4 * s1 + s2 - 5 * c, 0, 4, 2 * s1 + (s1 + s2), 2 * (s1 - c) + (s1 + s2) - 2 * c };
             for (int j = 1; j < 8; j++)
                 Assert.Equal(total[j - 1], double.Parse(t[5, j]), 0.02);
+        }
+
+        // ---------- 展开图查询与两次测量对比 ----------
+
+        [Fact]
+        public void MapQuickSearch_GivesAStoredPointsCoordinatesAndValues_AndSearchesAroundAnEmptyCell()
+        {
+            string root = TestFolder.Use();
+            var ou = Ou();
+            var nt = Survey(ou, Path.Combine(root, "a.cqw"), Sections);
+            PublicResource.task_Result.DataMessage = Message(nt);
+            PublicResource.project_now.centerLine_Now = new CenterLine_Unit { P_cef = ou.PCE, V_cef = ou.VCE };
+            var map = new MapQuickSearch();
+            map.AnTuSuoJi_UpdateInResult();
+
+            // K1001、s = 5.0 的点：拱上方位 π − 0.7，(xs, ys) = (−5.1·cos0.7, 1.5 + 5.1·sin0.7) = (−3.9007, 4.7855)；
+            // 直线段向北：N = 5000 + 1，E = 3000 + xs，Z = 100 + 0.02·1 + ys
+            int i = 189 + 50;
+            Assert.True(map.GetPicXYZ(nt.xe[i], nt.Mileage[i], out double n, out double e, out double z, out int ax, out int ay));
+            Assert.Equal(new[] { 5001, 2996.0993, 104.8055 }, new[] { n, e, z }, new Tol(0.002));
+            Assert.Equal(0.1, map.GetDs(ax, ay), 3);
+            Assert.Equal(1001, map.GetM(ax, ay), 0.002);
+            Assert.Equal(0.1, map.GetValue("Ds", nt.xe[i], nt.Mileage[i]), 3);
+
+            // 右边一格（0.005 m）是空的：绕圈找到同一个点
+            Assert.True(map.GetPicXYZ(nt.xe[i] + 0.005, nt.Mileage[i], out double n2, out double e2, out double z2, out int ax2, out int ay2));
+            Assert.Equal(new[] { ax, ay }, new[] { ax2, ay2 });
+            Assert.Equal(new[] { n, e, z }, new[] { n2, e2, z2 });
+            // 两断面之间（K1000.5，离最近的点 100 格）找不到
+            Assert.False(map.GetPicXYZ(nt.xe[i], 1000.5, out n2, out e2, out z2, out ax2, out ay2));
+        }
+
+        [Fact]
+        public void AnTuSuoJi_Ini_PaintsTheDifferenceWhereBothSurveysMeasured_AndSecCompare_PairsThem()
+        {
+            string root = TestFolder.Use();
+            PublicResource.LCP_Ini();
+            var ou = Ou();
+            var d1 = Message(Survey(ou, Path.Combine(root, "a.cqw"), Sections));
+            var d2 = Message(Survey(ou, Path.Combine(root, "b.cqw"), new double[] { 1000, -0.05, 189 }, new double[] { 1001, -0.05, 189 }, new double[] { 1002, -0.05, 189 }));
+            string path = Path.Combine(root, "cmp.png");
+            var map = new MapQuickSearch();
+            map.AnTuSuoJi_Ini(d1, d2, 1000, 1004, path, PublicResource.LCP);
+
+            // 宽 0 … ceil(18.708·200) = 3742 格，里程 1000·200 … 1004·200；图再多一行一列
+            var r = PublicResource.task_now1.DataMessage;
+            Assert.Equal(new[] { 0, 18.71, 1000, 1004 }, new[] { r.xmin, r.xmax, r.ymin, r.ymax });
+            int white = Rgb(255, 255, 255);
+            using (var b = new Bitmap(path))
+            {
+                Assert.Equal(new[] { 3744, 802 }, new[] { b.Width, b.Height });
+                // s = 5.0 的点在 x = 1000：K1001 差 0.1 − (−0.05) = 0.15 → [0.125, 0.225)，K1002 差 0.2 + 0.05 = 0.25 → [0.225, 1)
+                Assert.Equal(Rgb(100, 198, 208), b.GetPixel(1000, 200).ToArgb());
+                Assert.Equal(Rgb(48, 138, 203), b.GetPixel(1000, 400).ToArgb());
+                Assert.Equal(white, b.GetPixel(1000, 600).ToArgb());   // K1003 只有第一次测量
+                Assert.Equal(white, b.GetPixel(1000, 100).ToArgb());   // K1000.5 两次都没有
+            }
+
+            map.SecCompare(1001, ou.SU, out var lpp, out var lpp_all);
+            Assert.Equal(2 * 189, lpp_all.Count);
+            // 每隔 20 格（0.1 m）成对：s = 0.1k 的 188 点在 20k 格上，s = L 的点在 3742 格上不取
+            Assert.Equal(188, lpp.Count);
+            // s = 0：(−5.1, 0) 与 (−4.95, 0)，到形心 (0, 2.8282) 的距离差 √(5.1² + 2.8282²) − √(4.95² + 2.8282²) = 5.8317 − 5.7010
+            var p = lpp[0];
+            Assert.Equal(new[] { -5.1, 0, -4.95, 0, 0.1307 }, new[] { p.X1, p.Y1, p.X2, p.Y2, p.ds }, new Tol(0.002));
+        }
+
+        class Tol : IEqualityComparer<double>
+        {
+            readonly double t;
+            public Tol(double t) { this.t = t; }
+            public bool Equals(double a, double b) => Math.Abs(a - b) <= t;
+            public int GetHashCode(double a) => 0;
         }
 
         // ---------- 孔洞查找 ----------

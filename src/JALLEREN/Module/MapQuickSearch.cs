@@ -274,7 +274,7 @@ namespace JALLEREN.Module
                 {
                     for (int j = 0; j < h; j++)
                     {
-                        if (Map1_N[i, j] == Map2_N[i, j])
+                        if (Map1_N[i, j] == Map2_N[i, j] && Map1_N[i, j] > 0)
                         {
                             this.ComparePhoto[i, j] = (float)((Map1_Ds[i, j] - Map2_Ds[i, j]) / MScale2);
                             if (Math.Abs(ComparePhoto[i, j]) > prange)

@@ -13,7 +13,7 @@ namespace JALLEREN.Tool
     public class DrawPhoto
     {
         /// <summary>图幅：设计轮廓与测点缩放到 Fit×Fit 像素内，四周留 Margin，上方留 TitleHeight 写标题</summary>
-        public const int Fit = 600, Margin = 40, TitleHeight = 40;
+        const int Fit = 600, Margin = 40, TitleHeight = 40;
 
         /// <summary>
         /// 画断面图并存为 tiff：设计轮廓（黑）、实测点 all 的 (X1,Y1)（绿）、断面点到设计轮廓的连线 section（超挖红、欠挖蓝）与标题。
