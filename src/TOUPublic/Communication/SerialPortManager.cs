@@ -68,18 +68,10 @@ namespace TOUPublic.Communication
 
         public SerialPortManager(bool isAutoOpen, TOUPublic.Public.Public.ProtocolType type, SerialPortParmeter param, OpenCallBackHandler openCallBack, GUIDChangedCallBackHandler guidChangedCallBack)
         {
-            ProtocolType = type;
             this.param = param ?? new SerialPortParmeter();
             this.openCallBack = openCallBack;
             if (isAutoOpen)
                 Open();
-        }
-
-        public TOUPublic.Public.Public.ProtocolType ProtocolType { get; private set; }
-
-        public bool IsOpen
-        {
-            get { return port != null && port.IsOpen; }
         }
 
         public bool Open()
