@@ -136,6 +136,7 @@ namespace JALLEREN
 			{
 				WorldClass.project_set.Remove(project_orign);
 			}
+			WorldClass.project_set.Add(p);
 			string paratemer_path = PublicResource.ParameterPath + "Project.tou";
 			CodeProject(paratemer_path);
         }

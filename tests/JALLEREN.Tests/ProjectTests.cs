@@ -56,12 +56,20 @@ namespace JALLEREN.Tests
         {
             TestFolder.Use();
             var p = SampleProject();
-            PublicResource.WorldClass.project_set = new List<Project> { p };
+            var second = SampleProject();
+            second.Project_Name = "二号隧道";
+            PublicResource.WorldClass.project_set = new List<Project> { p, second };
             PublicResource.SaveProjectSet();
             PublicResource.DecodeProjectSet(PublicResource.ParameterPath + "Project.tou");
 
-            var back = PublicResource.WorldClass.project_set.Single();
+            var back = PublicResource.WorldClass.project_set[0];
             Assert.Equal(Newtonsoft.Json.JsonConvert.SerializeObject(p), Newtonsoft.Json.JsonConvert.SerializeObject(back));
+
+            second.Task_Set.Add(new PTask { Task_ID = 3, Task_Name = "T3", Project_Name = "二号隧道", period = second.PeriodModel.Periods[1] });
+            PublicResource.SaveProjectSet_UpdateProject(second);
+            PublicResource.DecodeProjectSet(PublicResource.ParameterPath + "Project.tou");
+            Assert.Equal(new[] { "一号隧道", "二号隧道" }, PublicResource.WorldClass.project_set.Select(x => x.Project_Name));
+            Assert.Equal(3, PublicResource.WorldClass.project_set[1].Task_Set.Count);
 
             var update = new PTask { Project_Name = "一号隧道", Task_Name = "T2", StartM = 1012, EndM = 1018, CloudData_Road = "c.fls", ResultData_Road = "c.cqw", period = back.PeriodModel.Periods[0] };
             update.DataMessage.xmax = 5;
@@ -118,9 +126,13 @@ namespace JALLEREN.Tests
             Assert.Equal(Newtonsoft.Json.JsonConvert.SerializeObject(pm), Newtonsoft.Json.JsonConvert.SerializeObject(back));
 
             PublicResource.Sec_Default = new Section_Unit { Section_Name = "默认" };
+            var three = TwoPeriods();
+            three.Model_Name = "三台阶";
+            three.Periods.Add(new Period { ID = 3, Period_Name = "中台阶" });
+            PublicResource.WorldClass.Period_Models.Add(three);
             var page = new PeriodPageBLL { StartMileage = 100, EndMileage = 200 };
             page.Ini();
-            Assert.Equal(new[] { "上下台阶" }, page.Model_Ds);
+            Assert.Equal(new[] { "上下台阶", "三台阶" }, page.Model_Ds);
             page.IniPeriod("上下台阶");
             Assert.Equal(new[] { "上台阶", "下台阶" }, page.PeriodName_Ds);
             Assert.Equal("上台阶", page.PeriodName);
@@ -128,6 +140,11 @@ namespace JALLEREN.Tests
             Assert.Equal("默认", unit.section_set_unit.Section_Name);
             Assert.Equal(100, unit.StartM);
             Assert.Equal(200, unit.EndM);
+            foreach (var model in new[] { "三台阶", "三台阶" })
+            {
+                page.IniPeriod(model);
+                Assert.Same(page.SecSet_All.First(), Assert.Single(page.OSecSet));
+            }
 
             var messages = new List<string>();
             page.MessageBoxBroadCastEvent += (s, m) => messages.Add(m);

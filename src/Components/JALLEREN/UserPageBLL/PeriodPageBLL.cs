@@ -56,6 +56,7 @@ namespace JALLEREN.UserPageBLL
                         SecSet_All.Add(s_u);
                     }
                 }
+                periodname = null;
                 if (PeriodName_Ds.Count > 0)
                     PeriodName = PeriodName_Ds[0];
             }
