@@ -25,6 +25,7 @@ namespace JALLEREN.Tests
         // left spiral in 0.9→0.8: + x·t(0.9) − y·n(0.9) → (3306.1242, 5263.4903); left arc R250 0.8→0.6 (L = 50):
         // centre = start − 250·n(0.8) = (3485.4632, 5089.3136), end → (3344.3026, 5295.6475); left spiral out to 0.5 → (3387.3394, 5321.0564);
         // line 100 @0.5 → (3475.0977, 5368.9990).  (A Simpson integration of the heading gives the same points to 0.1 mm.)
+        // Each <Curve> also carries its PI (start + R·tan(Δ/2) along the start tangent) after <End>, as LandXML orders them.
         private const string PlaneXml = @"<?xml version=""1.0"" encoding=""UTF-8""?>
 <LandXML version=""1.2"">
 <Alignments>
@@ -32,11 +33,11 @@ namespace JALLEREN.Tests
 <CoordGeom>
 <Line dir=""0.5"" length=""100"" staStart=""0""><Start>3000.0000 5000.0000</Start><End>3087.7583 5047.9426</End></Line>
 <Spiral length=""60"" radiusStart=""INF"" radiusEnd=""300"" rot=""cw"" spiType=""clothoid"" staStart=""100"" dirStart=""0.5"" dirEnd=""0.6""><Start>3087.7583 5047.9426</Start><End>3139.4024 5078.4332</End></Spiral>
-<Curve rot=""cw"" radius=""300"" length=""60"" staStart=""160"" dirStart=""0.6"" dirEnd=""0.8""><Start>3139.4024 5078.4332</Start><Center>2970.0097 5326.0339</Center><End>3185.2165 5117.0219</End></Curve>
+<Curve rot=""cw"" radius=""300"" length=""60"" staStart=""160"" dirStart=""0.6"" dirEnd=""0.8""><Start>3139.4024 5078.4332</Start><Center>2970.0097 5326.0339</Center><End>3185.2165 5117.0219</End><PI>3164.2453 5095.4292</PI></Curve>
 <Spiral length=""60"" radiusStart=""300"" radiusEnd=""INF"" rot=""cw"" spiType=""clothoid"" staStart=""220"" dirStart=""0.8"" dirEnd=""0.9""><Start>3185.2165 5117.0219</Start><End>3224.0414 5162.7322</End></Spiral>
 <Line dir=""0.9"" length=""80"" staStart=""280""><Start>3224.0414 5162.7322</Start><End>3273.7701 5225.3984</End></Line>
 <Spiral length=""50"" radiusStart=""INF"" radiusEnd=""250"" rot=""ccw"" spiType=""clothoid"" staStart=""360"" dirStart=""0.9"" dirEnd=""0.8""><Start>3273.7701 5225.3984</Start><End>3306.1242 5263.4903</End></Spiral>
-<Curve rot=""ccw"" radius=""250"" length=""50"" staStart=""410"" dirStart=""0.8"" dirEnd=""0.6""><Start>3306.1242 5263.4903</Start><Center>3485.4632 5089.3136</Center><End>3344.3026 5295.6475</End></Curve>
+<Curve rot=""ccw"" radius=""250"" length=""50"" staStart=""410"" dirStart=""0.8"" dirEnd=""0.6""><Start>3306.1242 5263.4903</Start><Center>3485.4632 5089.3136</Center><End>3344.3026 5295.6475</End><PI>3323.6002 5281.4842</PI></Curve>
 <Spiral length=""50"" radiusStart=""250"" radiusEnd=""INF"" rot=""ccw"" spiType=""clothoid"" staStart=""460"" dirStart=""0.6"" dirEnd=""0.5""><Start>3344.3026 5295.6475</Start><End>3387.3394 5321.0564</End></Spiral>
 <Line dir=""0.5"" length=""100"" staStart=""510""><Start>3387.3394 5321.0564</Start><End>3475.0977 5368.9990</End></Line>
 </CoordGeom>
@@ -48,7 +49,7 @@ namespace JALLEREN.Tests
         // PVIs (0,100) (250,105) (550,99) (850,102): grades +2 %, −2 %, +1 %.
         // Crest at 250: R 5000, length 200 (T = 100 = 5000·0.04/2), curve 150..350;  sag at 550: R 6000, length 180 (T = 90), curve 460..640.
         private const string ProfileXml = @"<?xml version=""1.0""?>
-<LandXML><Alignments><Alignment name=""A1""><Profile><ProfAlign name=""P1"">
+<LandXML><Alignments><Alignment name=""A1"" length=""850"" staStart=""0""><Profile name=""P1""><ProfAlign name=""P1"">
 <PVI>0 100</PVI>
 <CircCurve length=""200"" radius=""5000"">250 105</CircCurve>
 <CircCurve length=""180"" radius=""6000"">550 99</CircCurve>
@@ -79,6 +80,8 @@ namespace JALLEREN.Tests
             Assert.Equal(111.803, rows[7].A, 3);
             // arcs: R and length R·|Δ| for both turns (300·0.2 = 60, 250·0.2 = 50)
             Assert.Equal(300, rows[2].R);
+            // the arcs' centres as the file gives them (the <PI> after <Center> does not replace them)
+            Assert.Equal(new[] { 2970.0097, 5326.0339, 3485.4632, 5089.3136 }, new[] { rows[2].Center_x, rows[2].Center_y, rows[6].Center_x, rows[6].Center_y });
             Assert.Equal(60, rows[2].Ls, 6);
             Assert.Equal(50, rows[6].Ls, 6);
             // 0.5 rad = 28.647890° = 28°38′52.40″

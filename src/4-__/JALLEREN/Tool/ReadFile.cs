@@ -88,10 +88,6 @@ namespace JALLEREN.Tool
                                 ce.start_x = Convert.ToDouble(name);
                                 ce.start_y = Convert.ToDouble(want);
                                 break;
-                            case "PI":
-                                ce.circle_x = Convert.ToDouble(name);
-                                ce.circle_y = Convert.ToDouble(want);
-                                break;
                             case "End":
                                 ce.end_x = Convert.ToDouble(name);
                                 ce.end_y = Convert.ToDouble(want);
@@ -130,7 +126,7 @@ namespace JALLEREN.Tool
             char[] c = { ' ', '=', '"', '>', '<' };
             using (StreamReader sr = new StreamReader(path, Encoding.Default))
             {
-                s = sr.ReadToEnd().Split(new string[] { "<ProfAlign>", @"</CircCurve>", "</PVI>" }, StringSplitOptions.RemoveEmptyEntries);
+                s = sr.ReadToEnd().Split(new string[] { "<ProfAlign", @"</CircCurve>", "</PVI>" }, StringSplitOptions.RemoveEmptyEntries);
 
             }
             l = new List<Vertical_ce>();
