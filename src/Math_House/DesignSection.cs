@@ -110,7 +110,7 @@ namespace Math_House
         public static void Get_ActualArea(List<Section_element> secs, List<Tunnel_point> tps, out double S, out double S1, out double S2, double h0)
         {
             var ds = DesignSection.Authorize_Ds(secs);
-            Seg[] m = Seg.Close(Measured(ds, tps));
+            Seg[] m = Seg.Close(Measured(ds, tps, h0));
             double am = 0;
             foreach (var s in m)
             {
@@ -131,7 +131,7 @@ namespace Math_House
         {
             var ds = DesignSection.Authorize_Ds(secs);
             Length = Clip(ds.Outline, h0, null, null, true);
-            Length1 = Clip(Measured(ds, tps), h0, null, null, true);
+            Length1 = Clip(Measured(ds, tps, h0), h0, null, null, true);
         }
 
         /// <summary>最近点：所在断面元、坐标、有向距离与沿轮廓长度</summary>
@@ -154,8 +154,11 @@ namespace Math_House
             d = Seg.Inside(ds.Closed, x, y) ? -best : best;
         }
 
-        /// <summary>实测点按其最近点沿设计轮廓的长度排序后相连的折线</summary>
-        static Seg[] Measured(DesignSection ds, List<Tunnel_point> tps)
+        /// <summary>
+        /// 实测点按其最近点沿设计轮廓的长度排序后相连的折线；两端竖直落到设计轮廓截断或闭合的高度
+        /// （y = h0 与设计轮廓该端端点中较高者：调用者只留 y ≥ h0 的点，设计轮廓则在 y = h0 处截断）
+        /// </summary>
+        static Seg[] Measured(DesignSection ds, List<Tunnel_point> tps, double h0)
         {
             if (tps == null || tps.Count < 2 || ds.Outline.Length == 0)
                 return new Seg[0];
@@ -165,8 +168,15 @@ namespace Math_House
                 return new { p.Xs, p.Ys, xe };
             }).OrderBy(p => p.xe).ToList();
             var l = new List<Seg>();
+            var first = order[0];
+            var last = order[order.Count - 1];
+            double h1 = Math.Max(h0, ds.Outline[0].Y1), h2 = Math.Max(h0, ds.Outline[ds.Outline.Length - 1].Y2);
+            if (first.Ys > h1)
+                l.Add(Seg.Line(first.Xs, h1, first.Xs, first.Ys));
             for (int i = 1; i < order.Count; i++)
                 l.Add(Seg.Line(order[i - 1].Xs, order[i - 1].Ys, order[i].Xs, order[i].Ys));
+            if (last.Ys > h2)
+                l.Add(Seg.Line(last.Xs, last.Ys, last.Xs, h2));
             return l.ToArray();
         }
 

@@ -171,7 +171,8 @@ namespace JALLEREN.Tests
         {
             string root = TestFolder.Use();
             var ou = Ou();
-            ou.Cal_SecOU(Survey(ou, Path.Combine(root, "a.cqw"), Sections), 1000, 1004, 1, -0.01);
+            var nt = Survey(ou, Path.Combine(root, "a.cqw"), Sections);
+            ou.Cal_SecOU(nt, 1000, 1004, 1, -0.01);
             var t = ou.table;
             Assert.Equal(6, t.GetLength(0));
             Assert.Equal(9, t.GetLength(1));
@@ -198,6 +199,9 @@ namespace JALLEREN.Tests
             var total = new[] { 4 * s1 + s2, 5 * c, 4 * s1 + s2 - 5 * c, 0, 4, 2 * s1 + (s1 + s2), 2 * (s1 - c) + (s1 + s2) - 2 * c };
             for (int j = 1; j < 8; j++)
                 Assert.Equal(total[j - 1], double.Parse(t[5, j]), 0.02);
+
+            ou.Cal_SecOU(nt, 1004, 1006, 1, -0.01);   // 1005 只有 6 点，1006 没有点
+            Assert.Equal("获取断面失败里程： 1005 1006", ou.strMessage);
         }
 
         // ---------- 展开图查询与两次测量对比 ----------

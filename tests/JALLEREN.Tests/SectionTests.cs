@@ -294,9 +294,9 @@ namespace JALLEREN.Tests
 
         // 马蹄形面积：矩形 8×3=24 加弓形 R²/2·(2α−sin2α)=12.5·(1.854590−0.96)=11.182380，共 35.182380；
         // h0=1 去掉 8，h0=4 只剩 y>4 的弓形（半角 β=acos0.8，12.5·(2β−0.96)=4.087528，弧长 10β=6.435011）。
-        // 周长：两墙各 3−h0 加拱 9.272952。实测折线 (-4.1,1)→(0,5.1)→(4.1,1) 两段各 4.1√2，h0=4 时各剩 1.1√2。
+        // 周长：两墙各 3−h0 加拱 9.272952。实测折线 (-4.1,1)→(0,5.1)→(4.1,1) 两段各 4.1√2，h0=0 时两端再各落 1 到 y=0，h0=4 时各剩 1.1√2。
         [Theory]
-        [InlineData(0, 35.182380, 15.272952, 11.596551)]
+        [InlineData(0, 35.182380, 15.272952, 13.596551)]
         [InlineData(1, 27.182380, 13.272952, 11.596551)]
         [InlineData(4, 4.087528, 6.435011, 3.111270)]
         public void Horseshoe_AreaAndPerimeterAbove(double h0, double area, double length, double measured)
@@ -388,6 +388,21 @@ namespace JALLEREN.Tests
             Assert.Equal(s, S, 1e-9);
             Assert.Equal(s1, S1, 1e-9);
             Assert.Equal(-s1, S2, 1e-9);
+        }
+
+        // 2×2 的框，实测点都在框外 0.1，只取 y ≥ h0 = 0.8 的点（两端最低在 y = 1）：实测轮廓两端落到 h0，
+        // S = 2.2×1.3 = 2.86 = 设计 2×1.2 + 超挖 0.46，没有欠挖；实测长度 0.2 + 1.1 + 2.2 + 1.1 + 0.2 = 4.8
+        [Fact]
+        public void ActualArea_PointsAllOutside_AboveAnH0InsideTheScan_NoUnderbreak()
+        {
+            var box = new List<Section_element> { Ln(0, 0, 0, 2), Ln(0, 2, 2, 2), Ln(2, 2, 2, 0) };
+            double[] xy = { -0.1, 1, -0.1, 1.5, -0.1, 2.1, 1, 2.1, 2.1, 2.1, 2.1, 1.5, 2.1, 1 };
+            var tps = Enumerable.Range(0, xy.Length / 2).Select(i => new Tunnel_point { Xs = xy[2 * i], Ys = xy[2 * i + 1] }).ToList();
+            Section_calculation.Get_ActualArea(box, tps, out double S, out double S1, out double S2, 0.8);
+            Assert.Equal(new[] { 2.86, 0.46, 0 }, new[] { S, S1, S2 }.Select(v => Math.Round(v, 9)));
+            Section_calculation.Get_Perimeter(box, tps, 0.8, out double l, out double l1);
+            Assert.Equal(4.4, l, 9);
+            Assert.Equal(4.8, l1, 9);
         }
 
         [Fact]

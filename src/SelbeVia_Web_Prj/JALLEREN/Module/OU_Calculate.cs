@@ -220,7 +220,7 @@ namespace JALLEREN.Module
             var lpSec = new List<List<OU_point>>();
 
             var n = NT_ps.Num;
-            string strMessage = "获取断面失败里程：";
+            strMessage = "获取断面失败里程：";
             double ms = m2 - m1;
             int rowCount = (int)Math.Ceiling(ms / mq) + 1;
 
