@@ -22,7 +22,8 @@ namespace Faro_Control
     {
         private enum State { Off, Connected, Initialized, Scanning, Paused, Stopped }
 
-        private State state = State.Off;
+        // A scanner connected by hand (手动连接) is reachable though Connect_onekey never ran: it starts connected.
+        private State state = State.Connected;
 
         public int Connect_onekey(ConnectParam cp)
         {

@@ -101,7 +101,7 @@ namespace JALLEREN.Tests
         }
 
         [Fact]
-        public void ScanPage_ConnectMust_MarksConnected()
+        public void ScanPage_ConnectMust_MarksConnected_AndTheScanCanStart()
         {
             TestFolder.Use();
             var page = SavedScanner("", "");
@@ -111,6 +111,13 @@ namespace JALLEREN.Tests
                 Assert.True(page.isConnect);
                 Assert.Equal(new[] { "手动连接" }, l.Lines);
                 Assert.Equal(new[] { "手动连接成功" }, l.Boxes);
+                page.InitializeParam = new Faro_Control.InitializeParam { RemoteScanStoragePath = "D:\\Scans", ScanBaseName = "Tunnel" };
+                page.Faro_Initialize_onekey();
+                page.Start_onekey();
+                string[] ends = { "手动连接", "初始化成功", "    文件路径：D:\\Scans\\Tunnel001.fls", "成功启动镜头", "正在启动扫描..." };
+                Assert.Equal(ends.Length, l.Lines.Count);
+                for (int i = 0; i < ends.Length; i++)
+                    Assert.EndsWith(ends[i], l.Lines[i]);
             }
         }
 

@@ -200,7 +200,7 @@ namespace JALLEREN.Tests
                 bench.Connected();
 
                 // GoTo 45°15'30" / 85°30'00", then the next measurement reads the new angles
-                bench.Page.GoTo(1, "0451530", "0853000", null, false);
+                bench.Page.GoTo(3, "0451530", "0853000", null, false);
                 WaitFor(() => bench.Box("完成"), "GoTo");
                 Assert.Equal(45.258333, bench.Station.Har, 5);
                 Assert.Equal(85.5, bench.Station.Var, 6);
@@ -223,12 +223,15 @@ namespace JALLEREN.Tests
                 WaitFor(() => bench.Box("关闭激光"), "LightOff");
                 Assert.False(bench.Station.Laser);
 
-                bench.Page.Stop(1, null, false);
+                bench.Page.Stop(3, null, false);
                 WaitFor(() => bench.Text(t => t.EndsWith(": 停止马达")), "Stop");
-                Assert.Contains("STOP", bench.Station.Received);
+                bench.Page.SetRefresh(3, "2", "0", null, false);
+                WaitFor(() => bench.Box("设置棱镜常数成功"), "SetRefresh");
 
                 bench.Page.GetStationNEZ();
                 WaitFor(() => bench.Page.STR == "NEZ,1000.5000,2000.2500,30.1250", "GetStationNEZ");
+                // three tries were allowed, yet each command went once after it succeeded (GOTO: GoTo and TurnTo)
+                Assert.Equal(new[] { 2, 1, 1 }, new[] { "GOTO", "STOP", "PRISM" }.Select(c => bench.Station.Received.Count(r => r == c)));
             }
         }
 

@@ -333,6 +333,7 @@ namespace JALLEREN.UserPageBLL
             {
                 comm.BegainReceive(null);
                 STR = DateTime.Now.ToString() + ": 停止马达";
+                return;
             }
             if (sender == null)
             {
@@ -360,6 +361,7 @@ namespace JALLEREN.UserPageBLL
             {
                 comm.BegainReceive(null);
                 RisMessageBoxBroadCastEvent("完成");
+                return;
             }
             if (sender == null)
             {
@@ -409,6 +411,7 @@ namespace JALLEREN.UserPageBLL
                         break;
                 }
                 STR = "" + DateTime.Now.ToString() + "设置为" + RefreshType + " 棱镜常数为" + Value;
+                return;
             }
             if (sender == null)
             {
