@@ -57,13 +57,13 @@ static class Program
         };
         section.Ds = DesignSection.Authorize_Ds(section.Sec_elementes);
         PublicResource.WorldClass.section_set = new List<Section_Unit> { section };
-        PublicResource.WorldClass.project_set.Add(new Project
+        PublicResource.WorldClass.project_set = new List<Project> { new Project
         {
             ID = 1,
             Project_Name = "示例隧道",
             CreatTime = DateTime.Now.ToString(),
             centerLine_Now = new CenterLine_Unit { CenterLine_Name = "主线", P_cef = pce, V_cef = vce, StartM = 0, EndM = 160 },
-        });
+        } };
         PublicResource.SaveSectionSet();
         PublicResource.SaveProjectSet();
 
@@ -88,7 +88,7 @@ static class Program
             }
         }
 
-        // 5. 成果写入 .cqw 并读回（断面按里程归到整米）
+        // 5. 成果写入 .cqw 并读回
         string cqw = Path.Combine(work, "示例.cqw");
         WriteToFile.WriteCQW(cqw, results.Count, results.Select(t => (float)t.Xs).ToArray(), results.Select(t => (float)t.Ys).ToArray(),
             results.Select(t => (float)t.xe).ToArray(), results.Select(t => t.Mileage).ToArray(), results.Select(t => (float)t.ds).ToArray());

@@ -24,8 +24,6 @@ namespace OpenCvSharp.CPlusPlus
     // Only the target of GetPhoto's `using Point = ...` alias.
     public struct Point
     {
-        public int X;
-        public int Y;
     }
 
     public struct MatType
@@ -45,14 +43,13 @@ namespace OpenCvSharp.CPlusPlus
     {
         public static readonly Scalar White = new Scalar(255, 255, 255);
 
-        internal readonly double Val0, Val1, Val2, Val3;
+        internal readonly double Val0, Val1, Val2;
 
-        public Scalar(double v0, double v1 = 0, double v2 = 0, double v3 = 0)
+        public Scalar(double v0, double v1 = 0, double v2 = 0)
         {
             Val0 = v0;
             Val1 = v1;
             Val2 = v2;
-            Val3 = v3;
         }
     }
 
@@ -86,7 +83,7 @@ namespace OpenCvSharp.CPlusPlus
 
         public Mat(Size size, MatType type, Scalar s) : this(size, type)
         {
-            double[] v = { s.Val0, s.Val1, s.Val2, s.Val3 };
+            double[] v = { s.Val0, s.Val1, s.Val2 };
             for (int i = 0; i < Data.Length; i++)
                 Data[i] = Saturate(v[i % Channels]);
         }
@@ -105,11 +102,7 @@ namespace OpenCvSharp.CPlusPlus
         public void Set<T>(int row, int col, T value)
         {
             int i = Offset(row, col);
-            if (value is byte b && Channels == 1)
-            {
-                Data[i] = b;
-            }
-            else if (value is Vec3b v && Channels == 3)
+            if (value is Vec3b v && Channels == 3)
             {
                 Data[i] = v.Item0;
                 Data[i + 1] = v.Item1;
@@ -126,8 +119,6 @@ namespace OpenCvSharp.CPlusPlus
             int i = Offset(row, col);
             if (typeof(T) == typeof(byte) && Channels == 1)
                 return (T)(object)Data[i];
-            if (typeof(T) == typeof(Vec3b) && Channels == 3)
-                return (T)(object)new Vec3b(Data[i], Data[i + 1], Data[i + 2]);
             throw new ArgumentException(typeof(T).Name + " does not fit a " + Channels + "-channel image");
         }
 
@@ -154,19 +145,14 @@ namespace OpenCvSharp.CPlusPlus
 
     public static class Cv2
     {
-        // Bilinear, with OpenCV's pixel-centre mapping; fx, fy are used only when dsize is empty.
+        // Bilinear, with OpenCV's pixel-centre mapping, to dsize (GetPhoto passes fx = fy = 0).
         public static void Resize(Mat src, Mat dst, Size dsize, double fx = 0, double fy = 0)
         {
             if (src.Rows == 0 || src.Cols == 0)
                 throw new ArgumentException("empty source image");
             int w = dsize.Width, h = dsize.Height;
             if (w <= 0 || h <= 0)
-            {
-                if (fx <= 0 || fy <= 0)
-                    throw new ArgumentException("dsize is empty and fx, fy are not positive");
-                w = (int)Math.Round(src.Cols * fx);
-                h = (int)Math.Round(src.Rows * fy);
-            }
+                throw new ArgumentException("dsize is empty");
             int ch = src.Channels;
             byte[] outData = new byte[w * h * ch];
             for (int y = 0; y < h; y++)

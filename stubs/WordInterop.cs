@@ -4,7 +4,7 @@
 // Documents.Open reads an RTF file (its text paragraphs and {\*\bkmkstart NAME} bookmarks) or a plain text
 // file; the tables live in memory in document order; SaveAs writes the document as UTF-8 text: the text
 // paragraphs, and each table row by row, one line per row, cells separated by " | ", a merged cell once,
-// a picture as "[图片: path]".
+// a picture as "[图片: path]". Formatting (fonts, alignment, borders, widths) is taken and not kept: the text has none.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -125,8 +125,6 @@ namespace Microsoft.Office.Interop.Word
     {
         // In document order: a string is a text paragraph, a Bookmark marks its place, a Table is a table.
         internal readonly List<object> Blocks = new List<object>();
-        internal readonly Font Font = new Font();
-        internal readonly ParagraphFormat ParagraphFormat = new ParagraphFormat();
         private readonly Application app;
         private string fullName;
 
@@ -238,33 +236,22 @@ namespace Microsoft.Office.Interop.Word
             Cell = cell;
         }
 
-        public Tables Tables
-        {
-            get
-            {
-                if (Table != null)
-                    return new Tables(doc, new[] { Table });
-                if (place != null)
-                    return new Tables(doc, new Table[0]);
-                return new Tables(doc, null);
-            }
-        }
+        // The document's tables (WordBuild asks only the whole Content for them).
+        public Tables Tables => new Tables(doc);
 
         public Cells Cells
         {
             get
             {
-                if (Cell != null)
-                    return new Cells(new[] { Cell });
-                if (Table != null)
-                    return new Cells(Table.RowList.SelectMany(r => r).Where(c => c.MergedInto == null).ToList());
-                throw new COMException("The range is not in a table.");
+                if (Table == null)
+                    throw new COMException("The range is not in a table.");
+                return new Cells();
             }
         }
 
-        public Font Font => Cell?.Font ?? Table?.Font ?? doc.Font;
+        public Font Font => new Font();
 
-        public ParagraphFormat ParagraphFormat => Cell?.ParagraphFormat ?? Table?.ParagraphFormat ?? doc.ParagraphFormat;
+        public ParagraphFormat ParagraphFormat => new ParagraphFormat();
 
         // A cell's text as set, without Word's end-of-cell mark; setting it replaces the cell's content.
         public string Text
@@ -296,15 +283,13 @@ namespace Microsoft.Office.Interop.Word
     public class Tables
     {
         private readonly Document doc;
-        private readonly IList<Table> only;
 
-        internal Tables(Document doc, IList<Table> only)
+        internal Tables(Document doc)
         {
             this.doc = doc;
-            this.only = only;
         }
 
-        private List<Table> Items => (only ?? doc.AllTables).ToList();
+        private List<Table> Items => doc.AllTables.ToList();
 
         public int Count => Items.Count;
 
@@ -336,8 +321,6 @@ namespace Microsoft.Office.Interop.Word
     {
         internal readonly Document Doc;
         internal readonly List<List<Cell>> RowList = new List<List<Cell>>();
-        internal readonly Font Font = new Font();
-        internal readonly ParagraphFormat ParagraphFormat = new ParagraphFormat();
 
         internal Table(Document doc, int rows, int columns)
         {
@@ -440,9 +423,6 @@ namespace Microsoft.Office.Interop.Word
         internal Cell MergedInto;
         internal string Text = "";
         internal string Picture;
-        internal WdCellVerticalAlignment VerticalAlignment;
-        internal readonly Font Font = new Font();
-        internal readonly ParagraphFormat ParagraphFormat = new ParagraphFormat();
 
         internal Cell(Table table, int span)
         {
@@ -475,22 +455,7 @@ namespace Microsoft.Office.Interop.Word
 
     public class Cells
     {
-        private readonly IList<Cell> cells;
-
-        internal Cells(IList<Cell> cells)
-        {
-            this.cells = cells;
-        }
-
-        public WdCellVerticalAlignment VerticalAlignment
-        {
-            get { return cells[0].VerticalAlignment; }
-            set
-            {
-                foreach (Cell c in cells)
-                    c.VerticalAlignment = value;
-            }
-        }
+        public WdCellVerticalAlignment VerticalAlignment { get; set; }
     }
 
     public class Rows
@@ -515,16 +480,11 @@ namespace Microsoft.Office.Interop.Word
             }
         }
 
-        // Appends a row (or inserts it before BeforeRow) with the cell widths of the row it follows.
+        // Appends a row with the cell widths of the last row (WordBuild passes no BeforeRow).
         public Row Add(ref object BeforeRow)
         {
-            List<Cell> before = (BeforeRow as Row)?.Cells;
-            int index = before == null ? table.RowList.Count : table.RowList.IndexOf(before);
-            if (index < 0)
-                throw new COMException("The row is not in this table.");
-            List<Cell> model = table.RowList[Math.Max(index - 1, 0)];
-            var row = model.Select(c => new Cell(table, c.Span)).ToList();
-            table.RowList.Insert(index, row);
+            var row = table.RowList[table.RowList.Count - 1].Select(c => new Cell(table, c.Span)).ToList();
+            table.RowList.Add(row);
             return new Row(table, row);
         }
     }

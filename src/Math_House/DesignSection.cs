@@ -100,7 +100,7 @@ namespace Math_House
         {
             if (ds == null || ds.Closed.Length == 0)
                 return 0;
-            return Math.Sign(ds.Area) * Clip(ds.Closed, h0, null, null, false);
+            return Math.Sign(ds.Area) * Clip(ds.Closed, h0, null, false);
         }
 
         /// <summary>
@@ -118,10 +118,10 @@ namespace Math_House
                 am += a1;
             }
             int sd = Math.Sign(ds.Area), sm = Math.Sign(am);
-            double design = sd * Clip(ds.Closed, h0, null, null, false);
-            S = sm * Clip(m, h0, null, null, false);
+            double design = Get_DesignArea_up(ds, h0);
+            S = sm * Clip(m, h0, null, false);
             // 交集的边界 = 实测边界在设计断面内的部分 + 设计边界在实测轮廓内的部分
-            double common = sm * Clip(m, h0, ds.Closed, ds.Closed, false) + sd * Clip(ds.Closed, h0, m, m, false);
+            double common = sm * Clip(m, h0, ds.Closed, false) + sd * Clip(ds.Closed, h0, m, false);
             S1 = S - common;
             S2 = common - design;
         }
@@ -130,8 +130,8 @@ namespace Math_House
         public static void Get_Perimeter(List<Section_element> secs, List<Tunnel_point> tps, double h0, out double Length, out double Length1)
         {
             var ds = DesignSection.Authorize_Ds(secs);
-            Length = Clip(ds.Outline, h0, null, null, true);
-            Length1 = Clip(Measured(ds, tps, h0), h0, null, null, true);
+            Length = Clip(ds.Outline, h0, null, true);
+            Length1 = Clip(Measured(ds, tps, h0), h0, null, true);
         }
 
         /// <summary>最近点：所在断面元、坐标、有向距离与沿轮廓长度</summary>
@@ -181,18 +181,18 @@ namespace Math_House
         }
 
         /// <summary>
-        /// 边界 b 在 y ≥ h0 部分（被 cut 的各段切开后，只取中点在 inside 围成区域内的部分）的 ∮x dy 之和，
+        /// 边界 b 在 y ≥ h0 部分（被 other 的各段切开后，只取中点在 other 围成区域内的部分）的 ∮x dy 之和，
         /// length 为 true 时改为长度之和
         /// </summary>
-        static double Clip(Seg[] b, double h0, Seg[] cut, Seg[] inside, bool length)
+        static double Clip(Seg[] b, double h0, Seg[] other, bool length)
         {
             double sum = 0;
             foreach (var s in b)
             {
                 var ts = new List<double> { 0, 1 };
                 s.CrossH(h0, ts);
-                if (cut != null)
-                    foreach (var c in cut)
+                if (other != null)
+                    foreach (var c in other)
                         s.CrossWith(c, ts);
                 ts.Sort();
                 for (int i = 1; i < ts.Count; i++)
@@ -201,7 +201,7 @@ namespace Math_House
                     if (t1 - t0 < 1e-12)
                         continue;
                     s.At((t0 + t1) / 2, out double mx, out double my);
-                    if (my < h0 || (inside != null && !Seg.Inside(inside, mx, my)))
+                    if (my < h0 || (other != null && !Seg.Inside(other, mx, my)))
                         continue;
                     if (length)
                         sum += (t1 - t0) * s.Length;

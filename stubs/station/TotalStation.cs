@@ -56,7 +56,6 @@ namespace Station
         /// <summary>0 fine single, 1 fine repeat, 2 rapid single, 3 rapid repeat</summary>
         public int Mode { get; private set; }
         public bool Laser { get; private set; }
-        public bool Turning { get; private set; }
         /// <summary>a silent station hears the commands but never answers</summary>
         public bool Silent { get; set; }
 
@@ -121,7 +120,6 @@ namespace Station
                         return string.Join(",", "MEAS", found ? "1" : "0", Battery.ToString(inv), ToDfm(har), ToDfm(var),
                             found ? SlopeDistance.ToString("F4", inv) : "\f\f\f\f");
                     case "STOP":
-                        Turning = false;
                         return "STOP";
                     case "GOTO":
                         double h, v;
@@ -129,7 +127,6 @@ namespace Station
                         {
                             har = h;
                             var = v;
-                            Turning = true;
                             return string.Join(",", "GOTO", ToDfm(har), ToDfm(var));
                         }
                         break;

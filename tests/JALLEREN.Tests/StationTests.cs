@@ -63,7 +63,6 @@ namespace JALLEREN.Tests
             public bool Box(string m) { lock (boxes) return boxes.Contains(m); }
             public bool Text(Func<string, bool> f) { lock (texts) return texts.Any(f); }
             public double[] Point() { lock (points) return points.LastOrDefault(); }
-            public void Clear() { lock (boxes) boxes.Clear(); lock (texts) texts.Clear(); lock (points) points.Clear(); }
 
             public void Dispose()
             {

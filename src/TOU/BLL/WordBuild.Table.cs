@@ -16,11 +16,11 @@ namespace JALLEREN.Tool
         /// <param name="width">表格宽度</param>
         public void InsertTable_sec(string name, int rows, int columns, float width)
         {
-            AddTable(name, rows * SecReportRows, columns, width);
+            InsertTable(name, rows * SecReportRows, columns, width);
         }
 
         /// <summary>
-        /// 生成n行m列的表格到书签处（方量表：模板中 Quantity 书签在 SecPhoto 之前，成为第1张表）
+        /// 生成n行m列的表格到书签处（无此书签时在文档尾部；方量表：模板中 Quantity 书签在 SecPhoto 之前，成为第1张表）
         /// </summary>
         /// <param name="name">书签名称</param>
         /// <param name="rows">行数</param>
@@ -28,21 +28,12 @@ namespace JALLEREN.Tool
         /// <param name="width">表格宽度</param>
         public void InsertTable(string name, int rows, int columns, float width)
         {
-            AddTable(name, rows, columns, width);
-        }
-
-        /// <summary>
-        /// 在书签处（无此书签时在文档尾部）插入带边框的表格
-        /// </summary>
-        private Microsoft.Office.Interop.Word.Table AddTable(string name, int rows, int columns, float width)
-        {
             object miss = System.Reflection.Missing.Value;
             object mark = this.wordDoc.Bookmarks.Exists(name) ? name : "\\EndOfDoc";
             Microsoft.Office.Interop.Word.Range range = this.wordDoc.Bookmarks.get_Item(ref mark).Range;
             Microsoft.Office.Interop.Word.Table table = this.wordDoc.Content.Tables.Add(range, rows, columns, ref miss, ref miss);
             table.Borders.Enable = 1;
             table.PreferredWidth = width;
-            return table;
         }
     }
 }

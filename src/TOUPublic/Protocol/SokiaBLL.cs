@@ -62,11 +62,8 @@ namespace TOUPublic.Protocol
         public SokiaBLL(ICommunication comm, TOUPublic.Public.Public.ProtocolType type)
         {
             this.comm = comm;
-            ProtocolType = type;
             comm.BeginProtocolReceive(Receive);
         }
-
-        public TOUPublic.Public.Public.ProtocolType ProtocolType { get; private set; }
 
         /// <summary>一行命令：字段以逗号相连，CR LF 结尾</summary>
         public static string Line(params string[] fields)
