@@ -171,11 +171,15 @@ namespace Math_House
             var first = order[0];
             var last = order[order.Count - 1];
             double h1 = Math.Max(h0, ds.Outline[0].Y1), h2 = Math.Max(h0, ds.Outline[ds.Outline.Length - 1].Y2);
-            if (first.Ys > h1)
+            // 设计轮廓首尾相接且 h0 不在接点之上：实测环的首尾是接点两侧的邻点，直接相连，两端不落
+            bool ring = ds.Closed.Length == ds.Outline.Length && h0 <= ds.Outline[0].Y1;
+            if (ring)
+                l.Add(Seg.Line(last.Xs, last.Ys, first.Xs, first.Ys));
+            else if (first.Ys > h1)
                 l.Add(Seg.Line(first.Xs, h1, first.Xs, first.Ys));
             for (int i = 1; i < order.Count; i++)
                 l.Add(Seg.Line(order[i - 1].Xs, order[i - 1].Ys, order[i].Xs, order[i].Ys));
-            if (last.Ys > h2)
+            if (!ring && last.Ys > h2)
                 l.Add(Seg.Line(last.Xs, last.Ys, last.Xs, h2));
             return l.ToArray();
         }

@@ -405,6 +405,19 @@ namespace JALLEREN.Tests
             Assert.Equal(4.8, l1, 9);
         }
 
+        // 圆（首尾接于 (-3,-4)），h0 = -6 在接点之下：实测为 r = 4.9 每 0.5° 一点的整圈，接点两侧的邻点直接相连，
+        // 即 720 边形：长度 720·9.8·sin0.25° = 30.787510，面积 360·4.9²·sin0.5° = 75.428682，欠挖 = 其减 25π
+        [Fact]
+        public void ActualArea_AndPerimeter_ClosedDesign_H0BelowJunction_RingHasNoDrops()
+        {
+            var tps = Enumerable.Range(0, 720).Select(i => i * Math.PI / 360)
+                .Select(a => new Tunnel_point { Xs = 4.9 * Math.Cos(a), Ys = 4.9 * Math.Sin(a) }).ToList();
+            Section_calculation.Get_ActualArea(Circle(), tps, out double S, out double S1, out double S2, -6);
+            Assert.Equal(new[] { 75.428682, 0, -3.111134 }, new[] { S, S1, S2 }.Select(v => Math.Round(v, 6)));
+            Section_calculation.Get_Perimeter(Circle(), tps, -6, out double l, out double l1);
+            Assert.Equal(30.787510, l1, 6);
+        }
+
         [Fact]
         public void Get_Ls1_PairsEachPointWithItsFoot()
         {
