@@ -156,23 +156,39 @@ namespace Math_House
 
         /// <summary>
         /// 实测点按其最近点沿设计轮廓的长度排序后相连的折线；两端竖直落到设计轮廓截断或闭合的高度
-        /// （y = h0 与设计轮廓该端端点中较高者：调用者只留 y ≥ h0 的点，设计轮廓则在 y = h0 处截断）
+        /// （y = h0 与设计轮廓该端端点中较高者：调用者只留 y ≥ h0 的点，设计轮廓则在 y = h0 处截断）。
+        /// 首尾相接的设计轮廓有部分在 h0 之下时，长度自该部分的中点起算，两端落到 h0
         /// </summary>
         static Seg[] Measured(DesignSection ds, List<Tunnel_point> tps, double h0)
         {
             if (tps == null || tps.Count < 2 || ds.Outline.Length == 0)
                 return new Seg[0];
+            bool closed = ds.Closed.Length == ds.Outline.Length;
+            double start = double.NaN, total = ds.Xe0[ds.Outline.Length - 1] + ds.Outline[ds.Outline.Length - 1].Length;
+            for (int i = 0; closed && double.IsNaN(start) && i < ds.Outline.Length; i++)
+            {
+                var ts = new List<double> { 0, 1 };
+                ds.Outline[i].CrossH(h0, ts);
+                ts.Sort();
+                for (int j = 1; j < ts.Count && double.IsNaN(start); j++)
+                {
+                    ds.Outline[i].At((ts[j - 1] + ts[j]) / 2, out double mx, out double my);
+                    if (my < h0)
+                        start = ds.Xe0[i] + (ts[j - 1] + ts[j]) / 2 * ds.Outline[i].Length;
+                }
+            }
+            bool below = !double.IsNaN(start);
             var order = tps.Select(p =>
             {
                 Foot(ds, p.Xs, p.Ys, out int i, out double fx, out double fy, out double d, out double xe);
                 return new { p.Xs, p.Ys, xe };
-            }).OrderBy(p => p.xe).ToList();
+            }).OrderBy(p => below && p.xe < start ? p.xe + total : p.xe).ToList();
             var l = new List<Seg>();
             var first = order[0];
             var last = order[order.Count - 1];
-            double h1 = Math.Max(h0, ds.Outline[0].Y1), h2 = Math.Max(h0, ds.Outline[ds.Outline.Length - 1].Y2);
-            // 设计轮廓首尾相接且 h0 不在接点之上：实测环的首尾是接点两侧的邻点，直接相连，两端不落
-            bool ring = ds.Closed.Length == ds.Outline.Length && h0 <= ds.Outline[0].Y1;
+            double h1 = below ? h0 : Math.Max(h0, ds.Outline[0].Y1), h2 = below ? h0 : Math.Max(h0, ds.Outline[ds.Outline.Length - 1].Y2);
+            // 设计轮廓首尾相接且没有部分在 h0 之下：实测环的首尾是接点两侧的邻点，直接相连，两端不落
+            bool ring = closed && !below;
             if (ring)
                 l.Add(Seg.Line(last.Xs, last.Ys, first.Xs, first.Ys));
             else if (first.Ys > h1)

@@ -39,6 +39,22 @@ namespace JALLEREN.Tests
             return new List<Section_element> { Arc(-3, -4, 3, -4, 5, Kind_se.右镶边), Arc(3, -4, -3, -4, 5) };
         }
 
+        // 马蹄形实测三点：拱顶外 0.1 与两墙外 0.1 的 y = 1 处
+        static List<Tunnel_point> HorseshoePoints()
+        {
+            return new List<Tunnel_point>
+            {
+                new Tunnel_point { Xs = 0, Ys = 5.1 }, new Tunnel_point { Xs = 4.1, Ys = 1 }, new Tunnel_point { Xs = -4.1, Ys = 1 },
+            };
+        }
+
+        // 圆心 (0,0)、半径 r 上自 0° 起每 0.5° 一点的整圈
+        static List<Tunnel_point> FullRing(double r)
+        {
+            return Enumerable.Range(0, 720).Select(i => i * Math.PI / 360)
+                .Select(a => new Tunnel_point { Xs = r * Math.Cos(a), Ys = r * Math.Sin(a) }).ToList();
+        }
+
         // 圆心 (0,0)、半径 r 上 0°…180° 每 0.5° 一点
         static List<Tunnel_point> HalfRing(double r)
         {
@@ -303,10 +319,7 @@ namespace JALLEREN.Tests
         {
             var ds = DesignSection.Authorize_Ds(Horseshoe());
             Assert.Equal(area, Section_calculation.Get_DesignArea_up(ds, h0), 1e-5);
-            var tps = new List<Tunnel_point>
-            {
-                new Tunnel_point { Xs = 0, Ys = 5.1 }, new Tunnel_point { Xs = 4.1, Ys = 1 }, new Tunnel_point { Xs = -4.1, Ys = 1 },
-            };
+            var tps = HorseshoePoints();
             Section_calculation.Get_Perimeter(Horseshoe(), tps, h0, out double l, out double l1);
             Assert.Equal(length, l, 1e-5);
             Assert.Equal(measured, l1, 1e-5);
@@ -410,12 +423,27 @@ namespace JALLEREN.Tests
         [Fact]
         public void ActualArea_AndPerimeter_ClosedDesign_H0BelowJunction_RingHasNoDrops()
         {
-            var tps = Enumerable.Range(0, 720).Select(i => i * Math.PI / 360)
-                .Select(a => new Tunnel_point { Xs = 4.9 * Math.Cos(a), Ys = 4.9 * Math.Sin(a) }).ToList();
+            var tps = FullRing(4.9);
             Section_calculation.Get_ActualArea(Circle(), tps, out double S, out double S1, out double S2, -6);
             Assert.Equal(new[] { 75.428682, 0, -3.111134 }, new[] { S, S1, S2 }.Select(v => Math.Round(v, 6)));
             Section_calculation.Get_Perimeter(Circle(), tps, -6, out double l, out double l1);
             Assert.Equal(30.787510, l1, 6);
+        }
+
+        // 首尾相接的设计轮廓有部分在 h0 之下（调用者只留 y ≥ h0 的点）：实测环在该部分断开，两端落到 h0，不计横跨缺口的弦。
+        // 马蹄形以仰拱 (4,0)→(-4,0) R=5（圆心 (0,3)）闭合、h0 = 0：仰拱全在 h0 之下，与不闭合的马蹄形同值；
+        // 圆只留 r = 4.9 整圈中 y ≥ -4.5 的 627 点：底部缺口两端落到 -4.5 并沿其闭合，欠挖 = S − 设计面积 77.071669
+        [Theory]
+        [InlineData(false, 0, 13.596551, 25.010000, 0.220068, -10.392448)]
+        [InlineData(true, -4.5, 26.780841, 74.385981, 0, -2.685687)]
+        public void ActualArea_AndPerimeter_ClosedDesign_PartBelowH0_RingOpensThere(bool circle, double h0, double length, double s, double s1, double s2)
+        {
+            var secs = circle ? Circle() : Horseshoe().Concat(new[] { Arc(4, 0, -4, 0, 5) }).ToList();
+            var tps = circle ? FullRing(4.9).Where(p => p.Ys >= h0).ToList() : HorseshoePoints();
+            Section_calculation.Get_ActualArea(secs, tps, out double S, out double S1, out double S2, h0);
+            Assert.Equal(new[] { s, s1, s2 }, new[] { S, S1, S2 }.Select(v => Math.Round(v, 6)));
+            Section_calculation.Get_Perimeter(secs, tps, h0, out double l, out double l1);
+            Assert.Equal(length, l1, 6);
         }
 
         [Fact]
