@@ -124,7 +124,7 @@ namespace JALLEREN.Module
 
                 for (int j = 0; j < (i + 3) * (i + 2) / 2; j++)
                 {
-                    if (u1[j] == 998 || u1[j] == 999)
+                    if (u1[j] == 998 || u1[j] == 999 || u2[j] == 999)
                         continue;
                     Circle_match m = new Circle_match() { i1 = u1[j], i2 = u2[j] };
                     matchs.Add(m);
@@ -558,7 +558,7 @@ namespace JALLEREN.Module
 
                 for (int j = 0; j < (i + 3) * (i + 2) / 2; j++)
                 {
-                    if (u1[j] == 998 || u1[j] == 999)
+                    if (u1[j] == 998 || u1[j] == 999 || u2[j] == 999)
                         continue;
                     Circle_match m = new Circle_match() { i1 = u1[j], i2 = u2[j] };
                     matchs.Add(m);

@@ -11,7 +11,7 @@ namespace Math_House
     /// 长 Ls；L 直线，C 半径 R 的圆曲线，A 曲率由 1/R1 线性变到 1/R2 的缓和曲线（半径 0 即直线）；
     /// l_r = -1 左偏，否则右偏；末尾 Ls = 0 的线元只标记终点。</para>
     /// <para>竖曲线为 ParameterAdjust.Vertical_ce_generate 的结果：变坡点 (Mileage, h)，内部变坡点处
-    /// 半径 R、切线长 T1 的对称抛物线，竖距为 K·x²/2R（x 自曲线起点量起）。</para>
+    /// 半径 R、切线长 T1 的对称抛物线，竖距为 −K·x²/2R（K = 1 凸曲线，-1 凹曲线；x 自曲线起点量起）。</para>
     /// </summary>
     public static class Curve_element_calculation
     {
@@ -458,7 +458,7 @@ namespace Math_House
                 if (x <= 0 || x >= 2 * v.T1)
                     continue;
                 double gIn = Grade(vce, p);
-                int k = v.K != 0 ? Math.Sign(v.K) : Math.Sign(Grade(vce, p + 1) - gIn);
+                int k = v.K != 0 ? -Math.Sign(v.K) : Math.Sign(Grade(vce, p + 1) - gIn);
                 return v.h + gIn * (m - v.Mileage) + k * x * x / (2 * v.R);
             }
             return h;

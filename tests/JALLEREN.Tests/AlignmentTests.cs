@@ -121,9 +121,10 @@ namespace JALLEREN.Tests
 
             Assert.Equal(new double[] { 0, 250, 550, 850 }, page.Vertical_Cefs.Select(v => v.Mileage));
             Assert.Equal(new double[] { 0, 2, -2, 1 }, page.Vertical_Cefs.Select(v => Math.Round(v.Slope, 9)));
-            // K as Vertical_ce_generate sets it (−1 where the grade falls), and the page's kind from K (1 → Ridge)
-            Assert.Equal(new[] { -1, 1 }, new[] { vce[1].K, vce[2].K });
-            Assert.Equal(new[] { Kind_vce.Depression, Kind_vce.Ridge }, new[] { page.Vertical_Cefs[1].Kind_vce, page.Vertical_Cefs[2].Kind_vce });
+            // K as Vertical_ce_generate sets it (1, a crest, where the grade falls), and the page's kind from K (1 → Ridge)
+            Assert.Equal(new[] { 1, -1 }, new[] { vce[1].K, vce[2].K });
+            Assert.Equal(new[] { Kind_vce.Ridge, Kind_vce.Depression }, new[] { vce[1].Kind_vce, vce[2].Kind_vce });
+            Assert.Equal(new[] { Kind_vce.Ridge, Kind_vce.Depression }, new[] { page.Vertical_Cefs[1].Kind_vce, page.Vertical_Cefs[2].Kind_vce });
 
             // tangents: 100 + 2%·100 = 102; 105 − 2%·150 = 102; 99 + 1%·150 = 100.5.
             // crest, m 200 (x = 50 from 150): 105 + 2%·(−50) − 50²/(2·5000) = 103.75; at the PVI 105 − E (100²/10000 = 1) = 104.

@@ -202,6 +202,12 @@ namespace JALLEREN.Tests
 
             ou.Cal_SecOU(nt, 1004, 1006, 1, -0.01);   // 1005 只有 6 点，1006 没有点
             Assert.Equal("获取断面失败里程： 1005 1006", ou.strMessage);
+
+            ou.Cal_SecOU(nt, 1000, 1001, 0.5, -0.01);   // 1000.5 没有点：1001 的长度与体积自 1000 算起
+            Assert.Equal("获取断面失败里程： 1000.5", ou.strMessage);
+            Assert.Equal(1, double.Parse(ou.table[2, 5]), 3);
+            Assert.Equal(s1, double.Parse(ou.table[2, 6]), 0.006);
+            Assert.Equal(1, double.Parse(ou.table[3, 5]), 3);
         }
 
         // ---------- 展开图查询与两次测量对比 ----------

@@ -302,6 +302,12 @@ namespace JALLEREN.Tests
             Assert.Empty(lc1);
             Assert.Equal("匹配点数不足", conv.CheckCircle2(a, b, 0.01, out var lc2));
             Assert.Empty(lc2);
+
+            // 距离 5、6、7 的三角形对上另一组里不共点的 5 与 6 和 7：没有三点对应
+            var c = new List<ControlPoint> { Cp("a", new double[] { 0, 0, 0 }), Cp("b", new double[] { 5, 0, 0 }), Cp("c", new[] { 1.2, Math.Sqrt(36 - 1.44), 0 }) };
+            var d = new List<ControlPoint> { Cp("0", new double[] { 0, 0, 0 }), Cp("1", new double[] { 5, 0, 0 }), Cp("2", new double[] { 5, 7, 0 }), Cp("3", new double[] { 5, 7, 6 }) };
+            Assert.Equal("fail", conv.CheckCircle(out lc1, c.Cast<Point_xyz>().ToList(), d.Cast<Point_xyz>().ToList()));
+            Assert.Equal("fail", conv.CheckCircle2(c, d, 0.01, out lc2));
         }
 
         [Fact]
@@ -395,6 +401,14 @@ namespace JALLEREN.Tests
             var f = GetCenter.RightCenter[0];
             Assert.True(Math.Abs(f.X - c[0]) < 0.002 && Math.Abs(f.Y - c[1]) < 0.002 && Math.Abs(f.Z - c[2]) < 0.002, $"{f.X} {f.Y} {f.Z}");
             Assert.InRange(GetCenter.RightR[0], radius - 0.002, radius + 0.002);
+
+            // 空点集拟合失败：不留上一次的球心
+            if (fromSetting)
+                GetCenter.GetCircleCenter(new List<Faro_point_withR>());
+            else
+                GetCenter.GetCircleCenter(new List<Faro_point>());
+            Assert.Empty(GetCenter.RightCenter);
+            Assert.Empty(GetCenter.RightR);
         }
 
         [Fact]
@@ -411,9 +425,12 @@ namespace JALLEREN.Tests
         [InlineData("DegTo360", 725, 0, "5")]
         [InlineData("DegToDFM", 30.5125, 0, "30 30 45.000")]    // 0.5125° = 30' + 0.0125°·3600 = 30'45"
         [InlineData("DegToDFM", -120.25, 0, "-120 15 0.000")]
+        [InlineData("DegToDFM", -0.5, 0, "0 -30 0.000")]
         [InlineData("Arctan", -1, 0, "4.712389")]               // 3π/2
         [InlineData("Arctan", 1, -1, "2.356194")]               // 3π/4
         [InlineData("ToMileageStr", 1234.5678, 3, "K1+234.567")]
+        [InlineData("ToMileageStr", 1234.56, 2, "K1+234.56")]
+        [InlineData("ToMileageStr", 1005, 3, "K1+005.000")]
         public void SupportMath_Conversions(string fn, double a, double b, string expected)
         {
             string got;

@@ -353,6 +353,18 @@ namespace JALLEREN.Tests
             Assert.Equal(200, sta[1, 0], 3);
             Assert.Equal(50, sta[2, 0], 3);
             Assert.Equal(250, sta[3, 0], 3);
+
+            // one point gives no pair to start from: the result is NaN, and the orientation's reduction to 0–360° ends
+            new Calculate().BuildXYZ(lsp.Take(1).ToList(), out double[,] none);
+            Assert.True(double.IsNaN(none[3, 0]));
+        }
+
+        [Fact]
+        public void MatrixMidivide_SolvesWhenThePivotRowsComeInACycle()
+        {
+            // x2 = 1, x0 = 2, x1 = 3: the pivots of columns 0, 1, 2 are rows 1, 2, 0
+            MathMethor.MatrixMidivide(new double[,] { { 0, 0, 1 }, { 1, 0, 0 }, { 0, 1, 0 } }, new double[,] { { 1 }, { 2 }, { 3 } }, out double[,] x);
+            Assert.Equal(new double[] { 2, 3, 1 }, new[] { x[0, 0], x[1, 0], x[2, 0] });
         }
 
         [Fact]

@@ -263,7 +263,7 @@ namespace JALLEREN.Module
         {
             if (deg >= 360)
                 return deg2deg(deg - 360);
-            else if (deg >= 0)
+            else if (deg >= 0 || double.IsNaN(deg))
                 return deg;
             else
                 return deg2deg(deg + 360);

@@ -408,9 +408,9 @@ namespace JALLEREN.Module
             {
                 for (int j = 0; j < m; j++)
                 {
-                    if (index[j] == i)
+                    if (j == i)
                     {
-                        X[i] = A0[j, n];
+                        X[i] = A0[index[j], n];
                         break;
                     }
                 }

@@ -117,6 +117,8 @@ namespace JALLEREN.Tool
             }
             catch
             {
+                RightCenter = new List<Faro_point_withR>();
+                RightR = new List<double>();
             }
         }
         /// <summary>
@@ -142,6 +144,8 @@ namespace JALLEREN.Tool
             }
             catch
             {
+                RightCenter = new List<Faro_point_withR>();
+                RightR = new List<double>();
             }
         }
         /// <summary>

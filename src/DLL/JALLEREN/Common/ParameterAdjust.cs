@@ -199,7 +199,7 @@ namespace JALLEREN.Module
             //线元索引
             for (int i = 0; i < vce.Count - 1; i++)
             {
-                if (vce[i + 1].Slope < vce[i].Slope)
+                if (vce[i + 1].Slope > vce[i].Slope)
                 {
                     vce[i].Kind_vce = Kind_vce.凹曲线;
                     vce[i].K = -1;

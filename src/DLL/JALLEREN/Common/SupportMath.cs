@@ -135,7 +135,7 @@ namespace JALLEREN.Module
 
             Miao = 3600 * (d - Du) - 60 * Fen;
 
-            if (deg < 0) Du = -Du;
+            if (deg < 0) { if (Du != 0) Du = -Du; else if (Fen != 0) Fen = -Fen; else Miao = -Miao; }
         }
 
         /// <summary>
@@ -174,9 +174,9 @@ namespace JALLEREN.Module
                 mi *= 10;
                 xiaoshuEr *= 10;
             }
-            double miu = (int)mi / xiaoshuEr;
+            double miu = (int)Math.Round(mi, 6) / xiaoshuEr;
 
-            string mileagStr = head + qianmi + "+" + miu;
+            string mileagStr = head + qianmi + "+" + miu.ToString("000" + (decimal_places > 0 ? "." + new string('0', decimal_places) : ""));
 
             return mileagStr;
         }

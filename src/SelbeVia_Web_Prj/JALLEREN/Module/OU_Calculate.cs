@@ -226,7 +226,7 @@ namespace JALLEREN.Module
 
             //Excel
             table = new string[rowCount + 1, 9];
-            double s_last=0, pm_last=0, wj_last=0, s = 0, m_last = 0;
+            double s_last=0, pm_last=0, wj_last=0, s = 0, m_last = double.NaN;
             double[] a = new double[9];
             var m = m1;
 
@@ -273,7 +273,6 @@ namespace JALLEREN.Module
                 if (!GetSectionPhoto(lpSec[k+start], out tp_all1, out tps_Area))
                 {
                     strMessage += " " + m.ToString();
-                    m_last = m;
                     continue;
                 }
                 //去除h0以下部分
@@ -291,7 +290,7 @@ namespace JALLEREN.Module
                 a[2] += perdesign;
                 a[3] += s1;
                 a[4] -= s2;
-                if (k > 0)
+                if (!double.IsNaN(m_last))
                 {
                     table[k, 5] = (m - m_last).ToString("N3");//s_len
                     a[5] += m - m_last;
