@@ -163,7 +163,7 @@ namespace JALLEREN.Tool
                 plane_Jdf.C2 = Convert.ToDouble(jo["C2"].ToString());
                 plane_Jdf.l_r = (L_R)Convert.ToInt16(jo["l_r"].ToString());
             }
-            catch { }
+            catch { if (jo?.Type != JTokenType.Null) throw; }
 
         }
 
@@ -196,7 +196,7 @@ namespace JALLEREN.Tool
                 plane_cef.Center_y = Convert.ToDouble(jo["Center_y"].ToString());
                 plane_cef.R = Convert.ToDouble(jo["R"].ToString());
             }
-            catch { }
+            catch { if (jo?.Type != JTokenType.Null) throw; }
         }
 
         /// <summary>
@@ -218,7 +218,7 @@ namespace JALLEREN.Tool
                 vertical_Cef.Line_Length = Convert.ToDouble(jo["Line_Length"].ToString());
                 vertical_Cef.Kind_vce = (Kind_vce)Convert.ToInt16(jo["Kind"].ToString());
             }
-            catch { }
+            catch { if (jo?.Type != JTokenType.Null) throw; }
         }
 
         /// <summary>
@@ -244,7 +244,7 @@ namespace JALLEREN.Tool
                 section_Elementes.Vy = Convert.ToDouble(jo["Vy"].ToString());
                 section_Elementes.kind = (Kind_se)Convert.ToInt16(jo["kind"].ToString());
             }
-            catch { }
+            catch { if (jo?.Type != JTokenType.Null) throw; }
         }
 
 
@@ -280,7 +280,7 @@ namespace JALLEREN.Tool
                     project.Task_Set.Add(pTask);
                 }
             }
-            catch { }
+            catch { if (jo?.Type != JTokenType.Null) throw; }
         }
 
         public static void ReadPTask(JToken jo, out PTask pTask)
@@ -306,7 +306,7 @@ namespace JALLEREN.Tool
                 ReadProgress_Message(jo["Task_progress"], out progress_Message);
                 pTask.Task_progress = progress_Message;
             }
-            catch { }
+            catch { if (jo?.Type != JTokenType.Null) throw; }
         }
 
         public static void ReadPeriod(JToken jo, out Period period)
@@ -318,7 +318,7 @@ namespace JALLEREN.Tool
                 period.Period_Mean = jo["Period_Mean"].ToString();
                 period.ID = Convert.ToInt32(jo["ID"].ToString());
             }
-            catch { }
+            catch { if (jo?.Type != JTokenType.Null) throw; }
         }
 
         public static void ReadPeriod_Model(JToken jo, out Period_Model period_Model)
@@ -336,7 +336,7 @@ namespace JALLEREN.Tool
                     period_Model.Periods.Add(period);
                 }
             }
-            catch(Exception) { }
+            catch { if (jo?.Type != JTokenType.Null) throw; }
         }
 
         public static void ReadCenterLine_Unit(JToken jo, out CenterLine_Unit centerLine_Unit)
@@ -371,7 +371,7 @@ namespace JALLEREN.Tool
                 }
 
             }
-            catch { }
+            catch { if (jo?.Type != JTokenType.Null) throw; }
         }
 
         public static void ReadSectionSet_Unit(JToken jo, out SectionSet_Unit sectionSet_Unit)
@@ -389,7 +389,7 @@ namespace JALLEREN.Tool
                 ReadPeriod(jo["period"], out period);
                 sectionSet_Unit.period = period;
             }
-            catch { }
+            catch { if (jo?.Type != JTokenType.Null) throw; }
         }
         public static void ReadSection_Unit(JToken jo, out Section_Unit section_Unit)
         {
@@ -408,7 +408,7 @@ namespace JALLEREN.Tool
                 section_Unit.Ds = DesignSection.Authorize_Ds(section_Unit.Sec_elementes);
 
             }
-            catch { }
+            catch { if (jo?.Type != JTokenType.Null) throw; }
         }
 
         public static void ReadDataMessage(JToken jo, out Data_Message data_Message)
@@ -427,7 +427,7 @@ namespace JALLEREN.Tool
                 data_Message.hmin_all = Convert.ToDouble(jo["hmin_all"].ToString());
                 data_Message.hmax_all = Convert.ToDouble(jo["hmax_all"].ToString());
             }
-            catch { }
+            catch { if (jo?.Type != JTokenType.Null) throw; }
         }
 
         public static void ReadProgress_Message(JToken jo, out Progress_Message progress_Message)
@@ -455,7 +455,7 @@ namespace JALLEREN.Tool
                 ReadSevenParameter(jo["SevenParameter"], out sevenParameter);
                 progress_Message.SevenParameter = sevenParameter;
             }
-            catch { }
+            catch { if (jo?.Type != JTokenType.Null) throw; }
         }
 
         //{"x":1.0,"y":1.0,"z":1.0,"name":"1"}
@@ -469,7 +469,7 @@ namespace JALLEREN.Tool
                 controlPoint.z = Convert.ToDouble(jo["z"].ToString());
                 controlPoint.name = jo["name"].ToString();
             }
-            catch { }
+            catch { if (jo?.Type != JTokenType.Null) throw; }
         }
 
         //{"dx":1.0,"dy":1.0,"dz":1.0,"k":1.0,"α":1.0,"β":1.0,"γ":1.0}
@@ -489,7 +489,7 @@ namespace JALLEREN.Tool
                 sevenParameter.β = Convert.ToDouble(jo["β"].ToString());
                 sevenParameter.γ = Convert.ToDouble(jo["γ"].ToString());
             }
-            catch { }
+            catch { if (jo?.Type != JTokenType.Null) throw; }
         }
 
 
@@ -505,7 +505,7 @@ namespace JALLEREN.Tool
                 foreach (JToken singleScan in jt)
                 {
                     ScannerConnectParam sp;
-                    ReadScannerConnectParam(singleScan, out sp);
+                    try { ReadScannerConnectParam(singleScan, out sp); } catch { continue; }
                     LSP.Add(sp);
                 }
             }
@@ -523,7 +523,7 @@ namespace JALLEREN.Tool
                 scannerConnectParam.ScannerName = jo["ScannerName"].ToString();
                 scannerConnectParam.Type = (ScannerType)Convert.ToInt32(jo["Type"].ToString());
             }
-            catch { }
+            catch { if (jo?.Type != JTokenType.Null) throw; }
 
         }
         //扫描仪连接信息——--------------------------------------------------------------------->
@@ -558,7 +558,7 @@ namespace JALLEREN.Tool
                 if (jo["IsAutoSaveCloud"].ToString().Contains("0")) setting_Parameter.IsAutoSaveCloud = false;
                 else if (jo["IsAutoSaveCloud"].ToString().Contains("lse")) setting_Parameter.IsAutoSaveCloud = false;
             }
-            catch { }
+            catch { setting_Parameter.OU_ColorMap = null; }
         }
 
         //软件参数设置——--------------------------------------------------------------------->
@@ -580,7 +580,7 @@ namespace JALLEREN.Tool
                 if (right_limit == "Infinity") colorPicker.right_limit = double.PositiveInfinity;
                 else colorPicker.right_limit = Convert.ToDouble(jo["right_limit"].ToString());
             }
-            catch { }
+            catch { if (jo?.Type != JTokenType.Null) throw; }
         }
 
     }

@@ -156,6 +156,11 @@ namespace JALLEREN.Tests
             Assert.True(ReadJsonFile.TextToPlanece(pText, out List<Plane_ce> pRead));
             Assert.True(ReadJsonFile.TextToVce(vText, out List<Vertical_ce> vRead));
             Assert.False(ReadJsonFile.JsonToInput(pPath, "XYZ", out _, out _, out _, out _));
+            // a record with a field missing or not a number is no success
+            WriteToFile.WriteLine(pText.Replace("\"Ls\":", "\"Ls_\":"), pPath);
+            Assert.False(ReadJsonFile.JsonToInput(pPath, "PCE", out _, out _, out _, out _));
+            Assert.False(ReadJsonFile.TextToPlanece(pText.Replace("\"Ls\":", "\"Ls_\":"), out _));
+            Assert.False(ReadJsonFile.TextToVce(vText.Replace("\"R\":4000.0", "\"R\":\"abc\""), out _));
 
             SameValues(pce, pFile);
             SameValues(pce, pRead);

@@ -137,6 +137,18 @@ namespace JALLEREN.Tests
             WriteToFile.WriteXYZC(grid, 1, 4, new[,] { { 1f, 2f, 3f, 4f } }, new float[1, 4], new float[1, 4], new byte[1, 4]);
             ReadFile.ReadCloud_Auto(grid, 2, ref PY, out l, out _);
             Assert.Equal(new double[] { 2, 4 }, new[] { l[0].x, l[1].x });
+
+            // a head of another kind: x, y, z as doubles and a byte; all four records are read
+            string other = Path.Combine(dir, "other.bit");
+            using (var bw = new BinaryWriter(File.Create(other)))
+            {
+                bw.Write("Cloud.XYZC.dddb");
+                bw.Write(4);
+                for (int i = 1; i <= 4; i++) { bw.Write((double)i); bw.Write(0.5); bw.Write(-0.5); bw.Write((byte)(10 * i)); }
+            }
+            ReadFile.ReadCloud_Auto(other, 1, ref PY, out l, out _);
+            Assert.Equal(new double[] { 1, 2, 3, 4 }, new[] { l[0].x, l[1].x, l[2].x, l[3].x });
+            Assert.Equal(40, l[3].g);
         }
 
         [Fact]

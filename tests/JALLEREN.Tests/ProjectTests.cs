@@ -82,6 +82,55 @@ namespace JALLEREN.Tests
             Assert.Equal(5, t2.DataMessage.xmax);
         }
 
+        [Theory]
+        [InlineData("[0].SectionSet_units", null)]                                   // 项目缺断面设置
+        [InlineData("[0].Task_Set[0].Task_ID", "\"x\"")]                             // 任务
+        [InlineData("[0].Task_Set[0].period.ID", "\"x\"")]                           // 任务的分期
+        [InlineData("[0].Task_Set[0].DataMessage.xmax", "\"x\"")]                    // 成果范围
+        [InlineData("[0].Task_Set[0].Task_progress.ControlPoint", null)]             // 进度缺控制点
+        [InlineData("[0].Task_Set[0].Task_progress.SevenParameter.k", "\"x\"")]      // 七参数
+        [InlineData("[0].PeriodModel.Time", "\"x\"")]                                // 分期模板
+        [InlineData("[0].centerLine_Now.V_cef", null)]                               // 中线缺竖曲线
+        [InlineData("[0].centerLine_Now.P_jdf", "[{\"Mileage\":1000}]")]             // 交点缺字段
+        [InlineData("[0].centerLine_Now.P_cef[0].Ls", "\"x\"")]                      // 平曲线线元
+        [InlineData("[0].centerLine_Now.V_cef[0].R", "\"x\"")]                       // 竖曲线
+        [InlineData("[0].SectionSet_units[0].ID", "\"x\"")]                          // 断面设置
+        [InlineData("[0].SectionSet_units[0].section_set_unit.Sec_elementes", null)] // 断面缺断面元
+        [InlineData("[0].SectionSet_units[0].section_set_unit.Sec_elementes[0].R", "\"x\"")]
+        public void DecodeProjectSet_ARecordThatCannotBeRead_FailsInsteadOfGivingAPartialProject(string path, string value)
+        {
+            TestFolder.Use();
+            var p = SampleProject();
+            p.Task_Set[0].Task_progress.ControlPoint.Add(new ControlPoint { name = "C1", x = 1, y = 2, z = 3 });
+            PublicResource.WorldClass.project_set = new List<Project> { p };
+            PublicResource.SaveProjectSet();
+            string file = PublicResource.ParameterPath + "Project.tou";
+            var json = Newtonsoft.Json.Linq.JToken.Parse(System.IO.File.ReadAllText(file));
+            var token = json.SelectToken(path);
+            if (value == null)
+                token.Parent.Remove();
+            else
+                token.Replace(Newtonsoft.Json.Linq.JToken.Parse(value));
+            System.IO.File.WriteAllText(file, json.ToString());
+
+            Assert.ThrowsAny<System.Exception>(() => PublicResource.DecodeProjectSet(file));
+        }
+
+        [Fact]
+        public void DecodeProjectSet_AProjectWithoutPeriodModelOrCenterLine_IsRead()
+        {
+            TestFolder.Use();
+            var p = SampleProject();
+            p.PeriodModel = null;
+            p.centerLine_Now = null;
+            PublicResource.WorldClass.project_set = new List<Project> { p };
+            PublicResource.SaveProjectSet();
+            PublicResource.DecodeProjectSet(PublicResource.ParameterPath + "Project.tou");
+            var back = Assert.Single(PublicResource.WorldClass.project_set);
+            Assert.Equal(2, back.Task_Set.Count);
+            Assert.Empty(back.centerLine_Now.P_cef);
+        }
+
         [Fact]
         public void Tree_ShowsTheProject_WithItsButtons()
         {

@@ -59,6 +59,12 @@ namespace JALLEREN.Tests
             Assert.Equal("隧道1号", page.ScannerName);
             var sp = Assert.Single(page.LSP);
             Assert.Equal(("K-1", "127.0.0.1", 1), (sp.Key, sp.IP, sp.ID));
+
+            // 一条编号不是数字的记录不列出，后面的照读
+            string file = PublicResource.DataPath + "ScannerKey.tou";
+            File.WriteAllText(file, "[{\"ID\":\"x\",\"IP\":\"127.0.0.2\",\"Key\":\"K-2\",\"ScannerName\":\"坏\",\"Type\":1}," + File.ReadAllText(file).Trim().TrimStart('['));
+            page.ReadScanner();
+            Assert.Equal(new[] { "隧道1号" }, page.LSP.Select(x => x.ScannerName));
         }
 
         [Fact]

@@ -304,6 +304,7 @@ namespace JALLEREN.Tests
             }
             Assert.False(ReadJsonFile.JsonToInput(path, "XYZ", out jd, out pce, out vce, out read));
             Assert.False(ReadJsonFile.TextToSection("{不是断面", out read2));
+            Assert.False(ReadJsonFile.TextToSection(text.Replace("\"R\":5.0", "\"R\":\"五\""), out read2));
         }
 
         // ---------- 设计断面 ----------

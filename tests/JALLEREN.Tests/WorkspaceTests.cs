@@ -82,6 +82,13 @@ namespace JALLEREN.Tests
             Assert.Equal("示例测绘公司", PublicResource.Setting.MeasureCompany);
             Assert.Equal(14, PublicResource.LCP.Count);
             Assert.Contains("示例测绘公司", File.ReadAllText(PublicResource.SettingPath));
+
+            // a colour whose limit is not a number: the whole file is taken as broken, no zero range is used
+            string saved = File.ReadAllText(PublicResource.SettingPath);
+            File.WriteAllText(PublicResource.SettingPath, saved.Replace("\"right_limit\":-0.3", "\"right_limit\":\"x\""));
+            PublicResource.LCP = new List<ColorPicker>();
+            PublicResource.CheckSetting();
+            Assert.Equal(-0.3, PublicResource.LCP[1].right_limit);
         }
     }
 }

@@ -453,6 +453,8 @@ namespace JALLEREN.Tool
                                 else if (index == MaxSize)
                                 {
                                     l2 = new Cloud.PointRGB[MaxSize];
+                                    l2[0] = p;
+                                    index++;
                                 }
                                 else
                                 {
@@ -669,7 +671,6 @@ namespace JALLEREN.Tool
                                     p.b = p.g;
                                     p.r = p.g;
                            
-                                    num++;
                                 }
 
                                 num++;
@@ -736,6 +737,8 @@ namespace JALLEREN.Tool
                                     else if (index == MaxSize)
                                     {
                                         l2 = new Cloud.PointRGB[MaxSize];
+                                        l2[0] = p;
+                                        index++;
                                     }
                                     else
                                     {
