@@ -18,7 +18,7 @@ namespace Microsoft.Office.Interop.Word
 
     public enum WdSaveFormat { wdFormatDocument = 0 }
 
-    public enum WdSaveOptions { wdSaveChanges = -1 }
+    public enum WdSaveOptions { wdDoNotSaveChanges = 0, wdSaveChanges = -1 }
 
     public enum WdOriginalFormat { wdOriginalDocumentFormat = 1 }
 

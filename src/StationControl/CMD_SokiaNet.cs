@@ -11,6 +11,12 @@ namespace StationControl
             get { return SokiaBLL.Line("NEZ"); }
         }
 
+        /// <summary>读望远镜角度：应答 ANG,水平角,竖直角</summary>
+        public string CMD_GetTelescopeAngle
+        {
+            get { return SokiaBLL.Line("ANG"); }
+        }
+
         /// <summary>转动望远镜到水平角 har、竖直角 var（dddmmss 或 ddd.mmss）</summary>
         public string CMD_Look(string har, string var)
         {

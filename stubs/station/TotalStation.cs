@@ -156,6 +156,8 @@ namespace Station
                             return "LASER," + f[1];
                         }
                         break;
+                    case "ANG":
+                        return string.Join(",", "ANG", ToDfm(har), ToDfm(var));
                     case "NEZ":
                         return string.Join(",", "NEZ", N.ToString("F4", inv), E.ToString("F4", inv), Z.ToString("F4", inv));
                 }

@@ -147,5 +147,27 @@ namespace JALLEREN.Tests
                 CloseNotices();
             }
         }
+
+        [Fact]
+        public void WriteReport_MissingPicture_ShowsNoticeAndQuitsWord()
+        {
+            string root = TestFolder.Use();
+            File.Copy(ShippedTemplate(), TemplateAtStartup, true);
+            try
+            {
+                var reports = new List<SectionReport> { new SectionReport { SavePhotoPath = Path.Combine(root, "没有.png") } };
+                var word = new WordBuild();
+
+                Assert.False(word.WriteReport(Path.Combine(root, "报告.doc"), reports, new string[0, 9], 0));
+
+                Assert.Equal(new[] { "表写入异常，请核实" }, Notices().Select(NoticeText));
+                Assert.Throws<System.Runtime.InteropServices.COMException>(() => word.Application.Documents);
+            }
+            finally
+            {
+                File.Delete(TemplateAtStartup);
+                CloseNotices();
+            }
+        }
     }
 }

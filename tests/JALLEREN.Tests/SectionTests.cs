@@ -158,6 +158,8 @@ namespace JALLEREN.Tests
             TestFolder.Use();
             var a = new Section_Unit { ID = 0, Section_Name = "马蹄形", Sec_elementes = Horseshoe() };
             var b = new Section_Unit { ID = 1, Section_Name = "圆", Sec_elementes = Circle() };
+            DesignSection.Authorize_Ds(a.Sec_elementes);
+            DesignSection.Authorize_Ds(b.Sec_elementes);
             PublicResource.WorldClass.section_set = new List<Section_Unit> { a, b };
             var vm = new SectionPageBLL();
             int drawn = 0;
@@ -170,13 +172,16 @@ namespace JALLEREN.Tests
             vm.NowSecName = "圆";                      // Update("圆")
             Assert.Equal(1, drawn);
             Assert.Equal("右镶边,cicur", string.Join(",", vm.OSecEle.Select(s => s.kind)));
+            Assert.Equal(b.Sec_elementes.Select(s => s.Length), vm.OSecEle.Select(s => s.Length));
 
             vm.Updata(a.Sec_elementes);
             Assert.Equal(new[] { -4.0, -4, 4 }, vm.OSecEle.Select(s => s.Start_x));
+            Assert.Equal(a.Sec_elementes.Select(s => s.Length), vm.OSecEle.Select(s => s.Length));
 
             vm.Updata(b, PublicResource.WorldClass.section_set);
             Assert.Equal("圆", vm.NowSecName);
             Assert.Equal(2, vm.OSecEle.Count);
+            Assert.Equal(b.Sec_elementes.Select(s => s.Length), vm.OSecEle.Select(s => s.Length));
         }
 
         [Theory]

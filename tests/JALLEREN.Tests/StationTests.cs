@@ -229,6 +229,8 @@ namespace JALLEREN.Tests
 
                 bench.Page.GetStationNEZ();
                 WaitFor(() => bench.Page.STR == "NEZ,1000.5000,2000.2500,30.1250", "GetStationNEZ");
+                bench.Page.GetSetTelescopeAngle();
+                WaitFor(() => bench.Page.STR == "ANG,10.0345,95.3000", "GetSetTelescopeAngle");
                 // three tries were allowed, yet each command went once after it succeeded (GOTO: GoTo and TurnTo)
                 Assert.Equal(new[] { 2, 1, 1 }, new[] { "GOTO", "STOP", "PRISM" }.Select(c => bench.Station.Received.Count(r => r == c)));
             }

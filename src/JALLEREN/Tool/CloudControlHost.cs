@@ -227,7 +227,7 @@ namespace JALLEREN.Cloud
                 CreateWindowEx(0, "static", "",
                     WsChild | WsVisible,
                     0, 0,
-                    _hostHeight, _hostWidth,
+                    _hostWidth, _hostHeight,
                     hwndParent.Handle,
                     (IntPtr)HostId,
                     IntPtr.Zero,
@@ -301,6 +301,7 @@ namespace JALLEREN.Cloud
         public void removeActor(string actorName)
         {
             removeActor(renderWindow, actorsMap[actorName]);
+            actorsMap.Remove(actorName);
         }
 
         public void cleanAllActor()

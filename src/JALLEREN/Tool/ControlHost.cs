@@ -94,7 +94,7 @@ namespace JALLEREN.Cloud
                 CreateWindowEx(0, "static", "",
                     WsChild | WsVisible,
                     0, 0,
-                    _hostHeight, _hostWidth,
+                    _hostWidth, _hostHeight,
                     hwndParent.Handle,
                     (IntPtr)HostId,
                     IntPtr.Zero,

@@ -246,7 +246,8 @@ namespace JALLEREN.UserPageBLL
                         Start_x = L[j].Start_x,
                         Start_y = L[j].Start_y,
                         R = L[j].R,
-                        kind = L[j].kind
+                        kind = L[j].kind,
+                        Length = L[j].Length
                     };
                     OSecEle.Add(sec);
                 }
@@ -266,7 +267,8 @@ namespace JALLEREN.UserPageBLL
                     Start_x = l[j].Start_x,
                     Start_y = l[j].Start_y,
                     R = l[j].R,
-                    kind = l[j].kind
+                    kind = l[j].kind,
+                    Length = l[j].Length
                 };
                 OSecEle.Add(sec);
             }
@@ -285,7 +287,8 @@ namespace JALLEREN.UserPageBLL
                     Start_x = l[j].Start_x,
                     Start_y = l[j].Start_y,
                     R = l[j].R,
-                    kind = l[j].kind
+                    kind = l[j].kind,
+                    Length = l[j].Length
                 };
                 OSecEle.Add(sec);
             }

@@ -135,6 +135,12 @@ namespace JALLEREN.Tool
             }
             catch
             {
+                try
+                {
+                    object doNotSave = WdSaveOptions.wdDoNotSaveChanges, mis = Missing.Value;
+                    this.wordApp?.Quit(ref doNotSave, ref mis, ref mis);//退出隐藏的Word，不留进程
+                }
+                catch { }
                 new TOUPublic.UI.Form.MessageBox("表写入异常，请核实", 5d);
                 return false;
             }

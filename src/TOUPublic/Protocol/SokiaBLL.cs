@@ -40,6 +40,7 @@ namespace TOUPublic.Protocol
     /// <para>MODE,测量模式(0 单次精测 1 重复精测 2 单次速测 3 多次速测) → MODE,模式</para>
     /// <para>LASER,1|0 → LASER,1|0</para>
     /// <para>NEZ → NEZ,N,E,Z（测站坐标）</para>
+    /// <para>ANG → ANG,水平角,竖直角（ddd.mmss，望远镜当前指向）</para>
     /// </summary>
     public class SokiaBLL : BaseProtocolBLL
     {

@@ -650,7 +650,7 @@ namespace JALLEREN.UserPageBLL
                 return;
             }
 
-            comm.WriteString(cmd_Sokia.CMD_GetStationNEZ);
+            comm.WriteString(cmd_Sokia.CMD_GetTelescopeAngle);
         }
         string x_show = "";
         public string X_Show
