@@ -20,7 +20,7 @@ namespace JALLEREN.Tests
         /// 纵断面 (1000, 100) → (1300, 106)，坡度 2%。断面：左墙 (-5,0)→(-5,1.5)，拱 R = 5（圆心 (0,1.5)）到 (5,1.5)，右墙 (5,1.5)→(5,0)，
         /// 轮廓长 L = 3 + 5π = 18.708，设计面积 10·1.5 + π·25/2 = 54.270，形心 y = (15·0.75 + 39.270·(1.5 + 20/3π))/54.270 = 2.8283。
         /// </summary>
-        static OU_Calculate Ou()
+        static OU_Calculate Ou(double start = 1000)
         {
             var su = new Section_Unit
             {
@@ -37,10 +37,10 @@ namespace JALLEREN.Tests
                 SU = su,
                 PCE = ParameterAdjust.Plane_ce_generate(new List<Plane_ce>
                 {
-                    new Plane_ce { Kind = Kind_pc.L, Mileage = 1000, X = 5000, Y = 3000, Azimuthan = 0 },
-                    new Plane_ce { Kind = Kind_pc.C, Mileage = 1100, X = 5100, Y = 3000, Azimuthan = 0, R1 = 500, R2 = 500, l_r = 1, Ls = 100 },
+                    new Plane_ce { Kind = Kind_pc.L, Mileage = start, X = 5000, Y = 3000, Azimuthan = 0 },
+                    new Plane_ce { Kind = Kind_pc.C, Mileage = start + 100, X = 5100, Y = 3000, Azimuthan = 0, R1 = 500, R2 = 500, l_r = 1, Ls = 100 },
                 }),
-                VCE = ParameterAdjust.Vertical_ce_generate(new List<Vertical_ce> { new Vertical_ce { Mileage = 1000, h = 100 }, new Vertical_ce { Mileage = 1300, h = 106 } }),
+                VCE = ParameterAdjust.Vertical_ce_generate(new List<Vertical_ce> { new Vertical_ce { Mileage = start, h = 100 }, new Vertical_ce { Mileage = start + 300, h = 106 } }),
             };
         }
 
@@ -119,6 +119,8 @@ namespace JALLEREN.Tests
                 Assert.Equal(ds, t.ds, 4);
                 Assert.Equal(xe, t.xe, 4);
             }
+            // 里程大于 131 km 时仍精确到毫米
+            Assert.Equal(m + 130000.1, Cq(Ou(131000), m + 130000.1, xs, ys).Mileage, 3);
         }
 
         [Theory]
@@ -164,6 +166,10 @@ namespace JALLEREN.Tests
                 using (var b = new Bitmap(r.SavePhotoPath))
                     Assert.True(b.Width > 600 && b.Height > 300);
             }
+
+            // 步长 0.2：五步之后正好到 1001，末断面不因累加误差丢掉
+            ou.Cal_Quantity(nt, head, 1000, 1001, 0.2, -0.01);
+            Assert.Equal(new double[] { 1000, 1001 }, ou.SPS.Select(r => r.Mileage));
         }
 
         [Fact]

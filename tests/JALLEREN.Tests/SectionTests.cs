@@ -288,6 +288,17 @@ namespace JALLEREN.Tests
         // ---------- 断面文件 ----------
 
         [Fact]
+        public void Sec_check_HalfCircle_GetsItsCentreAndLength()
+        {
+            // 弦长正好 2R（算出来略大于 2R）
+            var se = new Section_element { kind = Kind_se.cicur, Start_x = 0, Start_y = -0.95, End_x = 0, End_y = 5.15, R = 3.05 };
+            JALLEREN.Module.ParameterAdjust.Sec_check(se);
+            Assert.Equal(0, se.Center_x, 9);
+            Assert.Equal(2.1, se.Center_y, 9);
+            Assert.Equal(Math.PI * 3.05, se.Length, 9);
+        }
+
+        [Fact]
         public void ReadJsonFile_JsonToInputSec_And_TextToSection()
         {
             string root = TestFolder.Use();

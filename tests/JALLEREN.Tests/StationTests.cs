@@ -359,6 +359,16 @@ namespace JALLEREN.Tests
             // one point gives no pair to start from: the result is NaN, and the orientation's reduction to 0–360° ends
             new Calculate().BuildXYZ(lsp.Take(1).ToList(), out double[,] none);
             Assert.True(double.IsNaN(none[3, 0]));
+
+            // two targets in line with the station, ahead and behind in the tunnel, one distance 1 mm short
+            var line = new List<StaPoint>();
+            foreach (var t in new[] { new[] { 10.0, -0.001 }, new[] { 190.01, 0 } })
+            {
+                double a = t[0] * Math.PI / 180;
+                line.Add(new StaPoint { x = 100 + 50 * Math.Cos(a), y = 200 + 50 * Math.Sin(a), z = 50, har = (t[0] + 110) % 360, var = 90, sd = 50 + t[1] });
+            }
+            new Calculate().BuildXYZ(line, out double[,] inLine);
+            Assert.Equal(new[] { 100.0, 200, 50, 250 }, new[] { inLine[0, 0], inLine[1, 0], inLine[2, 0], inLine[3, 0] }, new Near(0.05));
         }
 
         [Fact]

@@ -335,7 +335,7 @@ namespace JALLEREN.Module
             double l = da;
             double d = db;
             double c = Math.Sqrt((xa - xb) * (xa - xb) + (ya - yb) * (ya - yb));
-            double u = Math.Acos((c * c + l * l - d * d) / (2 * c * l));
+            double u = Math.Acos(Math.Max(-1, Math.Min(1, (c * c + l * l - d * d) / (2 * c * l))));
             double dc = l * Math.Cos(u);
             double dcProj = Math.Sqrt(l * l - dc * dc);
 

@@ -246,7 +246,7 @@ namespace JALLEREN.Module
                 double dx = se.End_x - se.Start_x;
                 double dy = se.End_y - se.Start_y;
                 double d12 = Math.Sqrt(Math.Pow(dx, 2) + Math.Pow(dy, 2));
-                double m = Math.Sqrt(se.R * se.R - d12 * d12/4);
+                double m = Math.Sqrt(Math.Max(0, se.R * se.R - d12 * d12/4));
 
                 if (se.kind == Kind_se.右镶边)
                 {

@@ -43,7 +43,7 @@ namespace JALLEREN.Module
                     index2 = 0;
                     if (Section_calculation.Getds_Index_0(SU.Ds, xs, ys, UMax, OMax, ref index2, out ds, out xe))
                     {
-                        retP.Mileage = (float)m;
+                        retP.Mileage = m;
                         retP.Xs = (float)xs;
                         retP.Ys = (float)ys;
                         retP.xe = (float)xe;
@@ -79,7 +79,7 @@ namespace JALLEREN.Module
                     index2 = 0;
                     if (Section_calculation.Getds_Index_0(SU.Ds, xs, ys, UMax, OMax, ref index2, out ds, out xe))
                     {
-                        retP.Mileage = (float)m;
+                        retP.Mileage = m;
                         retP.Xs = (float)xs;
                         retP.Ys = (float)ys;
                         retP.xe = (float)xe;
@@ -116,7 +116,7 @@ namespace JALLEREN.Module
                 ms1.Add(m);
                 lpss.Add(new List<OU_point>());
                 index++;
-                m += ms;
+                m = m1 + index * ms;
             }
 
             for (int i = 0; i < n; i++)
