@@ -137,6 +137,11 @@ namespace JALLEREN.Tests
             }
             Assert.False(Curve_element_calculation.MileageToHeight_Index_1(vce, -1, out _, out _));
             Assert.False(Curve_element_calculation.MileageToHeight_Index_1(vce, 851, out _, out _));
+
+            // the alignment's plane curves before the profile add no PVI
+            File.WriteAllText(path, ProfileXml.Replace("<Profile ", "<CoordGeom><Curve radius=\"500\" length=\"100\"/></CoordGeom><Profile "));
+            ReadFile.ReadAXML2File(path, out read);
+            Assert.Equal(new double[] { 0, 250, 550, 850 }, ParameterAdjust.Vce_check(read).Select(v => v.Mileage));
         }
 
         [Fact]

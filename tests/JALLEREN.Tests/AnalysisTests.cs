@@ -336,6 +336,20 @@ namespace JALLEREN.Tests
             }
         }
 
+        [Fact]
+        public void GetKong2_new_APatchAtTheGridsEnd_DoesNotRunOffTheGrid()
+        {
+            // h = 69–78 各行自 w = 13 起凸起 10,10,10,10,10,10,6,6,3,3 格（共 78 格）：以 √78 → 8 格为半径取点会到 h = 80
+            KongGrid(0);
+            int[] rows = { 10, 10, 10, 10, 10, 10, 6, 6, 3, 3 };
+            for (int i = 0; i < rows.Length; i++)
+                for (int w = 13; w < 13 + rows[i]; w++)
+                    foreach (int j in ReadFile.ListID[w, 69 + i])
+                        ReadFile.LD[j][2] = 0.05;
+            ReadFile.GetKong2_new(out var llt, 35, 3, 0.3);
+            Assert.Equal(2 * 78, Assert.Single(llt).Count(t => t.ds > 0));
+        }
+
         // ---------- 图片 ----------
 
         static int Rgb(int r, int g, int b) => Color.FromArgb(r, g, b).ToArgb();

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using JALLEREN.Cloud;
 using JALLEREN.Tool;
 using TOUModel;
@@ -131,12 +132,14 @@ namespace JALLEREN.Tests
             ReadFile.ReadCloud_Auto(path, 1, ref PY, out PointRGB[] l, out _);
             Assert.Equal(new double[] { 1, 4 }, new[] { l[0].x, l[1].x });
             Assert.Equal(46, l[1].r); // 0.01 -> [0, 0.05) 46,139,87
+            ReadFile.ReadCloud_bit(path, out Point[] bit);
+            Assert.Equal(new double[] { 1, 4 }, bit.Select(b => b.x));
 
             // filter 2 keeps points 2 and 4 of four
             string grid = Path.Combine(dir, "row.bit");
             WriteToFile.WriteXYZC(grid, 1, 4, new[,] { { 1f, 2f, 3f, 4f } }, new float[1, 4], new float[1, 4], new byte[1, 4]);
             ReadFile.ReadCloud_Auto(grid, 2, ref PY, out l, out _);
-            Assert.Equal(new double[] { 2, 4 }, new[] { l[0].x, l[1].x });
+            Assert.Equal(new double[] { 2, 4 }, l.Select(p => p.x));
 
             // a head of another kind: x, y, z as doubles and a byte; all four records are read
             string other = Path.Combine(dir, "other.bit");

@@ -126,7 +126,8 @@ namespace JALLEREN.Tool
             char[] c = { ' ', '=', '"', '>', '<' };
             using (StreamReader sr = new StreamReader(path, Encoding.Default))
             {
-                s = sr.ReadToEnd().Split(new string[] { "<ProfAlign", @"</CircCurve>", "</PVI>" }, StringSplitOptions.RemoveEmptyEntries);
+                string text = sr.ReadToEnd();
+                s = text.Substring(Math.Max(0, text.IndexOf("<ProfAlign"))).Split(new string[] { "<ProfAlign", @"</CircCurve>", "</PVI>" }, StringSplitOptions.RemoveEmptyEntries);
 
             }
             l = new List<Vertical_ce>();
@@ -345,10 +346,11 @@ namespace JALLEREN.Tool
                             p.y = br.ReadDouble();
                             p.z = br.ReadDouble();
                             p.c = br.ReadByte();
-                            br.ReadDouble();
+                            double mi = br.ReadDouble();
                             br.ReadSingle();
                             br.ReadSingle();
-                            br.ReadSingle();
+                            float ds = br.ReadSingle();
+                            if (num == 0 && mi == 0 && ds == 0) continue;//头部的空记录
                         }
                         else if(str_header == "Cloud.XYZC.fffb")
                         {
@@ -695,6 +697,7 @@ namespace JALLEREN.Tool
                                 break;
                             }
                         }
+                        if (index < l.Length) l = l.Take(index).ToArray();
                     }
                     else
                     {
@@ -1033,9 +1036,9 @@ namespace JALLEREN.Tool
                 int sw = (int)(l[i].x);
                 int sh = (int)(l[i].y);
                 int sr = (int)Math.Sqrt(l[i].z);
-                for (int w0 = sw - sr; w0 < sw + sr + 1; w0++)
+                for (int w0 = Math.Max(0, sw - sr); w0 < Math.Min(ListID.GetLength(0), sw + sr + 1); w0++)
                 {
-                    for (int h1 = sh - sr; h1 < sh + sr + 1; h1++)
+                    for (int h1 = Math.Max(0, sh - sr); h1 < Math.Min(ListID.GetLength(1), sh + sr + 1); h1++)
                     {
                         if (ListID[w0, h1] == null)
                         {
