@@ -200,7 +200,13 @@ namespace JALLEREN.Tests
             Assert.Equal(new[] { message }, msgs);
             Assert.Equal(left, vm.OSecEle.Count);
             if (selected)
+            {
                 Assert.DoesNotContain(vm.OSecEle, s => s.R == 5);
+                using (Answer(false))
+                    vm.Delete();   // 删掉的行不再算选中
+                Assert.Equal("请选择需要删除的信息!", msgs.Last());
+                Assert.Equal(left, vm.OSecEle.Count);
+            }
         }
 
         // ---------- 断面管理窗 ----------

@@ -111,6 +111,12 @@ namespace JALLEREN.Tests
             var param = new TOUPublic.Communication.SerialPortParmeter() { PortName = Path.Combine(Path.GetTempPath(), "no-such-port-" + Guid.NewGuid().ToString("N")) };
             Assert.False(page.Open(param));
             Assert.False(page.IsConnect);
+
+            // the laser command can't be written: one notice, not an endless resend
+            var boxes = new List<string>();
+            page.MessageBoxBroadCastEvent += (s, m) => boxes.Add(m);
+            page.LightOn(null, false);
+            Assert.Equal(new[] { "打开激光失败" }, boxes);
         }
 
         [Theory]
@@ -302,6 +308,15 @@ namespace JALLEREN.Tests
         }
 
         [Fact]
+        public void BuildStation_TwoPointsInLineWithTheStation()
+        {
+            // both behind the station along the tunnel, the far distance 1 mm long
+            var page = new StationControlPageBLL();
+            page.BuildStation(new List<StaPointManager> { Known("A", 40, 200, 50, 150, 90, 60), Known("B", 20, 200, 50, 150, 90, 80.001) });
+            Assert.Equal(new[] { 100.0, 200, 50 }, new[] { page.StaX, page.StaY, page.StaZ }, new Near(0.002));
+        }
+
+        [Fact]
         public void BuildStation_OnePoint_AsksForTwo()
         {
             var page = new StationControlPageBLL();
@@ -419,6 +434,7 @@ namespace JALLEREN.Tests
         [InlineData("DHIRange", "370.125", "0100730")]       // 360° off, 0.125° = 7′30″
         [InlineData("DoubleToString", "10.0625", "0100345")] // 0.0625° = 3′45″
         [InlineData("DfmToString", "123.453", "1234530")]
+        [InlineData("DfmToString", "0.29", "0002900")]
         [InlineData("DHAPosition", "123.4530", "1234530")]
         [InlineData("DHAPosition", "5.0710", "0050710")]
         public void AngleTexts(string call, string input, string text)

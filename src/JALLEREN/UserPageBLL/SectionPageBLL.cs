@@ -227,6 +227,7 @@ namespace JALLEREN.UserPageBLL
             {
                 RisMessageBoxBroadCastEvent("删除成功!");
                 this.OSecEle.Remove(this.Selection_sec);
+                selection_sec = null;
             }
         }
 

@@ -15,7 +15,7 @@ namespace TOUPublic.Protocol
 
     /// <summary>
     /// 全站仪协议：每个命令发出后等应答，收到应答则以解析结果回调（成功），
-    /// 收到 ERR 应答或超时则回调失败（sender 为通讯管理器；命令发不出去时 sender 为 null）。
+    /// 收到 ERR 应答、超时或命令发不出去则回调失败（sender 为通讯管理器；null 只留给页面自己发起的第一次调用）。
     /// number 原样带回，由调用者决定是否重试。
     /// </summary>
     public abstract class BaseProtocolBLL
@@ -150,7 +150,7 @@ namespace TOUPublic.Protocol
             catch (Exception)
             {
                 if (Claim(r))
-                    r.OnFail(null);
+                    r.OnFail(Sender);
             }
         }
 

@@ -478,7 +478,7 @@ namespace JALLEREN.UserPageBLL
             }
             else
             {
-                baseProtocolBLL.LightOn(LightOn);
+                RisMessageBoxBroadCastEvent("打开激光失败");
             }
         }
         public void LightOff(BaseManager sender, bool isSuccess)
@@ -498,7 +498,7 @@ namespace JALLEREN.UserPageBLL
             }
             else
             {
-                baseProtocolBLL.LightOff(LightOff);
+                RisMessageBoxBroadCastEvent("关闭激光失败");
             }
         }
         public void Close()
@@ -598,8 +598,8 @@ namespace JALLEREN.UserPageBLL
         public string DfmToString(double Dfm)
         {
             int degree = (int)Math.Floor(Dfm);
-            int minute = (int)Math.Floor((Dfm * 100 - degree * 100));
-            int second = (int)(Dfm * 10000 - degree * 10000 - minute * 100);
+            int minute = (int)Math.Floor(Math.Round(Dfm * 100 - degree * 100, 6));
+            int second = (int)Math.Round(Dfm * 10000 - degree * 10000 - minute * 100);
 
             string retHar = "";
             if (degree < 10)
@@ -1141,7 +1141,7 @@ namespace JALLEREN.UserPageBLL
             double sd_a = da;
             double sd_b = db;
             double d = Math.Sqrt((xa - xb) * (xa - xb) + (ya - yb) * (ya - yb));
-            double x1 = sd_a * Math.Cos(Math.Acos((d * d + sd_a * sd_a - sd_b * sd_b) / (2 * sd_a * d)));
+            double x1 = sd_a * Math.Cos(Math.Acos(Math.Max(-1, Math.Min(1, (d * d + sd_a * sd_a - sd_b * sd_b) / (2 * sd_a * d)))));
             double y1 = Math.Sqrt(sd_a * sd_a - x1 * x1);
             coor[0] = xa + x1 * Math.Cos(A_az) - y1 * Math.Sin(A_az);
             coor[1] = ya + x1 * Math.Sin(A_az) + y1 * Math.Cos(A_az);
