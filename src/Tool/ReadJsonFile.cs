@@ -22,28 +22,28 @@ namespace JALLEREN.Tool
 
                 if (jsonformat == "SEC")
                 {
-                    foreach (var cad in jo)
+                    foreach (var item in jo)
                     {
                         Section_element section_Elementes;
-                        ReadSection_elementes(cad, out section_Elementes);
+                        ReadSection_elementes(item, out section_Elementes);
                         Lsection_Elementes.Add(section_Elementes);
                     }
                 }
                 else if (jsonformat == "PCE")
                 {
-                    foreach (var cad in jo)
+                    foreach (var item in jo)
                     {
                         Plane_ce plane_cef;
-                        ReadPlane_ce(cad, out plane_cef);
+                        ReadPlane_ce(item, out plane_cef);
                         Lplane_cef.Add(plane_cef);
                     }
                 }
                 else if (jsonformat == "VCE")
                 {
-                    foreach (var cad in jo)
+                    foreach (var item in jo)
                     {
                         Vertical_ce vertical_Cef;
-                        ReadVertical_ce(cad, out vertical_Cef);
+                        ReadVertical_ce(item, out vertical_Cef);
                         Lver_CE.Add(vertical_Cef);
                     }
                 }
@@ -67,10 +67,10 @@ namespace JALLEREN.Tool
             {
                 JToken jo;
                 ReadTextToJToken(jsonText, out jo);
-                foreach (var cad in jo)
+                foreach (var item in jo)
                 {
                     Plane_ce plane_cef;
-                    ReadPlane_ce(cad, out plane_cef);
+                    ReadPlane_ce(item, out plane_cef);
                     Lplane_cef.Add(plane_cef);
                 }
 
@@ -89,10 +89,10 @@ namespace JALLEREN.Tool
             {
                 JToken jo;
                 ReadTextToJToken(jsonText, out jo);
-                foreach (var cad in jo)
+                foreach (var item in jo)
                 {
                     Vertical_ce vertical_Cef;
-                    ReadVertical_ce(cad, out vertical_Cef);
+                    ReadVertical_ce(item, out vertical_Cef);
                     Lver_CE.Add(vertical_Cef);
                 }
                 return true;
@@ -109,10 +109,10 @@ namespace JALLEREN.Tool
             {
                 JToken jo;
                 ReadTextToJToken(jsonText, out jo);
-                foreach (var cad in jo)
+                foreach (var item in jo)
                 {
                     Section_element section_Elementes;
-                    ReadSection_elementes(cad, out section_Elementes);
+                    ReadSection_elementes(item, out section_Elementes);
                     Lsection_Elementes.Add(section_Elementes);
                 }
                 return true;
@@ -266,17 +266,17 @@ namespace JALLEREN.Tool
                 ReadCenterLine_Unit(jo["centerLine_Now"], out centerLine_Unit);
                 project.centerLine_Now = centerLine_Unit;
                 project.SectionSet_units = new List<SectionSet_Unit>();
-                foreach (var cad in jo["SectionSet_units"])
+                foreach (var item in jo["SectionSet_units"])
                 {
                     SectionSet_Unit sectionSet_Unit;
-                    ReadSectionSet_Unit(cad, out sectionSet_Unit);
+                    ReadSectionSet_Unit(item, out sectionSet_Unit);
                     project.SectionSet_units.Add(sectionSet_Unit);
                 }
                 project.Task_Set = new List<PTask>();
-                foreach (var cad in jo["Task_Set"])
+                foreach (var item in jo["Task_Set"])
                 {
                     PTask pTask;
-                    ReadPTask(cad, out pTask);
+                    ReadPTask(item, out pTask);
                     project.Task_Set.Add(pTask);
                 }
             }
@@ -329,10 +329,10 @@ namespace JALLEREN.Tool
                 period_Model.Model_Name = jo["Model_Name"].ToString();
                 period_Model.Time = Convert.ToInt64(jo["Time"].ToString());
                 period_Model.Periods = new List<Period>();
-                foreach (var cad in jo["Periods"])
+                foreach (var item in jo["Periods"])
                 {
                     Period period;
-                    ReadPeriod(cad, out period);
+                    ReadPeriod(item, out period);
                     period_Model.Periods.Add(period);
                 }
             }
@@ -351,22 +351,22 @@ namespace JALLEREN.Tool
                 centerLine_Unit.P_jdf = new List<Plane_jd>();
                 centerLine_Unit.P_cef = new List<Plane_ce>();
                 centerLine_Unit.V_cef = new List<Vertical_ce>();
-                foreach (var cad in jo["P_jdf"])
+                foreach (var item in jo["P_jdf"])
                 {
                     Plane_jd plane_Jdf;
-                    ReadPlane_jd(cad, out plane_Jdf);
+                    ReadPlane_jd(item, out plane_Jdf);
                     centerLine_Unit.P_jdf.Add(plane_Jdf);
                 }
-                foreach (var cad in jo["P_cef"])
+                foreach (var item in jo["P_cef"])
                 {
                     Plane_ce plane_cef;
-                    ReadPlane_ce(cad, out plane_cef);
+                    ReadPlane_ce(item, out plane_cef);
                     centerLine_Unit.P_cef.Add(plane_cef);
                 }
-                foreach (var cad in jo["V_cef"])
+                foreach (var item in jo["V_cef"])
                 {
                     Vertical_ce vertical_Cef;
-                    ReadVertical_ce(cad, out vertical_Cef);
+                    ReadVertical_ce(item, out vertical_Cef);
                     centerLine_Unit.V_cef.Add(vertical_Cef);
                 }
 
@@ -399,10 +399,10 @@ namespace JALLEREN.Tool
                 section_Unit.Section_Name = jo["Section_Name"].ToString();
                 section_Unit.ID = Convert.ToInt32(jo["ID"].ToString());
                 section_Unit.Sec_elementes = new List<Section_element>();
-                foreach (var cad in jo["Sec_elementes"])
+                foreach (var item in jo["Sec_elementes"])
                 {
                     Section_element section_Elementes;
-                    ReadSection_elementes(cad, out section_Elementes);
+                    ReadSection_elementes(item, out section_Elementes);
                     section_Unit.Sec_elementes.Add(section_Elementes);
                 }
                 section_Unit.Ds = DesignSection.Authorize_Ds(section_Unit.Sec_elementes);
@@ -439,17 +439,17 @@ namespace JALLEREN.Tool
                 progress_Message.AnalysisData1Road = jo["AnalysisData1Road"].ToString();
                 progress_Message.ControlPoint = new List<ControlPoint>();
                 SevenParameter sevenParameter;
-                foreach (var cad in jo["ControlPoint"])
+                foreach (var item in jo["ControlPoint"])
                 {
                     ControlPoint controlPoint;
-                    ReadControlPoint(cad, out controlPoint);
+                    ReadControlPoint(item, out controlPoint);
                     progress_Message.ControlPoint.Add(controlPoint);
                 }
                 progress_Message.ScanPoint = new List<ControlPoint>();
-                foreach (var cad in jo["ScanPoint"])
+                foreach (var item in jo["ScanPoint"])
                 {
                     ControlPoint controlPoint;
-                    ReadControlPoint(cad, out controlPoint);
+                    ReadControlPoint(item, out controlPoint);
                     progress_Message.ScanPoint.Add(controlPoint);
                 }
                 ReadSevenParameter(jo["SevenParameter"], out sevenParameter);
@@ -539,7 +539,6 @@ namespace JALLEREN.Tool
                 setting_Parameter.MeasurePerson = jo["MeasurePerson"].ToString();
                 setting_Parameter.MeasureMessage= jo["MeasureMessage"].ToString();
                 setting_Parameter.Max_Over = Convert.ToDouble(jo["Max_Over"].ToString());
-                setting_Parameter.Max_Over = Convert.ToDouble(jo["Max_Over"].ToString());
                 setting_Parameter.Max_Underbreak = Convert.ToDouble(jo["Max_Underbreak"].ToString());
                 setting_Parameter.MileageUnit_Quantity = Convert.ToDouble(jo["MileageUnit_Quantity"].ToString());
                 setting_Parameter.MileageUnit_Section = Convert.ToDouble(jo["MileageUnit_Section"].ToString());
@@ -548,10 +547,10 @@ namespace JALLEREN.Tool
                 setting_Parameter.BallRidus = Convert.ToDouble(jo["BallRidus"].ToString());
                 setting_Parameter.FilterOverPoint_Limit = Convert.ToDouble(jo["FilterOverPoint_Limit"].ToString());
                 setting_Parameter.OU_ColorMap = new List<ColorPicker>();
-                foreach (var cad in jo["OU_ColorMap"])
+                foreach (var item in jo["OU_ColorMap"])
                 {
                     ColorPicker colorPicker;
-                    ReadColorPicker(cad, out colorPicker);
+                    ReadColorPicker(item, out colorPicker);
                     setting_Parameter.OU_ColorMap.Add(colorPicker);
                 }
                 setting_Parameter.IsAutoSaveCloud = true;

@@ -294,7 +294,7 @@ namespace JALLEREN.Tests
         /// <summary>
         /// 网格 40×80（w×h），每格两个点，LD[j] = {w, h, ds}。墙面 ds = -0.05（GetKong2_new 把 rmean 置 0，ds &lt; 0 的格不计数），
         /// 在 w = 13 起、h = 10, 22, 34, 46, 58 起各有一块 P×P 的凸起（ds = +0.05）：
-        /// 块的首格 h 向梯度 (0.05 + 0.05)·400 = 40 &gt; 0.6，10×10 窗内计数 max = P²（16、25 各走一支 ≥12、≥25，都 &lt; 80；3×3 的 9 &lt; 12 不算），
+        /// 块的首格 h 向梯度 (0.05 + 0.05)·400 = 40 &gt; 0.6，10×10 窗内计数 cellCount = P²（16、25 各走一支 ≥12、≥25，都 &lt; 80；3×3 的 9 &lt; 12 不算），
         /// 块中心同一 w（x 差 0 &lt; 10，成一列“洞路”），h 向间隔 12（隔一个差 24 ≥ 20，不算相邻）。
         /// </summary>
         static void KongGrid(int P)
@@ -368,7 +368,7 @@ namespace JALLEREN.Tests
             gp.GetPic(c, 18, 15, p1, out double xs, out double ys);
             gp.GetPic(c, 18, 15, p2);
 
-            // index = max(18/36, 15/15) = 1 → 36×15，xScale = 36/18 = 2，yScale = 1
+            // step = max(18/36, 15/15) = 1 → 36×15，xScale = 36/18 = 2，yScale = 1
             Assert.Equal(2, xs);
             Assert.Equal(1, ys);
             using (var b = new Bitmap(p1))

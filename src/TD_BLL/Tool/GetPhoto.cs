@@ -19,8 +19,8 @@ namespace JALLEREN.Tool
         {
             Mat photo = new Mat(new Size(width, height), MatType.CV_8UC1);
             photo.SetArray(0, 0, Color);
-            int index = Math.Max(width / 36, height / 15);
-            var dsize = new Size() { Height = index * 15, Width = index * 36 };
+            int step = Math.Max(width / 36, height / 15);
+            var dsize = new Size() { Height = step * 15, Width = step * 36 };
             Cv2.Resize(photo, photo, dsize, 0, 0);
             xScale = dsize.Width * 1.0 / width;
             yScale = dsize.Height * 1.0 / height;
@@ -35,8 +35,8 @@ namespace JALLEREN.Tool
             Mat MatInput = new Mat(new Size(width, height), MatType.CV_8UC1);
             photo.CopyTo(MatInput);
             lb.GetBall(MatInput, width, height, R, out lball);
-            int index = Math.Max(width / 36, height / 15);
-            var dsize = new Size() { Height = index * 15, Width = index * 36 };
+            int step = Math.Max(width / 36, height / 15);
+            var dsize = new Size() { Height = step * 15, Width = step * 36 };
             Cv2.Resize(photo, photo, dsize, 0, 0);
             xScale = dsize.Width * 1.0 / width;
             yScale = dsize.Height * 1.0 / height;
@@ -55,27 +55,27 @@ namespace JALLEREN.Tool
         {
             int yOffSet = (int)(XY[1] * expand + .5);
             int xOffSet = (int)(XY[0] * expand + .5);
-            int xVideoHeight = (int)(XY[3] * expand + .5) - yOffSet;
-            int xVideoWidth = (int)(XY[2] * expand + .5) - xOffSet;
-            Mat photo = new Mat(new Size(xVideoWidth + 1, xVideoHeight + 1), MatType.CV_8UC3, Scalar.White);
+            int picHeight = (int)(XY[3] * expand + .5) - yOffSet;
+            int picWidth = (int)(XY[2] * expand + .5) - xOffSet;
+            Mat photo = new Mat(new Size(picWidth + 1, picHeight + 1), MatType.CV_8UC3, Scalar.White);
             Vec3b lastColor = new Vec3b(255, 255, 255);
-            var conSetting = PublicResource.Setting.OU_ColorMap.OrderBy(l => l.left_limit).ToList();
+            var colorMap = PublicResource.Setting.OU_ColorMap.OrderBy(l => l.left_limit).ToList();
             for (int i = 0; i < XY[4]; i++)
             {
                 if (!(data_ω[i] > ωMax || data_ω[i] < ωMin))
                 {
-                    int height = (int)(data_y[i] * expand + 0.5) - yOffSet;
-                    int width = (int)(data_x[i] * expand + 0.5) - xOffSet;
-                    for (int j = 0; j < conSetting.Count; j++)
+                    int row = (int)(data_y[i] * expand + 0.5) - yOffSet;
+                    int col = (int)(data_x[i] * expand + 0.5) - xOffSet;
+                    for (int j = 0; j < colorMap.Count; j++)
                     {
-                        ColorPicker cpTemp = conSetting[j];
+                        ColorPicker cpTemp = colorMap[j];
                         if (data_ω[i] < cpTemp.right_limit)
                         {
                             lastColor = new Vec3b(cpTemp.B, cpTemp.G, cpTemp.R);
                             break;
                         }
                     }
-                    photo.Set(height, width, lastColor);
+                    photo.Set(row, col, lastColor);
                 }                    
             }
             Cv2.ImWrite(path, photo);

@@ -23,19 +23,18 @@ namespace JALLEREN.Tool
         {
             Head_Text = null;
             File_Text = null;
-            string str = ReadFile_Default(path);
-            if(str.Length < 8) return;
+            string text = ReadFile_Default(path);
+            if(text.Length < 8) return;
 
-            string s_head = str.Substring(0,8);
-            char[] c_head = s_head.ToCharArray();
-            if (c_head[0] == '[' && c_head[7] == ']')
+            string s_head = text.Substring(0,8);
+            if (s_head[0] == '[' && s_head[7] == ']')
             {
                 Head_Text = s_head;
-                File_Text = str.Replace(s_head, "");
+                File_Text = text.Replace(s_head, "");
             }
             else
             {
-                File_Text = str;
+                File_Text = text;
             }
         }
         /// <summary>
@@ -61,55 +60,55 @@ namespace JALLEREN.Tool
                     Module.Plane_CE ce = new Module.Plane_CE();
                     for (int i = 0; i < sss.Length - 2; i++)
                     {
-                        string name = "";
+                        string value1 = "";
 
-                        string want = "";
-                        want = sss[i + 2];
+                        string value2 = "";
+                        value2 = sss[i + 2];
                         if (sss[i + 1] == "")
                         {
-                            name = sss[i + 2];
+                            value1 = sss[i + 2];
                         }
-                        else name = sss[i + 1];
+                        else value1 = sss[i + 1];
 
 
                         switch (sss[i])
                         {
                             case "staStart":
-                                ce.Mileage = Convert.ToDouble(name);
+                                ce.Mileage = Convert.ToDouble(value1);
                                 break;
                             case "dir"://直线方向（LandXML 的 Line 写作 dir）
                             case "dirStart"://圆曲线线路方向
-                                ce.dirStart = Convert.ToDouble(name);
+                                ce.dirStart = Convert.ToDouble(value1);
                                 break;
                             case "dirEnd"://圆曲线线路方向
-                                ce.dirEnd = Convert.ToDouble(name);
+                                ce.dirEnd = Convert.ToDouble(value1);
                                 break;
                             case "Start"://直线起点
-                                ce.start_x = Convert.ToDouble(name);
-                                ce.start_y = Convert.ToDouble(want);
+                                ce.start_x = Convert.ToDouble(value1);
+                                ce.start_y = Convert.ToDouble(value2);
                                 break;
                             case "End":
-                                ce.end_x = Convert.ToDouble(name);
-                                ce.end_y = Convert.ToDouble(want);
+                                ce.end_x = Convert.ToDouble(value1);
+                                ce.end_y = Convert.ToDouble(value2);
                                 break;
                             case "radiusStart":
-                                if (name == "INF")ce.radiusStart = double.PositiveInfinity;
-                                    else ce.radiusStart = Convert.ToDouble(name);
+                                if (value1 == "INF")ce.radiusStart = double.PositiveInfinity;
+                                    else ce.radiusStart = Convert.ToDouble(value1);
                                 break;
                             case "radiusEnd":
-                                if (name == "INF") ce.radiusEnd = double.PositiveInfinity;
-                                else ce.radiusEnd = Convert.ToDouble(name);
+                                if (value1 == "INF") ce.radiusEnd = double.PositiveInfinity;
+                                else ce.radiusEnd = Convert.ToDouble(value1);
                                 break;
                             case "length":
-                                ce.length = Convert.ToDouble(name);
+                                ce.length = Convert.ToDouble(value1);
                                 break;
                             case "Center":
-                                ce.circle_x = Convert.ToDouble(name);
-                                ce.circle_y = Convert.ToDouble(want);
+                                ce.circle_x = Convert.ToDouble(value1);
+                                ce.circle_y = Convert.ToDouble(value2);
                                 break;
                             case "radius":
-                                ce.radiusStart = Convert.ToDouble(name);
-                                ce.radiusEnd = Convert.ToDouble(want);
+                                ce.radiusStart = Convert.ToDouble(value1);
+                                ce.radiusEnd = Convert.ToDouble(value2);
                                 break;
                         }
                     }
@@ -140,43 +139,43 @@ namespace JALLEREN.Tool
                     Vertical_ce ce = new Vertical_ce();
                     for (int i = 0; i < sss.Length; i++)
                     {
-                        string name = "";
-                        string want = "";
+                        string value1 = "";
+                        string value2 = "";
                         switch (sss[i])
                         {
                             case "PVI":
-                                want = sss[i + 2];
+                                value2 = sss[i + 2];
                                 if (sss[i + 1] == "")
                                 {
-                                    name = sss[i + 2];
-                                    if (i < sss.Length - 3) want = sss[i + 3];
+                                    value1 = sss[i + 2];
+                                    if (i < sss.Length - 3) value2 = sss[i + 3];
                                 }
-                                else name = sss[i + 1];
-                                ce.Mileage = Convert.ToDouble(name);
-                                ce.h = Convert.ToDouble(want);
+                                else value1 = sss[i + 1];
+                                ce.Mileage = Convert.ToDouble(value1);
+                                ce.h = Convert.ToDouble(value2);
                                 ce.Slope = 999;
                                 break;
                             case "radius":
-                                want = sss[i + 2];
+                                value2 = sss[i + 2];
                                 if (sss[i + 1] == "")
                                 {
-                                    name = sss[i + 2];
-                                    if (i < sss.Length - 3) want = sss[i + 3];
+                                    value1 = sss[i + 2];
+                                    if (i < sss.Length - 3) value2 = sss[i + 3];
                                 }
-                                else name = sss[i + 1];
-                                ce.R = Convert.ToDouble(name);
+                                else value1 = sss[i + 1];
+                                ce.R = Convert.ToDouble(value1);
                                 break;
                             case "length":
-                                want = sss[i + 2];
+                                value2 = sss[i + 2];
                                 if (sss[i + 1] == "")
                                 {
-                                    name = sss[i + 2];
-                                    if (i < sss.Length - 3) want = sss[i + 3];
+                                    value1 = sss[i + 2];
+                                    if (i < sss.Length - 3) value2 = sss[i + 3];
                                 }
-                                else name = sss[i + 1];
+                                else value1 = sss[i + 1];
 
-                                ce.Line_Length = Convert.ToDouble(name);
-                                ce.T1 = Convert.ToDouble(name)/2;
+                                ce.Line_Length = Convert.ToDouble(value1);
+                                ce.T1 = Convert.ToDouble(value1)/2;
                                 ce.T2 = ce.T1;
                                 break;
                             default:
@@ -215,12 +214,7 @@ namespace JALLEREN.Tool
        /// </summary>
         public static string ReadFile_Default(string path)
         {
-           
-            Encoding encode = Encoding.Default;
-          
-            string text = File.ReadAllText(path, encode);
-
-            return text;
+            return File.ReadAllText(path, Encoding.Default);
         }
         /// <summary>
         /// 读出文件类型
@@ -326,16 +320,15 @@ namespace JALLEREN.Tool
 
                 BinaryReader br = new BinaryReader(fs);//设置读取文件中的数据类型
                 string str_header = br.ReadString();//读进第一个标识头文件说明   
-                string[] header = str_header.Split('.');
-                int g = br.ReadInt32();
-                l = new Cloud.Point[g];
-                int num = 0;
+                int pointCount = br.ReadInt32();
+                l = new Cloud.Point[pointCount];
+                int index = 0;
 
                 while (true)
                 {
                     try
                     {
-                        if (num == g)
+                        if (index == pointCount)
                         {
                             break;
                         }
@@ -350,7 +343,7 @@ namespace JALLEREN.Tool
                             br.ReadSingle();
                             br.ReadSingle();
                             float ds = br.ReadSingle();
-                            if (num == 0 && mi == 0 && ds == 0) continue;//头部的空记录
+                            if (index == 0 && mi == 0 && ds == 0) continue;//头部的空记录
                         }
                         else if(str_header == "Cloud.XYZC.fffb")
                         {
@@ -367,8 +360,8 @@ namespace JALLEREN.Tool
                             p.c = br.ReadByte();
                         }
 
-                        l[num] = p;
-                       num++;
+                        l[index] = p;
+                       index++;
 
                     }
                     catch
@@ -396,11 +389,10 @@ namespace JALLEREN.Tool
             l2 = new Cloud.PointRGB[1];
             if (path.Contains(".xyb"))
             {
-                Encoding encode = Encoding.UTF8;
                 char[] c = new char[] { ' ',';' };
                 int index_nowpoint = 0;
-                IEnumerable<string> m_Lines = File.ReadLines(path, encode).Skip(0).Take(4);
-                foreach (string data in m_Lines)
+                IEnumerable<string> headLines = File.ReadLines(path, Encoding.UTF8).Take(4);
+                foreach (string data in headLines)
                 {
                     string[] item = data.Split(c);
                     index_nowpoint += data.Length;
@@ -417,7 +409,7 @@ namespace JALLEREN.Tool
                 int MaxSize = 50000000;
                     fs.Seek(index_nowpoint + 8, SeekOrigin.Begin);
                     l = new Cloud.PointRGB[MaxSize];
-                    int g2 = 0;
+                    int readCount = 0;
                     int index = 0;
 
                     while (true)
@@ -428,7 +420,7 @@ namespace JALLEREN.Tool
                             p.x = br.ReadDouble() - PY[0];
                             p.y = br.ReadDouble() - PY[1];
                             p.z = br.ReadDouble() - PY[2];
-                            if (g2 == 0)
+                            if (readCount == 0)
                             {
                                 if (Math.Abs(p.x) > 10000 || Math.Abs(p.y) > 10000 || Math.Abs(p.z) > 10000)
                                 {
@@ -444,8 +436,8 @@ namespace JALLEREN.Tool
                             p.b = p.g;
                             p.r = p.g;
                             br.ReadByte();
-                            g2++;
-                            if (g2 % filter == 0)
+                            readCount++;
+                            if (readCount % filter == 0)
                             {
                                 if (index < MaxSize)
                                 {
@@ -486,7 +478,6 @@ namespace JALLEREN.Tool
                 int MaxSize = 50000000;
                 l = new Cloud.PointRGB[MaxSize];
                 l2 = new Cloud.PointRGB[MaxSize];
-                int g2 = 0;
                 int index = 0;
                 while (true)
                 {
@@ -558,24 +549,23 @@ namespace JALLEREN.Tool
                     int MaxSize = 50000000;
                     if (str_header!=null&&( str_header.Contains("Cloud") || str_header.Contains("Para") || str_header.Contains("Point")))
                     {
-                        string[] header = str_header.Split('.');
-                        int g = br.ReadInt32();
+                        int pointCount = br.ReadInt32();
 
-                        int g1_max = g;
+                        int g1_max = pointCount;
                         int g2_max = 1;
                         if (filter > 1)
                         {
-                            g1_max = g / filter + 1;
+                            g1_max = pointCount / filter + 1;
                             if (g1_max > MaxSize)
                             {
                                 g1_max = MaxSize;
-                                g2_max = g - g1_max;
+                                g2_max = pointCount - g1_max;
                             }
                         }
-                        else if (g > MaxSize)
+                        else if (pointCount > MaxSize)
                         {
                             g1_max = MaxSize;
-                            g2_max = g - g1_max;
+                            g2_max = pointCount - g1_max;
                         }
                         if (g2_max > MaxSize) g2_max = MaxSize;
                         l = new Cloud.PointRGB[g1_max];
@@ -583,12 +573,12 @@ namespace JALLEREN.Tool
                         int num = 0;
                         int index = 0;
 
-                        List<TOUModel.ColorPicker> ccl = PublicResource.LCP;
+                        List<TOUModel.ColorPicker> colorMap = PublicResource.LCP;
                         while (true)
                         {
                             try
                             {
-                                if (num == g)
+                                if (num == pointCount)
                                 {
                                     break;
                                 }
@@ -615,13 +605,13 @@ namespace JALLEREN.Tool
                                     br.ReadSingle();
                                     br.ReadSingle();
                                     float Ds = br.ReadSingle();
-                                    for (int i = 0; i < ccl.Count; i++)
+                                    for (int i = 0; i < colorMap.Count; i++)
                                     {
-                                        if(Ds< ccl[i].right_limit)
+                                        if(Ds< colorMap[i].right_limit)
                                         {
-                                            p.r = (ccl[i].R);
-                                            p.g = (ccl[i].G);
-                                            p.b = (ccl[i].B);
+                                            p.r = (colorMap[i].R);
+                                            p.g = (colorMap[i].G);
+                                            p.b = (colorMap[i].B);
                                             break;
                                         }
                                     }
@@ -703,7 +693,7 @@ namespace JALLEREN.Tool
                     {
                         fs.Seek(0, SeekOrigin.Begin);
                         l = new Cloud.PointRGB[MaxSize];
-                        int g2 = 0;
+                        int readCount = 0;
                         int index = 0;
                         while (true)
                         {
@@ -713,7 +703,7 @@ namespace JALLEREN.Tool
                                 p.x = br.ReadDouble() - PY[0];
                                 p.y = br.ReadDouble() - PY[1];
                                 p.z = br.ReadDouble() - PY[2];
-                                if (g2 == 0)
+                                if (readCount == 0)
                                 {
                                     if (Math.Abs(p.x) > 10000 || Math.Abs(p.y) > 10000 || Math.Abs(p.z) > 10000)
                                     {
@@ -729,8 +719,8 @@ namespace JALLEREN.Tool
                                 p.b = p.g;
                                 p.r = p.g;
 
-                                g2++;
-                                if (g2 % filter == 0)
+                                readCount++;
+                                if (readCount % filter == 0)
                                 {
                                     if (index < MaxSize)
                                     {
@@ -839,8 +829,7 @@ namespace JALLEREN.Tool
         public static long GetFileSize(string filePath)
         {
             //定义一个FileInfo对象，是指与filePath所指向的文件相关联，以获取其大小
-            FileInfo fileInfo = new FileInfo(filePath);
-            return fileInfo.Length;
+            return new FileInfo(filePath).Length;
         }
         public static int h_wide = 0, wmin = 0,hmin = 0,expand = 400;
         public static void GetKong2_new(out List< List<Tunnel_point>> llt,int w1,int w2,double rmean)
@@ -854,8 +843,7 @@ namespace JALLEREN.Tool
             llt = new List<List<Tunnel_point>>();
             rmean = 0;
             double[,] sectionDistance = new double[w2 - w1, h_wide];
-            double[,] sectionDistanceMean = new double[w2 - w1, h_wide];
-            double[,] sectionDistanceAdd = new double[w2 - w1, h_wide];
+            double[,] sectionDistanceStep = new double[w2 - w1, h_wide];
             bool[,] pick = new bool[w2 - w1, h_wide];
             for (int w = 0; w < w2 - w1; w++)
             {
@@ -871,15 +859,14 @@ namespace JALLEREN.Tool
                     }
                     else
                     {
-                        double count = 0;
+                        double sum = 0;
                         foreach (int j in ListID[w1 + w, h])
                         {
-                            count += LD[j][2];
+                            sum += LD[j][2];
                         }
-                        sectionDistance[w, h] = count / (ListID[w1 + w, h].Count);
+                        sectionDistance[w, h] = sum / (ListID[w1 + w, h].Count);
                     }
-                    sectionDistanceMean[w, h] = (sectionDistance[w, h] - sectionDistance[w, h - 1]) * expand;
-                    if (h > 1) sectionDistanceAdd[w, h] = sectionDistanceMean[w, h] - sectionDistanceMean[w, h - 1];
+                    sectionDistanceStep[w, h] = (sectionDistance[w, h] - sectionDistance[w, h - 1]) * expand;
                 }
             }
             List<TOUModel.Point_xyz> l = new List<TOUModel.Point_xyz>();
@@ -888,10 +875,10 @@ namespace JALLEREN.Tool
                 for (int h = 5; h < h_wide - 10; h++)
                 {
                     if (pick[w, h]) continue;
-                    if (sectionDistanceMean[w, h] <= 0.6) continue;
+                    if (sectionDistanceStep[w, h] <= 0.6) continue;
                     //判断右边和下边是否有大于一定值，反面判断速度太慢
-                    if (sectionDistanceMean[w + 1, h] <= 0 && sectionDistanceMean[w, h + 1] <= 0.3) continue;
-                    int max = 0;
+                    if (sectionDistanceStep[w + 1, h] <= 0 && sectionDistanceStep[w, h + 1] <= 0.3) continue;
+                    int cellCount = 0;
                     int[] pose_max_w = new int[10], pose_max_h = new int[10];
                     for (int w1_i = 0; w1_i < 10; w1_i++)
                     {
@@ -899,18 +886,18 @@ namespace JALLEREN.Tool
                         {
                             if (pick[w + w1_i, h + h_i]) break;
                             if (sectionDistance[w + w1_i, h + h_i] < rmean) break;
-                                max++;
+                                cellCount++;
                                 pose_max_w[w1_i]++;
                                 pose_max_h[h_i]++;
                         }
                     }
-                    if (max < 12) continue;
-                    if(max>=80)continue;
-                    if(max >= 49)
+                    if (cellCount < 12) continue;
+                    if(cellCount>=80)continue;
+                    if(cellCount >= 49)
                     {
                         if (pose_max_w[3] > pose_max_w[6] && pose_max_h[3] > pose_max_h[6])
                         {
-                            l.Add(new TOUModel.Point_xyz() { x = w + w1+3, y = h+3, z = max });
+                            l.Add(new TOUModel.Point_xyz() { x = w + w1+3, y = h+3, z = cellCount });
                             for (int w1_i = 0; w1_i < 7; w1_i++)
                             {
                                 for (int h_i = 0; h_i < 7; h_i++)
@@ -920,11 +907,11 @@ namespace JALLEREN.Tool
                             }
                         }
                         else continue;
-                    }else if(max >= 36)
+                    }else if(cellCount >= 36)
                     {
                         if (pose_max_w[3] > pose_max_w[5] && pose_max_h[3] > pose_max_h[5])
                         {
-                            l.Add(new TOUModel.Point_xyz() { x = w +w1 + 3, y = h+3, z = max });
+                            l.Add(new TOUModel.Point_xyz() { x = w +w1 + 3, y = h+3, z = cellCount });
                                 for (int w1_i = 0; w1_i < 6; w1_i++)
                                 {
                                     for (int h_i = 0; h_i < 6; h_i++)
@@ -934,11 +921,11 @@ namespace JALLEREN.Tool
                                 }
                         }
                         else continue;
-                    }else if(max>=25)
+                    }else if(cellCount>=25)
                     {
                         if(pose_max_w[2] > pose_max_w[5] && pose_max_h[2] > pose_max_h[5])
                         {
-                            l.Add(new TOUModel.Point_xyz() { x = w +w1 + 2, y = h+2, z = max });
+                            l.Add(new TOUModel.Point_xyz() { x = w +w1 + 2, y = h+2, z = cellCount });
                             for (int w1_i = 0; w1_i < 5; w1_i++)
                             {
                                 for (int h_i = 0; h_i < 5; h_i++)
@@ -949,11 +936,11 @@ namespace JALLEREN.Tool
 
                         }
                         else continue;
-                    }else if(max>=12)
+                    }else if(cellCount>=12)
                     {
                         if(pose_max_w[2] > pose_max_w[4] && pose_max_h[2] > pose_max_h[4])
                         {
-                            l.Add(new TOUModel.Point_xyz() { x = w + w1 + 2, y = h + 2, z = max });
+                            l.Add(new TOUModel.Point_xyz() { x = w + w1 + 2, y = h + 2, z = cellCount });
                             for (int w1_i = 0; w1_i < 4; w1_i++)
                             {
                                 for (int h_i = 0; h_i < 4; h_i++)
@@ -966,7 +953,7 @@ namespace JALLEREN.Tool
                     }
                     else
                     {
-                        l.Add(new TOUModel.Point_xyz() { x = w + w1 + 1, y = h + 1, z = max });
+                        l.Add(new TOUModel.Point_xyz() { x = w + w1 + 1, y = h + 1, z = cellCount });
                         for (int w1_i = 0; w1_i < 3; w1_i++)
                         {
                             for (int h_i = 0; h_i < 3; h_i++)
@@ -981,40 +968,38 @@ namespace JALLEREN.Tool
             l =  l.OrderBy(e => e.y).ToList<TOUModel.Point_xyz>();
 
             //去除相邻点
-            bool[] befor = new bool[l.Count];
+            bool[] excluded = new bool[l.Count];
             for (int i = 2; i < l.Count; i++)
             {
                 double len = (l[i].y) - (l[i - 2].y);
                 if (len < 20)
                 {
-                    befor[i - 2] = true;
-                    befor[i - 1] = true;
-                    befor[i] = true;
+                    excluded[i - 2] = true;
+                    excluded[i - 1] = true;
+                    excluded[i] = true;
                 }
 
             }
-            int[] import = new int[4], export = new int[4];
             List<double> l1 = new List<double>();
-            List<double> l2 = new List<double>();
             for (int i = 0; i < l.Count; i++)
             {
-                if (befor[i] == false)
+                if (excluded[i] == false)
                 {
                     l1.Add((l[i].x));
                 }
             }
             l1 = l1.OrderBy(e => e).ToList();
             double[] resulte = new double[Math.Max(0, l1.Count - 3)];
-            bool befores = true;
+            bool isFirst = true;
             List<double> donglu = new List<double>();
             for (int i = 0; i < l1.Count - 3; i++)
             {
                 resulte[i] = l1[i + 3] - l1[i];
                 if (resulte[i] < 10)
                 {
-                    if (befores)
+                    if (isFirst)
                     {
-                        befores = false;
+                        isFirst = false;
                         donglu.Add(l1[i]);
                     }
                     else
@@ -1029,9 +1014,9 @@ namespace JALLEREN.Tool
                     {
                         break;
                     }
-                    if (i2 == donglu.Count - 1) befor[i] = true;
+                    if (i2 == donglu.Count - 1) excluded[i] = true;
                 }
-                if (befor[i]) continue;
+                if (excluded[i]) continue;
                 List<Tunnel_point> lt = new List<Tunnel_point>();
                 int sw = (int)(l[i].x);
                 int sh = (int)(l[i].y);

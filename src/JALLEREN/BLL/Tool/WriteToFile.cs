@@ -22,8 +22,7 @@ namespace JALLEREN.Tool
             fs.Close();
             fs = new FileStream(path, FileMode.Append, FileAccess.Write);
             BinaryWriter W = new BinaryWriter(fs, Encoding.Default);
-            string str = "Point.XYZM.dddd";
-            W.Write(str);
+            W.Write("Point.XYZM.dddd");
             W.Write(lp.Count);
 
             foreach (var item in lp)
@@ -80,8 +79,7 @@ namespace JALLEREN.Tool
             fs.Close();
             fs = new FileStream(path, FileMode.Append, FileAccess.Write);
             BinaryWriter W = new BinaryWriter(fs, Encoding.Default);
-            string str = "Point.NameXYZABSId.sddddddi";
-            W.Write(str);
+            W.Write("Point.NameXYZABSId.sddddddi");
             W.Write(lp.Count);
 
             foreach (var item in lp)
@@ -481,8 +479,7 @@ namespace JALLEREN.Tool
 
             FileStream fs = new FileStream(savepath, FileMode.Append, FileAccess.Write);
             BinaryWriter W = new BinaryWriter(fs, Encoding.Default);
-            string str = "Cloud.XsYsXeMDs.fffdf";
-            W.Write(str);
+            W.Write("Cloud.XsYsXeMDs.fffdf");
             W.Write(num);
             for (int ii = 0; ii < num; ii++)
             {
@@ -517,8 +514,7 @@ namespace JALLEREN.Tool
 
             FileStream fs = new FileStream(savepath, FileMode.Append, FileAccess.Write);
             BinaryWriter W = new BinaryWriter(fs, Encoding.Default);
-            string str = "Para." + type + ".json";
-            W.Write(str);
+            W.Write("Para." + type + ".json");
             W.Write(Line);
             W.Close();
             fs.Close();
@@ -530,7 +526,7 @@ namespace JALLEREN.Tool
         /// <summary> 
         /// 写点云文件
         /// </summary>
-        public static void WriteXYZC(string savepath, int col, int row, float[,] X, float[,] Y, float[,] Z, byte[,] C, bool isCover = true)
+        public static void WriteXYZC(string savepath, int rows, int cols, float[,] X, float[,] Y, float[,] Z, byte[,] C, bool isCover = true)
         {
             if (isCover)// 覆盖当前文件（存在：重头开始对内存操作）
             {
@@ -545,13 +541,11 @@ namespace JALLEREN.Tool
 
             FileStream fs = new FileStream(savepath, FileMode.Append, FileAccess.Write);
             BinaryWriter W = new BinaryWriter(fs, Encoding.Default);
-            string str = "Cloud.XYZC.fffb";
-            W.Write(str);
-            int length = col * row;
-            W.Write(length);
-            for (int row_index = 0; row_index < col; row_index++)
+            W.Write("Cloud.XYZC.fffb");
+            W.Write(rows * cols);
+            for (int row_index = 0; row_index < rows; row_index++)
             {
-                for (int col_index = 0; col_index < row; col_index++)
+                for (int col_index = 0; col_index < cols; col_index++)
                 {
                     W.Write(X[row_index, col_index]);
                     W.Write(Y[row_index, col_index]);
@@ -566,7 +560,7 @@ namespace JALLEREN.Tool
         /// <summary> 
         /// 写文本型点云
         /// </summary>
-        public static void WriteXYZC_txt(string savepath, int cols, int rows, float[,] X, float[,] Y, float[,] Z, byte[,] C, bool isCover = true)
+        public static void WriteXYZC_txt(string savepath, int rows, int cols, float[,] X, float[,] Y, float[,] Z, byte[,] C, bool isCover = true)
         {
             if (isCover)// 覆盖当前文件（存在：重头开始对内存操作）
             {
@@ -582,9 +576,9 @@ namespace JALLEREN.Tool
             FileStream fs = new FileStream(savepath, FileMode.Append, FileAccess.Write);
             TextWriter tw = new StreamWriter(fs, Encoding.Default);
             StringBuilder sb = new StringBuilder();
-            for (int row_index = 0; row_index < cols; row_index++)
+            for (int row_index = 0; row_index < rows; row_index++)
             {
-                for (int col_index = 0; col_index < rows; col_index++)
+                for (int col_index = 0; col_index < cols; col_index++)
                 {
                     string str = string.Format("{0:N3}", X[row_index, col_index]) + " " + string.Format("{0:N3}", Y[row_index, col_index])
                         + " " + string.Format("{0:N3}", Z[row_index, col_index]) + " " + C[row_index, col_index].ToString();
@@ -624,14 +618,12 @@ namespace JALLEREN.Tool
                 FileStream fs0 = new FileStream(savepath, FileMode.Create, FileAccess.Write);
                 fs0.Close();
             }
-            int cols = cut[3] - cut[2];
-            int rows = cut[1] - cut[0];
+            int rows = cut[3] - cut[2];
+            int cols = cut[1] - cut[0];
             FileStream fs = new FileStream(savepath, FileMode.Append, FileAccess.Write);
             BinaryWriter W = new BinaryWriter(fs, Encoding.Default);
-            string str = "Cloud.XYZC.fffb";
-            W.Write(str);
-            int length = cols * rows;
-            W.Write(length);
+            W.Write("Cloud.XYZC.fffb");
+            W.Write(rows * cols);
             for (int row_index = cut[2]; row_index < cut[3]; row_index++)
             {
                 for (int col_index = cut[0]; col_index < cut[1]; col_index++)
@@ -713,8 +705,7 @@ namespace JALLEREN.Tool
 
             FileStream fs = new FileStream(savepath, FileMode.Append, FileAccess.Write);
             BinaryWriter W = new BinaryWriter(fs, Encoding.Default);
-            string str = "Cloud.XYZCMXsYsDs.fffbdfff";
-            W.Write(str);// 单个点状态信息
+            W.Write("Cloud.XYZCMXsYsDs.fffbdfff");// 单个点状态信息
             W.Write(num);// 矩阵个数
             if (cloud0 != null)
             {
@@ -763,8 +754,7 @@ namespace JALLEREN.Tool
             BinaryWriter W = new BinaryWriter(fs, Encoding.Default);
 
             W.Seek(0, SeekOrigin.Begin);
-            string str = "Cloud.XYZCMXsYsDs.fffbdfff";
-            W.Write(str);// 单个点状态信息
+            W.Write("Cloud.XYZCMXsYsDs.fffbdfff");// 单个点状态信息
             W.Write(num);// 矩阵个数
 
             W.Close();

@@ -43,17 +43,17 @@ namespace JALLEREN.Tool
             FileStream fs = new FileStream(savepath, System.IO.FileMode.Create, System.IO.FileAccess.Write);
             fs.Close();
             FileStream fs2 = new FileStream(savepath, System.IO.FileMode.Append, System.IO.FileAccess.Write);
-            BinaryWriter sw = new BinaryWriter(fs2, System.Text.Encoding.ASCII);
-            sw.Write(num);
+            BinaryWriter bw = new BinaryWriter(fs2, System.Text.Encoding.ASCII);
+            bw.Write(num);
             for (int i = 0; i < num; i++)
             {
-                sw.Write(Xs[i]);
-                sw.Write(Ys[i]);
-                sw.Write(Xe[i]);
-                sw.Write(Mileage[i]);
-                sw.Write(Ds[i]);
+                bw.Write(Xs[i]);
+                bw.Write(Ys[i]);
+                bw.Write(Xe[i]);
+                bw.Write(Mileage[i]);
+                bw.Write(Ds[i]);
             }
-            sw.Close();
+            bw.Close();
             fs2.Close();
         }
         public static void Test3(string savepath, int num, float[] Xs, float[] Ys, float[] Xe, double[] Mileage, float[] Ds)
@@ -61,17 +61,17 @@ namespace JALLEREN.Tool
             FileStream fs = new FileStream(savepath, System.IO.FileMode.Create, System.IO.FileAccess.Write);
             fs.Close();
             FileStream fs2 = new FileStream(savepath, System.IO.FileMode.Append, System.IO.FileAccess.Write);
-            BinaryWriter sw = new BinaryWriter(fs2, System.Text.Encoding.ASCII);
-            sw.Write(num);
+            BinaryWriter bw = new BinaryWriter(fs2, System.Text.Encoding.ASCII);
+            bw.Write(num);
             for (int i = 0; i < num; i++)
             {
-                sw.Write(string.Format("{0:N3}",Xs[i]));
-                sw.Write(string.Format("{0:N3}", Ys[i]));
-                sw.Write(string.Format("{0:N3}", Xe[i]));
-                sw.Write(string.Format("{0:N3}", Mileage[i]));
-                sw.Write(string.Format("{0:N3}", Ds[i]));
+                bw.Write(string.Format("{0:N3}",Xs[i]));
+                bw.Write(string.Format("{0:N3}", Ys[i]));
+                bw.Write(string.Format("{0:N3}", Xe[i]));
+                bw.Write(string.Format("{0:N3}", Mileage[i]));
+                bw.Write(string.Format("{0:N3}", Ds[i]));
             }
-            sw.Close();
+            bw.Close();
             fs2.Close();
         }
         //读取为字符串再转换
@@ -104,8 +104,8 @@ namespace JALLEREN.Tool
         public static void ReadTest2(string readpath, out int num, out float[] Xs, out float[] Ys, out float[] Xe, out double[] Mileage, out float[] Ds)
         {
             FileStream fs = new FileStream(readpath, System.IO.FileMode.Open);
-            BinaryReader sr = new BinaryReader(fs);
-            num = sr.ReadInt32();
+            BinaryReader br = new BinaryReader(fs);
+            num = br.ReadInt32();
             Xs = new float[num];
             Ys = new float[num];
             Xe = new float[num];
@@ -115,15 +115,15 @@ namespace JALLEREN.Tool
             {
                 for (int i = 0; i < num; i++)
                 {
-                    Xs[i] = sr.ReadSingle();
-                    Ys[i] = sr.ReadSingle();
-                    Xe[i] = sr.ReadSingle();
-                    Mileage[i] = sr.ReadDouble();
-                    Ds[i] = sr.ReadSingle();
+                    Xs[i] = br.ReadSingle();
+                    Ys[i] = br.ReadSingle();
+                    Xe[i] = br.ReadSingle();
+                    Mileage[i] = br.ReadDouble();
+                    Ds[i] = br.ReadSingle();
                 }
             }
             catch{ }
-            sr.Close();
+            br.Close();
             fs.Close();
         }
 
@@ -131,8 +131,8 @@ namespace JALLEREN.Tool
         public static void ReadTest3(string readpath, out int num, out float[] Xs, out float[] Ys, out float[] Xe, out double[] Mileage, out float[] Ds)
         {
             FileStream fs = new FileStream(readpath, System.IO.FileMode.Open);
-            BinaryReader sr = new BinaryReader(fs);
-            num = sr.ReadInt32();
+            BinaryReader br = new BinaryReader(fs);
+            num = br.ReadInt32();
             Xs = new float[num];
             Ys = new float[num];
             Xe = new float[num];
@@ -142,15 +142,15 @@ namespace JALLEREN.Tool
             {
                 for (int i = 0; i < num; i++)
                 {
-                    Xs[i] = Convert.ToSingle(sr.ReadString());
-                    Ys[i] = Convert.ToSingle(sr.ReadString());
-                    Xe[i] = Convert.ToSingle(sr.ReadString());
-                    Mileage[i] = Convert.ToDouble(sr.ReadString());
-                    Ds[i] = Convert.ToSingle(sr.ReadString());
+                    Xs[i] = Convert.ToSingle(br.ReadString());
+                    Ys[i] = Convert.ToSingle(br.ReadString());
+                    Xe[i] = Convert.ToSingle(br.ReadString());
+                    Mileage[i] = Convert.ToDouble(br.ReadString());
+                    Ds[i] = Convert.ToSingle(br.ReadString());
                 }
             }
             catch { }
-            sr.Close();
+            br.Close();
             fs.Close();
         }    
     }
