@@ -177,7 +177,7 @@ namespace JALLEREN.WindowPageBLL
 			get { return isCanInputParam; }
 			set
 			{
-				if ((value || (!value)) && isCanInputParam != value)
+				if (isCanInputParam != value)
 				{
 					isCanInputParam = value;
 					RisPropertyChanged("IsCanInputParam");

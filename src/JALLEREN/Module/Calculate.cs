@@ -15,24 +15,22 @@ namespace JALLEREN.Module
         {
             int N = lsp.Count;
             //求任意两已知点反算后的平均坐标作为近似值
-            int linceSta = 0;
+            int pairCount = 0;
             double X0 = 0, Y0 = 0, Z0 = 0;
             for (int i = 0; i < lsp.Count - 1; i++)
             {
                 for (int j = i + 1; j < lsp.Count; j++)
                 {
-                    if (i == j)
-                        continue;
-                    linceSta++;
+                    pairCount++;
                     StaPoint Sp = getStaPointBy2p(lsp[i], lsp[j]);
                     X0 += Sp.x;
                     Y0 += Sp.y;
                     Z0 += Sp.z;
                 }
             }
-            X0 /= linceSta;
-            Y0 /= linceSta;
-            Z0 /= linceSta;
+            X0 /= pairCount;
+            Y0 /= pairCount;
+            Z0 /= pairCount;
             //计算天顶仪的近似方向置角
             double A0 = GetZ0(lsp, X0, Y0);
 
@@ -72,16 +70,16 @@ namespace JALLEREN.Module
                 A[i + N + N, 3] = 0;
                 L[i + N + N, 0] = GetXK5(Di0, lsp[i].var, Rad2Deg(Ai0));
             }
-            double[,] B;
-            double[,] AA;
+            double[,] AInv;
+            double[,] corrections;
             //求S,X,Y,Z,A改正数矩阵
-            MathMethor.MatrixInv(A, out B);
-            MathMethor.MatrixMulti(B, L, out AA);
+            MathMethor.MatrixInv(A, out AInv);
+            MathMethor.MatrixMulti(AInv, L, out corrections);
             Sta = new double[4, 1];
-            Sta[0, 0] = X0 + AA[0, 0];
-            Sta[1, 0] = Y0 + AA[1, 0];
-            Sta[2, 0] = Z0 + AA[2, 0];
-            Sta[3, 0] = deg2deg(A0 + AA[3, 0] / 3600);
+            Sta[0, 0] = X0 + corrections[0, 0];
+            Sta[1, 0] = Y0 + corrections[1, 0];
+            Sta[2, 0] = Z0 + corrections[2, 0];
+            Sta[3, 0] = deg2deg(A0 + corrections[3, 0] / 3600);
         }
         //斜距方程
         public double GetXS1(double Xi, double Xs0, double Si0)
@@ -108,8 +106,8 @@ namespace JALLEREN.Module
         //求测站点X0,Y0,Z0
         public void GetS0(StaPoint M1, StaPoint M2, out double Xs0, out double Ys0, out double Zs0)
         {
-            double DDD = GetDDD(M1.sd, M2.sd, M1.var, M2.var, M1.x - M2.x, M1.y - M2.y);
-            double Ti = GetTi(arctan(M1.y - M2.y, M1.x - M2.x), DDD);
+            double angle = GetTriangleAngle(M1.sd, M2.sd, M1.var, M2.var, M1.x - M2.x, M1.y - M2.y);
+            double Ti = GetTi(arctan(M1.y - M2.y, M1.x - M2.x), angle);
             if (Ti < 0)
                 Ti += 180;
             else if (Ti > 180)
@@ -126,33 +124,30 @@ namespace JALLEREN.Module
             double d12 = getD(M1.x - M2.x, M1.y - M2.y);
             double Angle = Math.Acos((H1 * H1 + H2 * H2 - d12 * d12) / (2 * H1 * H2));
         }
-        // 求天顶仪测站点到每个点的水平角与水平ake 的差值 然后求平均作为天顶仪的方向置角
+        // 求天顶仪测站点到每个点的方位角与水平角的差值 然后求平均作为天顶仪的方向置角
         // 需要判断是否刚好过了正北时
         public double GetZ0(List<StaPoint> lsp, double Xs0, double Ys0)
         {
-            double A0 = 0;
             int N = lsp.Count;
             double[] L0 = new double[N];
             double[] L00 = new double[N];
             for (int i = 0; i < lsp.Count; i++)
             {
                 StaPoint p = lsp[i];
-                double tan_Rad = arctan(p.y - Ys0, p.x - Xs0);
-                L0[i] = Rad2Deg(tan_Rad) - p.har;//水平角与天顶仪置角之差
+                double azimuth = arctan(p.y - Ys0, p.x - Xs0);
+                L0[i] = Rad2Deg(azimuth) - p.har;//水平角与天顶仪置角之差
                 L00[i] = deg2deg(L0[i]);
             }
             for (int i = 0; i < lsp.Count - 1; i++)
             {
                 
-                double fff = Math.Abs(L00[i] - L00[i + 1]);
-                if (fff > 180)
+                double gap = Math.Abs(L00[i] - L00[i + 1]);
+                if (gap > 180)
                 {
-                    A0 = L0.Sum() / N;    // 刚好过了正北时需要另处理
-                    return A0;
+                    return L0.Sum() / N;    // 刚好过了正北时需要另处理
                 }
             }
-            A0 = L00.Sum() / N;
-            return A0;
+            return L00.Sum() / N;
         }
         //水平角方程
         public double GetXL1(double Yi, double Ys0, double Di0)
@@ -199,21 +194,21 @@ namespace JALLEREN.Module
         }
 
         //计算 三角形夹角
-        public double GetDDD(double Si, double Sj, double Ai, double Aj, double dX, double dY)
+        public double GetTriangleAngle(double Si, double Sj, double Ai, double Aj, double dX, double dY)
         {
             double Di = Si * Math.Sin(Deg2Rad(Ai));
             double Dj = Sj * Math.Sin(Deg2Rad(Aj));
             double Dij = Math.Sqrt(dX * dX + dY * dY);
-            return GetDDD(Di, Dj, Dij);
+            return GetTriangleAngle(Di, Dj, Dij);
         }
-        public double GetDDD(double Di, double Dj, double Dij)
+        public double GetTriangleAngle(double Di, double Dj, double Dij)
         {
             return Math.Acos((Di * Di + Dij * Dij - Dj * Dj) / (2 * Di * Dij));
         }
         //计算 水平角
-        public double GetTi(double Tij, double DDD)
+        public double GetTi(double Tij, double angle)
         {
-            return Rad2Deg(Tij - DDD);
+            return Rad2Deg(Tij - angle);
         }
         //计算天顶仪到某点的坐标与测站坐标的方位角方向
         public double GetTi0(double Xi, double Xs0, double Yi, double Ys0)
@@ -280,26 +275,24 @@ namespace JALLEREN.Module
             try
             {
                 // is the object on the right hand side of line1(XA,YA)--(XB,YB)?
-                double Ai = A2 - A1;
-                if (Ai < 0)
-                    Ai += Math.PI * 2;
-                else if (Ai > Math.PI * 2)
-                    Ai -= Math.PI * 2;
+                double dA = A2 - A1;
+                if (dA < 0)
+                    dA += Math.PI * 2;
+                else if (dA > Math.PI * 2)
+                    dA -= Math.PI * 2;
 
-                double ai = Ai;
-                if (ai > Math.PI)
+                if (dA > Math.PI)
                 {
-                    ai -= Math.PI;
                     //求出两个平距
-                    double Si = Math.Sin(Z1) * si1;//平距=sin（天顶距）*斜距
-                    double Di = Math.Sin(Z2) * si2;
-                    linearIntersection_cw(out Coor, x2, y2, Di, x1, y1, Si);
+                    double D1 = Math.Sin(Z1) * si1;//平距=sin（天顶距）*斜距
+                    double D2 = Math.Sin(Z2) * si2;
+                    linearIntersection_cw(out Coor, x2, y2, D2, x1, y1, D1);
                 }
                 else
                 {
-                    double Si = Math.Sin(Z1) * si1;//平距=sin（天顶距）*斜距
-                    double Di = Math.Sin(Z2) * si2;
-                    linearIntersection_cw(out Coor, x1, y1, Si, x2, y2, Di);
+                    double D1 = Math.Sin(Z1) * si1;//平距=sin（天顶距）*斜距
+                    double D2 = Math.Sin(Z2) * si2;
+                    linearIntersection_cw(out Coor, x1, y1, D1, x2, y2, D2);
                 }
 
                 double Hi = z1 - Math.Cos(Z1) * si1;//高差=天头距余弦* 斜距
@@ -309,13 +302,12 @@ namespace JALLEREN.Module
             catch
             {
             }
-            StaPoint sp = new StaPoint()
+            return new StaPoint()
             {
                 x = Coor[0],
                 y = Coor[1],
                 z = heith,
             };
-            return sp;
         }
 
         public void linearIntersection_cw(out double[] coor, double xa, double ya, double da, double xb, double yb, double db)

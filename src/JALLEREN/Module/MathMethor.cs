@@ -119,7 +119,6 @@ namespace JALLEREN.Module
                 return;
             }
             C = new double[Am, Bn];
-            C.Initialize();
             for (int i = 0; i < Am; i++)
             {
                 for (int j = 0; j < Bn; j++)
@@ -178,7 +177,6 @@ namespace JALLEREN.Module
             int number;
             number = A.GetLength(0);
             int i, j, k, l;
-            int flag = 1;
             result = 0.0f;
             double m;
             if (number == 1)
@@ -215,7 +213,7 @@ namespace JALLEREN.Module
                     }
                 }
             }
-            result = flag;
+            result = 1;
             for (i = 0; i < number; i++)
             {
                 result = result * A[i, i];
@@ -299,7 +297,6 @@ namespace JALLEREN.Module
                         B[0, 0] = 0.0f;
                         return;
                     }
-                    B = new double[n, m];
                     MatrixMulti(D, At, out B);
                 }
                 else
@@ -384,18 +381,18 @@ namespace JALLEREN.Module
                         index[j] = temp;
                         for (int k = 0; k < m; k++)
                         {
-                            double fup = A0[k, times],
-                                fdo = A0[index[i], times];
-                            if (fup == 0.0f)
+                            double factor = A0[k, times],
+                                pivot = A0[index[i], times];
+                            if (factor == 0.0f)
                                 continue;
                             for (int l = times; l < n + 1; l++)
                             {
                                 if (k == index[i])
                                 {
-                                    A0[k, l] = A0[k, l] / fdo;
+                                    A0[k, l] = A0[k, l] / pivot;
                                     continue;
                                 }
-                                A0[k, l] = A0[k, l] - fup / fdo * A0[index[i], l];
+                                A0[k, l] = A0[k, l] - factor / pivot * A0[index[i], l];
 
                             }
                         }
@@ -406,14 +403,7 @@ namespace JALLEREN.Module
             }
             for (i = 0; i < n; i++)
             {
-                for (int j = 0; j < m; j++)
-                {
-                    if (j == i)
-                    {
-                        X[i] = A0[index[j], n];
-                        break;
-                    }
-                }
+                X[i] = A0[index[i], n];
             }
         }
     }

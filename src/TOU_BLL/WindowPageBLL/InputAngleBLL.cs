@@ -7,9 +7,9 @@ namespace JALLEREN.WindowPageBLL
     public class InputAngleBLL : NotityHelper
     {
         public event UpdateDFM updateDFM_even;
-        public void UpDFM(string l)
+        public void UpDFM(string dfm)
         {
-            updateDFM_even?.Invoke(l);
+            updateDFM_even?.Invoke(dfm);
         }
         private double hudu = 0.0;
 
@@ -97,13 +97,13 @@ namespace JALLEREN.WindowPageBLL
             }
         }
 
-        public void Ini(double A)
+        public void Ini(double radians)
         {
-            double a = A * 180 / Math.PI;
-            HuDu = A;
-            Du = (int)Math.Floor(a);
-            Fen = (int)Math.Floor((a - du) * 60);
-            Miao = 3600 * a - 3600 * du - 60 * fen;
+            double degrees = radians * 180 / Math.PI;
+            HuDu = radians;
+            Du = (int)Math.Floor(degrees);
+            Fen = (int)Math.Floor((degrees - du) * 60);
+            Miao = 3600 * degrees - 3600 * du - 60 * fen;
             Miao = Math.Round(Miao * 100) / 100;
             if (Miao == 60)
             {

@@ -134,20 +134,10 @@ namespace JALLEREN.UserPageBLL
                 comm.BegainReceive(null);
                 return;
             }
-            if (sender == null)
-            {
-                if (number < 0)
-                    return;
-                else
-                    baseProtocolBLL.Test(number, str, Test);
-            }
+            if (number < 0)
+                return;
             else
-            {
-                if (number < 0)
-                    return;
-                else
-                    baseProtocolBLL.Test(number, str, Test);
-            }
+                baseProtocolBLL.Test(number, str, Test);
 
         }
 
@@ -220,20 +210,10 @@ namespace JALLEREN.UserPageBLL
 
                 return;
             }
-            if (sender == null)
-            {
-                if (number < 0)
-                    return;
-                else
-                    baseProtocolBLL.GetSD(number, GetSD);
-            }
+            if (number < 0)
+                return;
             else
-            {
-                if (number < 0)
-                    return;
-                else
-                    baseProtocolBLL.GetSD(number, GetSD);
-            }
+                baseProtocolBLL.GetSD(number, GetSD);
 
         }
         public void SetPoint(int number, BaseManager sender, bool isSuccess, string SearchState, string QEC, string Har, string Var, string SD)
@@ -335,20 +315,10 @@ namespace JALLEREN.UserPageBLL
                 STR = DateTime.Now.ToString() + ": 停止马达";
                 return;
             }
-            if (sender == null)
-            {
-                if (number < 0)
-                    return;
-                else
-                    baseProtocolBLL.StopMeasureAndMotor(number, Stop);
-            }
+            if (number < 0)
+                return;
             else
-            {
-                if (number < 0)
-                    return;
-                else
-                    baseProtocolBLL.StopMeasureAndMotor(number, Stop);
-            }
+                baseProtocolBLL.StopMeasureAndMotor(number, Stop);
 
         }
         public void GoTo(int number, string Har, string Var, BaseManager sender, bool isSuccess)
@@ -363,22 +333,10 @@ namespace JALLEREN.UserPageBLL
                 RisMessageBoxBroadCastEvent("完成");
                 return;
             }
-            if (sender == null)
-            {
-                if (number < 0)
-                    return;
-                else
-                    baseProtocolBLL.GoTo(number, Har, Var, GoTo);
-            }
+            if (number < 0)
+                return;
             else
-            {
-                if (number < 0)
-                {
-                    return;
-                }
-                else
-                    baseProtocolBLL.GoTo(number, Har, Var, GoTo);
-            }
+                baseProtocolBLL.GoTo(number, Har, Var, GoTo);
 
         }
 
@@ -413,20 +371,10 @@ namespace JALLEREN.UserPageBLL
                 STR = "" + DateTime.Now.ToString() + "设置为" + RefreshType + " 棱镜常数为" + Value;
                 return;
             }
-            if (sender == null)
-            {
-                if (number < 0)
-                    return;
-                else
-                    baseProtocolBLL.SetRefresh(number, Type, Value, SetRefresh);
-            }
+            if (number < 0)
+                return;
             else
-            {
-                if (number < 0)
-                    return;
-                else
-                    baseProtocolBLL.SetRefresh(number, Type, Value, SetRefresh);
-            }
+                baseProtocolBLL.SetRefresh(number, Type, Value, SetRefresh);
 
         }
         public void SetX(int number, string mode, BaseManager sender, bool isSuccess)
@@ -527,9 +475,8 @@ namespace JALLEREN.UserPageBLL
         {
             try
             {
-                string str = Encoding.UTF8.GetString(bytes);
-                string str2 = str.Replace("\r\n", "");
-                STR = str2;
+                string text = Encoding.UTF8.GetString(bytes);
+                STR = text.Replace("\r\n", "");
             }
             catch (Exception e)
             {
@@ -805,22 +752,21 @@ namespace JALLEREN.UserPageBLL
                 RisPropertyChanged("RefreshValue");
             }
         }
-        ObservableCollection<StaPointManager> LPTask = new ObservableCollection<StaPointManager>();
+        ObservableCollection<StaPointManager> staPointManagers = new ObservableCollection<StaPointManager>();
         public ObservableCollection<StaPointManager> LSPM
         {
-            get { return LPTask; }
+            get { return staPointManagers; }
             set
             {
-                LPTask = value;
+                staPointManagers = value;
                 RisPropertyChanged("LSPM");
             }
         }
         public double DFMtoDeg(string DFM)
         {
-            double retAngle = 0;
             double targetValue = Convert.ToDouble(DFM);
             double positiveValue = Math.Abs(targetValue);
-            retAngle = DHI(positiveValue);
+            double retAngle = DHI(positiveValue);
             if (targetValue < 0)
                 retAngle = -retAngle;
             return retAngle;
@@ -846,52 +792,48 @@ namespace JALLEREN.UserPageBLL
         {
             double absJiao = Math.Abs(dJiao);
             int deg = Convert.ToInt32(Math.Floor(absJiao));
-            double re = (absJiao - deg) * 60;
-            Int32 min = Convert.ToInt32(Math.Floor(re));
-            double dou = (re - min) * 60;
-            int mis = Convert.ToInt32(Math.Floor(dou));
-            string str = "";
+            double minutes = (absJiao - deg) * 60;
+            Int32 min = Convert.ToInt32(Math.Floor(minutes));
+            double seconds = (minutes - min) * 60;
+            int sec = Convert.ToInt32(Math.Floor(seconds));
+            string text = "";
             if (deg >= 360)
             {
                 deg = deg - 360;
             }
             if (deg < 10)
             {
-                str = "00" + deg;
+                text = "00" + deg;
             }
             else if (deg < 100)
             {
-                str = "0" + deg;
+                text = "0" + deg;
             }
             else
             {
-                str = deg.ToString();
+                text = deg.ToString();
             }
             if (min < 10)
             {
-                str = string.Format("{0}0{1}", str, min);
+                text = string.Format("{0}0{1}", text, min);
             }
             else
             {
-                str = str + min;
+                text = text + min;
             }
-            if (mis < 10)
+            if (sec < 10)
             {
-                str = string.Format("{0}0{1}", str, mis);
+                text = string.Format("{0}0{1}", text, sec);
             }
             else
             {
-                str = str + mis;
+                text = text + sec;
             }
-            if (dJiao >= 0)
+            if (dJiao < 0)
             {
-                ;
+                text = "-" + text;
             }
-            else
-            {
-                str = "-" + str;
-            }
-            return str;
+            return text;
         }
         public string DHAPosition(string Position)
         {
@@ -969,8 +911,7 @@ namespace JALLEREN.UserPageBLL
                     double d = Math.Abs(dataZ0[i] - dataZ0[i + 1]);
                     if (d > 180)
                     {
-                        ret = dataZ.Sum() / Count;
-                        return ret;
+                        return dataZ.Sum() / Count;
 
                     }
 
@@ -1067,14 +1008,13 @@ namespace JALLEREN.UserPageBLL
             double disXoY = sd * Math.Sin(SupportMath.Deg2Rad(var));
             double dX = disXoY * Math.Cos(SupportMath.Deg2Rad(har + StaPoint.TranAngle));
             double dY = disXoY * Math.Sin(SupportMath.Deg2Rad(har + StaPoint.TranAngle));
-            StaMessage sm = new StaMessage()
+            return new StaMessage()
             {
                 x = (StaPoint.x + dX),
                 y = (StaPoint.y + dY),
                 z = (StaPoint.z + dZ),
                 name = "M"
             };
-            return sm;
         }
         /// <summary>
         /// 通过两个已知点和角度距离反求测站点固定方法，测站方法是前进交会法，目标点的角度是全圆方法0-360度
@@ -1095,19 +1035,14 @@ namespace JALLEREN.UserPageBLL
         public StaMessage getStaPointBy2p(double target1_x, double target1_y, double target1_z, double target1_ha, double target1_va, double target1_sd, double target2_x, double target2_y, double target2_z, double target2_ha, double target2_va, double target2_sd)
         {
             double[] result = new double[2];
-            double sz_z = 0;
+            double stationZ = 0;
             try
             {
-                double defer = target2_ha - target1_ha;
-                if (defer < 0) defer += Math.PI * 2; else if (defer > Math.PI * 2) defer -= Math.PI * 2;
-                double deltaDiff = defer;
-                if (deltaDiff > Math.PI)
-                {
-                    deltaDiff = deltaDiff - Math.PI;
-                }
+                double angleDiff = target2_ha - target1_ha;
+                if (angleDiff < 0) angleDiff += Math.PI * 2; else if (angleDiff > Math.PI * 2) angleDiff -= Math.PI * 2;
                 double a = Math.Sin(target1_va) * target1_sd;
                 double b = Math.Sin(target2_va) * target2_sd;
-                if (defer > Math.PI)
+                if (angleDiff > Math.PI)
                 {
                     linearIntersection_cw(out result, target2_x, target2_y, b, target1_x, target1_y, a);
                 }
@@ -1115,21 +1050,19 @@ namespace JALLEREN.UserPageBLL
                 {
                     linearIntersection_cw(out result, target1_x, target1_y, a, target2_x, target2_y, b);
                 }
-                double zz = target1_z - Math.Cos(target1_va) * target1_sd;
-                double zz1 = target2_z - Math.Cos(target2_va) * target2_sd;
-                sz_z = (zz + zz1) / 2;
+                double z1 = target1_z - Math.Cos(target1_va) * target1_sd;
+                double z2 = target2_z - Math.Cos(target2_va) * target2_sd;
+                stationZ = (z1 + z2) / 2;
             }
             catch { }
 
-            StaMessage sp = new StaMessage()
+            return new StaMessage()
             {
                 x = result[0],
                 y = result[1],
-                z = sz_z,
+                z = stationZ,
                 name = ""
             };
-
-            return sp;
         }
         public void linearIntersection_cw(out double[] coor, double xa, double ya, double da, double xb, double yb, double db)
         {
