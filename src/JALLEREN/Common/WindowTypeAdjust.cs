@@ -23,28 +23,28 @@ namespace JALLEREN.Module
             {
                 if (LP.centerLine_Now.P_cef.Count > 0)//有平曲线数据，才展示平曲线，否则没有平曲线
                 {
-                    TOUModel.MainTreeViewShow Plane_ce = new TOUModel.MainTreeViewShow
+                    TOUModel.MainTreeViewShow planeNode = new TOUModel.MainTreeViewShow
                     {
                         Name = "平曲线",
                         TreeChildren = new List<TOUModel.MainTreeViewShow>(),
                         LButtonType = new List<TOUModel.ButtonType>(),
                     };
-                    Plane_ce.LButtonType.Add(new TOUModel.ButtonType { ButtonName = "查看平曲线", PID = (int)Win_ChildType.中线平曲线控件, GoWhere = "T2T5T" + LP.ID + "T1" });
-                    centerLine.TreeChildren.Add(Plane_ce);
+                    planeNode.LButtonType.Add(new TOUModel.ButtonType { ButtonName = "查看平曲线", PID = (int)Win_ChildType.中线平曲线控件, GoWhere = "T2T5T" + LP.ID + "T1" });
+                    centerLine.TreeChildren.Add(planeNode);
                 }
             }
             if (LP.centerLine_Now != null && LP.centerLine_Now.V_cef != null)
             {
                 if (LP.centerLine_Now.V_cef.Count > 0)
                 {
-                    TOUModel.MainTreeViewShow Vertical_ce = new TOUModel.MainTreeViewShow
+                    TOUModel.MainTreeViewShow verticalNode = new TOUModel.MainTreeViewShow
                     {
                         Name = "竖曲线",
                         TreeChildren = new List<TOUModel.MainTreeViewShow>(),
                         LButtonType = new List<TOUModel.ButtonType>(),
                     };
-                    Vertical_ce.LButtonType.Add(new TOUModel.ButtonType { ButtonName = "查看竖曲线", PID = (int)Win_ChildType.中线平曲线控件, GoWhere = "T2T5T" + LP.ID + "T2" });
-                    centerLine.TreeChildren.Add(Vertical_ce);
+                    verticalNode.LButtonType.Add(new TOUModel.ButtonType { ButtonName = "查看竖曲线", PID = (int)Win_ChildType.中线平曲线控件, GoWhere = "T2T5T" + LP.ID + "T2" });
+                    centerLine.TreeChildren.Add(verticalNode);
                 }
             }
             mainTreeViewShow.TreeChildren.Add(centerLine);
@@ -61,13 +61,13 @@ namespace JALLEREN.Module
             {
                 for (int i = 0; i < LP.PeriodModel.Periods.Count; i++)//每个阶段都有断面库
                 {
-                    TOUModel.MainTreeViewShow pname = new TOUModel.MainTreeViewShow
+                    TOUModel.MainTreeViewShow periodNode = new TOUModel.MainTreeViewShow
                     {
                         Name = LP.PeriodModel.Periods[i].Period_Name,
                         TreeChildren = new List<TOUModel.MainTreeViewShow>(),
                         LButtonType = new List<TOUModel.ButtonType>(),
                     };
-                    pname.LButtonType.Add(new TOUModel.ButtonType
+                    periodNode.LButtonType.Add(new TOUModel.ButtonType
                     {
                         ButtonName = "添加任务",
                         PID = (int)Win_ChildType.任务,
@@ -88,7 +88,7 @@ namespace JALLEREN.Module
                         PID = (int)Win_ChildType.分期链接断面,
                         GoWhere = "T4T3T" + LP.ID + "T" + LP.PeriodModel.Periods[i].ID
                     });
-                    pname.TreeChildren.Add(section);
+                    periodNode.TreeChildren.Add(section);
                     if (ptasks != null)
                     {
 
@@ -118,10 +118,10 @@ namespace JALLEREN.Module
                                 PID = (int)Win_ChildType.删除任务,
                                 GoWhere = "T5T2T" + LP.ID + "T" + LP.PeriodModel.Periods[i].ID + "T" + ptasks[k].Task_ID
                             });
-                            pname.TreeChildren.Add(ptask);
+                            periodNode.TreeChildren.Add(ptask);
                         }
                     }
-                    period.TreeChildren.Add(pname);
+                    period.TreeChildren.Add(periodNode);
                 }
 
             }
@@ -140,9 +140,9 @@ namespace JALLEREN.Module
             mainTreeViewShow.LButtonType.Add(new TOUModel.ButtonType { ButtonName = "添加项目", PID = (int)Win_ChildType.新增项目, GoWhere = "T1T1T0T0T0" });//添加项目
             for (int i = 0; i < lproject.Count; i++)
             {
-                TOUModel.MainTreeViewShow pname = new TOUModel.MainTreeViewShow { Name = lproject[i].Project_Name, TreeChildren = new List<TOUModel.MainTreeViewShow>(), LButtonType = new List<TOUModel.ButtonType>() };
-                pname.LButtonType.Add(new TOUModel.ButtonType { ButtonName = "删除项目", PID = (int)Win_ChildType.删除项目, GoWhere = "T1T2T" + lproject[i].ID });//删除项目
-                pname.LButtonType.Add(new TOUModel.ButtonType { ButtonName = "修改名称", PID = (int)Win_ChildType.修改项目, GoWhere = "T1T3T" + lproject[i].ID });
+                TOUModel.MainTreeViewShow projectNode = new TOUModel.MainTreeViewShow { Name = lproject[i].Project_Name, TreeChildren = new List<TOUModel.MainTreeViewShow>(), LButtonType = new List<TOUModel.ButtonType>() };
+                projectNode.LButtonType.Add(new TOUModel.ButtonType { ButtonName = "删除项目", PID = (int)Win_ChildType.删除项目, GoWhere = "T1T2T" + lproject[i].ID });//删除项目
+                projectNode.LButtonType.Add(new TOUModel.ButtonType { ButtonName = "修改名称", PID = (int)Win_ChildType.修改项目, GoWhere = "T1T3T" + lproject[i].ID });
 
                 #region 中线
                 //中线
@@ -153,29 +153,29 @@ namespace JALLEREN.Module
                 {
                     if (lproject[i].centerLine_Now.P_cef.Count > 0)//有平曲线数据，才展示平曲线，否则没有平曲线
                     {
-                        TOUModel.MainTreeViewShow Plane_ce = new TOUModel.MainTreeViewShow
+                        TOUModel.MainTreeViewShow planeNode = new TOUModel.MainTreeViewShow
                         {
                             Name = "平曲线",
                             TreeChildren = new List<TOUModel.MainTreeViewShow>(),
                             LButtonType = null
                         };
-                        centerLine.TreeChildren.Add(Plane_ce);
+                        centerLine.TreeChildren.Add(planeNode);
                     }
                 }
                 if (lproject[i].centerLine_Now != null && lproject[i].centerLine_Now.V_cef != null)
                 {
                     if (lproject[i].centerLine_Now.V_cef.Count > 0)
                     {
-                        TOUModel.MainTreeViewShow Vertical_ce = new TOUModel.MainTreeViewShow
+                        TOUModel.MainTreeViewShow verticalNode = new TOUModel.MainTreeViewShow
                         {
                             Name = "竖曲线",
                             TreeChildren = new List<TOUModel.MainTreeViewShow>(),
                             LButtonType = null
                         };
-                        centerLine.TreeChildren.Add(Vertical_ce);
+                        centerLine.TreeChildren.Add(verticalNode);
                     }
                 }
-                pname.TreeChildren.Add(centerLine);
+                projectNode.TreeChildren.Add(centerLine);
                 #endregion
 
                 #region 工期阶段
@@ -191,25 +191,25 @@ namespace JALLEREN.Module
                 {
                     for (int j = 0; j < lproject[i].PeriodModel.Periods.Count; j++)//每个阶段都有断面库
                     {
-                        TOUModel.MainTreeViewShow pn = new TOUModel.MainTreeViewShow
+                        TOUModel.MainTreeViewShow periodNode = new TOUModel.MainTreeViewShow
                         {
                             Name = lproject[i].PeriodModel.Periods[j].Period_Name,
                             TreeChildren = new List<TOUModel.MainTreeViewShow>(),
                             LButtonType = new List<TOUModel.ButtonType>(),
                         };
-                        pn.LButtonType.Add(new TOUModel.ButtonType
+                        periodNode.LButtonType.Add(new TOUModel.ButtonType
                         {
                             ButtonName = "修改断面",
                             PID = (int)Win_ChildType.分期链接断面,
                             GoWhere = "T4T3T" + lproject[i].ID + "T" + lproject[i].PeriodModel.Periods[j].ID
                         });
-                        period.TreeChildren.Add(pn);
+                        period.TreeChildren.Add(periodNode);
                     }
 
                 }
-                pname.TreeChildren.Add(period);
+                projectNode.TreeChildren.Add(period);
                 #endregion
-                mainTreeViewShow.TreeChildren.Add(pname);
+                mainTreeViewShow.TreeChildren.Add(projectNode);
             }
         }
 
@@ -232,26 +232,26 @@ namespace JALLEREN.Module
             {
                 if (p.centerLine_Now.P_cef.Count > 0)//有平曲线数据，才展示平曲线，否则没有平曲线
                 {
-                    TOUModel.MainTreeViewShow Plane_ce = new TOUModel.MainTreeViewShow
+                    TOUModel.MainTreeViewShow planeNode = new TOUModel.MainTreeViewShow
                     {
                         Name = "平曲线",
                         TreeChildren = new List<TOUModel.MainTreeViewShow>(),
                         LButtonType = null
                     };
-                    centerLine.TreeChildren.Add(Plane_ce);
+                    centerLine.TreeChildren.Add(planeNode);
                 }
             }
             if (p.centerLine_Now != null && p.centerLine_Now.V_cef != null)
             {
                 if (p.centerLine_Now.V_cef.Count > 0)
                 {
-                    TOUModel.MainTreeViewShow Vertical_ce = new TOUModel.MainTreeViewShow
+                    TOUModel.MainTreeViewShow verticalNode = new TOUModel.MainTreeViewShow
                     {
                         Name = "竖曲线",
                         TreeChildren = new List<TOUModel.MainTreeViewShow>(),
                         LButtonType = null
                     };
-                    centerLine.TreeChildren.Add(Vertical_ce);
+                    centerLine.TreeChildren.Add(verticalNode);
                 }
             }
             mainTree.TreeChildren.Add(centerLine);
@@ -270,19 +270,19 @@ namespace JALLEREN.Module
             {
                 for (int j = 0; j < p.PeriodModel.Periods.Count; j++)//每个阶段都有断面库
                 {
-                    TOUModel.MainTreeViewShow pn = new TOUModel.MainTreeViewShow
+                    TOUModel.MainTreeViewShow periodNode = new TOUModel.MainTreeViewShow
                     {
                         Name = p.PeriodModel.Periods[j].Period_Name,
                         TreeChildren = new List<TOUModel.MainTreeViewShow>(),
                         LButtonType = new List<TOUModel.ButtonType>(),
                     };
-                    pn.LButtonType.Add(new TOUModel.ButtonType
+                    periodNode.LButtonType.Add(new TOUModel.ButtonType
                     {
                         ButtonName = "修改断面",
                         PID = (int)Win_ChildType.分期链接断面,
                         GoWhere = "T4T3T" + p.ID + "T" + p.PeriodModel.Periods[j].ID
                     });
-                    period.TreeChildren.Add(pn);
+                    period.TreeChildren.Add(periodNode);
                 }
 
             }

@@ -53,25 +53,25 @@ namespace JALLEREN.UserPageBLL
                         PublicResource.centerline_unit.V_cef.OrderBy(l => l.Mileage).ToList();
                     for (int i = 0; i < PublicResource.centerline_unit.V_cef.Count; i++)
                     {
-                        var temp = PublicResource.centerline_unit.V_cef[i];
-                        Vertical_ce tre = new Vertical_ce
+                        var saved = PublicResource.centerline_unit.V_cef[i];
+                        Vertical_ce copy = new Vertical_ce
                         {
-                            Mileage = temp.Mileage,
-                            h = temp.h,
-                            K = temp.K,
-                            R = temp.R,
-                            T2 = temp.T2,
-                            T1 = temp.T1,
-                            E = temp.E,
-                            Kind_vce = temp.Kind_vce,
-                            Line_Length = temp.Line_Length,
-                            Slope = temp.Slope
+                            Mileage = saved.Mileage,
+                            h = saved.h,
+                            K = saved.K,
+                            R = saved.R,
+                            T2 = saved.T2,
+                            T1 = saved.T1,
+                            E = saved.E,
+                            Kind_vce = saved.Kind_vce,
+                            Line_Length = saved.Line_Length,
+                            Slope = saved.Slope
                         };
-                        if (tre.K == 1)
-                            tre.Kind_vce = Kind_vce.Ridge;
+                        if (copy.K == 1)
+                            copy.Kind_vce = Kind_vce.Ridge;
                         else
-                            tre.Kind_vce = Kind_vce.Depression;
-                        Vertical_Cefs.Add(tre);
+                            copy.Kind_vce = Kind_vce.Depression;
+                        Vertical_Cefs.Add(copy);
                     }
                 }
             }
@@ -81,8 +81,8 @@ namespace JALLEREN.UserPageBLL
         {
             if (Selection_ve == null)
             {
-                DetermineBox db = new DetermineBox("是否删除所有竖曲线信息");
-                if (db.ShowDialog() == false)
+                DetermineBox box = new DetermineBox("是否删除所有竖曲线信息");
+                if (box.ShowDialog() == false)
                 {
                     RisMessageBoxBroadCastEvent("请选择需要删除的信息!");
                     return;
@@ -281,19 +281,19 @@ namespace JALLEREN.UserPageBLL
             }
         }
 
-        private Kind_vce k = Kind_vce.Depression;
+        private Kind_vce kind_vce = Kind_vce.Depression;
 
         public Kind_vce Kind_vce
         {
             get
             {
-                return k;
+                return kind_vce;
             }
             set
             {
-                if (k == value)
+                if (kind_vce == value)
                     return;
-                k = value;
+                kind_vce = value;
                 RisPropertyChanged("K");
             }
         }

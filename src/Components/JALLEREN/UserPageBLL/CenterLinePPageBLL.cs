@@ -34,24 +34,24 @@ namespace JALLEREN.UserPageBLL
                 if(PublicResource.centerline_unit.P_jdf!=null)
                 {
                     Oplane_Jdf = new ObservableCollection<Plane_jd>();
-                    foreach(Plane_jd p_1 in PublicResource.centerline_unit.P_jdf)
+                    foreach(Plane_jd jd in PublicResource.centerline_unit.P_jdf)
                     {
-                        Plane_jd p_2 = new Plane_jd()
+                        Plane_jd jdCopy = new Plane_jd()
                         {
-                            X = p_1.X,
-                             Y = p_1.Y,
-                              Ls1 = p_1.Ls1,
-                               Ls2 = p_1.Ls2,
-                                T1 = p_1.T1,
-                                 Mileage = p_1.Mileage,
-                                  Name = p_1.Name,
-                                   R = p_1.R,
-                                    R1 = p_1.R1,
-                                     R2 = p_1.R2,
-                                      T2 = p_1.T2,
-                                       a = p_1.a
+                            X = jd.X,
+                             Y = jd.Y,
+                              Ls1 = jd.Ls1,
+                               Ls2 = jd.Ls2,
+                                T1 = jd.T1,
+                                 Mileage = jd.Mileage,
+                                  Name = jd.Name,
+                                   R = jd.R,
+                                    R1 = jd.R1,
+                                     R2 = jd.R2,
+                                      T2 = jd.T2,
+                                       a = jd.a
                         };
-                        Oplane_Jdf.Add(p_2);
+                        Oplane_Jdf.Add(jdCopy);
                     }
                 }
                 if(PublicResource.centerline_unit.P_cef!=null)
@@ -64,7 +64,7 @@ namespace JALLEREN.UserPageBLL
                         {
                             continue;
                         }
-                        Plane_ce_showing _Showing = new Plane_ce_showing()
+                        Plane_ce_showing showing = new Plane_ce_showing()
                         {
                             X = c.X,
                             Y = c.Y,
@@ -84,34 +84,34 @@ namespace JALLEREN.UserPageBLL
                             Center_y = c.Center_y,
                             Name = c.Name
                         };
-                        if(_Showing.Kind == Kind_pc.C)
+                        if(showing.Kind == Kind_pc.C)
                         {
-                            _Showing.Kind_show = Kind_pcs.曲线;
-                            _Showing.R1 = _Showing.R;
-                            _Showing.R2 = _Showing.R;
+                            showing.Kind_show = Kind_pcs.曲线;
+                            showing.R1 = showing.R;
+                            showing.R2 = showing.R;
                         }
-                        else if(_Showing.Kind == Kind_pc.L)
+                        else if(showing.Kind == Kind_pc.L)
                         {
-                            _Showing.Kind_show = Kind_pcs.直线;
-                        }
-                        else
-                        {
-                            _Showing.Kind_show = Kind_pcs.缓和曲线;
-                        }
-                        if(_Showing.l_r ==-1)
-                        {
-                            _Showing.Line_R = Line_R.Left;
+                            showing.Kind_show = Kind_pcs.直线;
                         }
                         else
                         {
-                            _Showing.Line_R = Line_R.Right;
+                            showing.Kind_show = Kind_pcs.缓和曲线;
                         }
-                        double YDufenmiaima = (_Showing.Azimuthan * 180.0 / Math.PI);
+                        if(showing.l_r ==-1)
+                        {
+                            showing.Line_R = Line_R.Left;
+                        }
+                        else
+                        {
+                            showing.Line_R = Line_R.Right;
+                        }
+                        double YDufenmiaima = (showing.Azimuthan * 180.0 / Math.PI);
                         int YzDu = (int)Math.Floor(YDufenmiaima);
                         int Yzfen = (int)Math.Floor((YDufenmiaima - YzDu) * 60);
                         double Yzmiao = (3600.0 * YDufenmiaima) - (3600 * YzDu) - 60 * Yzfen;
-                        _Showing.La1_dufenmiao = YzDu + "°" + Yzfen + "′" + string.Format("{0:N2}", Yzmiao) + "″";
-                        Oplance_ce_Showing.Add(_Showing);
+                        showing.La1_dufenmiao = YzDu + "°" + Yzfen + "′" + string.Format("{0:N2}", Yzmiao) + "″";
+                        Oplance_ce_Showing.Add(showing);
                     }
                 }
             }
@@ -227,7 +227,7 @@ namespace JALLEREN.UserPageBLL
                     ceShow.Kind = Kind_pc.A;
                     ceShow.Kind_show = Kind_pcs.缓和曲线;
                 }
-                if((int)p.l_r == -1)
+                if(p.l_r == L_R.左)
                 {
                     ceShow.l_r = -1;
                     ceShow.Line_R = Line_R.Left;
@@ -533,19 +533,19 @@ namespace JALLEREN.UserPageBLL
             get { return deflection; }
             set { if (deflection != value) { deflection = value; RisPropertyChanged("Deflection"); } }
         }
-        private Kind_pcs kind_Line = Kind_pcs.直线;
+        private Kind_pcs kind_show = Kind_pcs.直线;
 
         public Kind_pcs Kind_show
         {
-            get { return kind_Line; }
-            set { kind_Line = value; RisPropertyChanged("Kind_show"); }
+            get { return kind_show; }
+            set { kind_show = value; RisPropertyChanged("Kind_show"); }
         }
-        private List<Kind_pcs> lkl = new List<Kind_pcs>();
+        private List<Kind_pcs> lineType_Ds = new List<Kind_pcs>();
 
         public List<Kind_pcs> LineType_Ds
         {
-            get { return lkl; }
-            set { lkl = value; RisPropertyChanged("LineType_Ds"); }
+            get { return lineType_Ds; }
+            set { lineType_Ds = value; RisPropertyChanged("LineType_Ds"); }
         }
         private double start_x1 = 0;
 

@@ -17,9 +17,7 @@ namespace JALLEREN.Module
         /// <returns>一个完整的水平参数列表</returns>
         public static List<Math_House.Plane_ce> Plane_ce_generate(List<Math_House.Plane_ce> plce)
         {
-            List<Math_House.Plane_ce> Plane_ce_list = new List<Math_House.Plane_ce>();
-
-            Plane_ce_list = plce;
+            List<Math_House.Plane_ce> Plane_ce_list = plce;
 
             #region 逻辑补充
             if (plce.Count > 0)
@@ -48,8 +46,7 @@ namespace JALLEREN.Module
 
                 Plane_ce_list.Add(Pce_last);
                 //按照里程排序
-                var lst_temp = Plane_ce_list.OrderBy(p => p.Mileage).ToList();
-                return lst_temp;
+                return Plane_ce_list.OrderBy(p => p.Mileage).ToList();
             }
             return Plane_ce_list;
             #endregion
@@ -69,7 +66,7 @@ namespace JALLEREN.Module
             {
                 //线长为零的，是无效数据，不添加
                 if (a.start_x == a.end_x && a.start_y == a.end_y) continue;
-                Plane_CE hh = new Plane_CE
+                Plane_CE ce = new Plane_CE
                 {
                     Mileage = a.Mileage,
                     start_x = a.start_x,
@@ -85,66 +82,66 @@ namespace JALLEREN.Module
                     dirStart = a.dirStart
                 };
                 //根号算的距离和用td2算的不相等，前者大于后者，把前者赋值给线长后连线会错位
-                double directionDiffer = hh.dirEnd - hh.dirStart;
+                double directionDiffer = ce.dirEnd - ce.dirStart;
                 if (double.IsPositiveInfinity(a.radiusStart))//s = end;
                 {
-                    hh.LineType = Kind_pcs.缓和曲线;
+                    ce.LineType = Kind_pcs.缓和曲线;
                     if (directionDiffer > 0 && directionDiffer < Math.PI || directionDiffer < -Math.PI)//右
                     {
-                        hh.l_r = L_R.右;
+                        ce.l_r = L_R.右;
                     }
                     else//左
                     {
-                        hh.l_r = L_R.左;
+                        ce.l_r = L_R.左;
                     }
                 }
                 else if (double.IsPositiveInfinity(a.radiusEnd))//end = s
                 {
-                    hh.LineType = Kind_pcs.缓和曲线;
+                    ce.LineType = Kind_pcs.缓和曲线;
                     if (directionDiffer > 0 && directionDiffer < Math.PI || directionDiffer < -Math.PI)//右
                     {
-                        hh.l_r = L_R.右;
+                        ce.l_r = L_R.右;
                     }
                     else//左
                     {
-                        hh.l_r = L_R.左;
+                        ce.l_r = L_R.左;
                     }
                 }
                 else if (a.radiusStart > 0)
                 {
-                    hh.LineType = Kind_pcs.一般圆曲线;
+                    ce.LineType = Kind_pcs.一般圆曲线;
                     //左右
                     //DirToCenter1方向角
                     var dirToCircle1 = Math.Atan2(a.circle_y - a.start_y, a.circle_x - a.start_x);
                     if (dirToCircle1 < 0)
                         dirToCircle1 = 2 * Math.PI + dirToCircle1;
                     //切点的方向角 减去 切点1得方向角 小于π 则是左偏 大于π 则是右偏
-                    var dirDiffer = dirToCircle1 - hh.dirStart;
+                    var dirDiffer = dirToCircle1 - ce.dirStart;
                     if (dirDiffer < 0)
                         dirDiffer += 2 * Math.PI;
                     if (dirDiffer < Math.PI)//右
                     {
-                        hh.l_r = L_R.右;
+                        ce.l_r = L_R.右;
                     }
                     else
                     {
-                        hh.l_r = L_R.左;
+                        ce.l_r = L_R.左;
                     }
-                    if (hh.l_r == L_R.左) directionDiffer = -directionDiffer;//左偏方向角减小
+                    if (ce.l_r == L_R.左) directionDiffer = -directionDiffer;//左偏方向角减小
                     if (directionDiffer < 0)
                     {
                         directionDiffer += 2 * Math.PI;
                     }
-                    hh.length = hh.radiusStart * directionDiffer;//一展开就是长度(计算方法同逻辑)
+                    ce.length = ce.radiusStart * directionDiffer;//一展开就是长度(计算方法同逻辑)
                 }
                 else
                 {
-                    hh.LineType = Kind_pcs.直线;
-                    hh.radiusStart = 0;
-                    hh.radiusEnd = 0;
-                    hh.length = Math.Sqrt((hh.end_x - hh.start_x) * (hh.end_x - hh.start_x) + (hh.end_y - hh.start_y) * (hh.end_y - hh.start_y));//根号计算的长度和td2计算的长度不同，大于后者
+                    ce.LineType = Kind_pcs.直线;
+                    ce.radiusStart = 0;
+                    ce.radiusEnd = 0;
+                    ce.length = Math.Sqrt((ce.end_x - ce.start_x) * (ce.end_x - ce.start_x) + (ce.end_y - ce.start_y) * (ce.end_y - ce.start_y));//根号计算的长度和td2计算的长度不同，大于后者
                 }
-                p_ce.Add(hh);
+                p_ce.Add(ce);
             }
             p_ce = p_ce.OrderBy(l => l.Mileage).ToList();
             //end从下一条线的起点开始
@@ -156,8 +153,7 @@ namespace JALLEREN.Module
                     p_ce[i - 1].end_y = p_ce[i].start_y;
                 }
             }
-            List<Plane_CE> hh_cl = p_ce;
-            return hh_cl;
+            return p_ce;
         }
 
         /// <summary>
@@ -173,9 +169,7 @@ namespace JALLEREN.Module
                 //如果线长和坡度全是零就放弃，是无效数据，不用添加
                 if(a.Line_Length == 0 && a.Slope == 0) continue;
                 a.Slope = 0;
-                Math_House.Vertical_ce v_line = new Math_House.Vertical_ce();
-                v_line = a;
-                v_ce.Add(v_line);
+                v_ce.Add(a);
             }
 
             return v_ce;
@@ -215,10 +209,9 @@ namespace JALLEREN.Module
             {
                 if (vce[i].T1 == 0 && vce[i].R > 0)
                 {
-                    double Uh;
-                    Uh = Math.Abs(vce[i + 1].Slope - vce[i].Slope) / 100;
+                    double gradeDiff = Math.Abs(vce[i + 1].Slope - vce[i].Slope) / 100;
 
-                    vce[i].T1 = vce[i].R * Uh / 2;
+                    vce[i].T1 = vce[i].R * gradeDiff / 2;
                 }
             }
             for (int i = 0; i < vce.Count; i++)

@@ -176,9 +176,7 @@ namespace JALLEREN.Module
             }
             double miu = (int)Math.Round(mi, 6) / xiaoshuEr;
 
-            string mileagStr = head + qianmi + "+" + miu.ToString("000" + (decimal_places > 0 ? "." + new string('0', decimal_places) : ""));
-
-            return mileagStr;
+            return head + qianmi + "+" + miu.ToString("000" + (decimal_places > 0 ? "." + new string('0', decimal_places) : ""));
         }
         #endregion
     }
