@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using TOUModel;
 using System.Windows;
-using TOUModel;
 using Math_House;
 using JALLEREN.Tool;
 
@@ -269,7 +268,6 @@ namespace JALLEREN.Module
                 PublicResource.task_now1.DataMessage.ymin = Hmin / MScale1;
                 PublicResource.task_now1.DataMessage.ymax = Hmax / MScale1;
 
-                double prange = 0;
                 for (int i = 0; i < w; i++)
                 {
                     for (int j = 0; j < h; j++)
@@ -277,8 +275,6 @@ namespace JALLEREN.Module
                         if (Map1_N[i, j] == Map2_N[i, j] && Map1_N[i, j] > 0)
                         {
                             this.ComparePhoto[i, j] = (float)((Map1_Ds[i, j] - Map2_Ds[i, j]) / MScale2);
-                            if (Math.Abs(ComparePhoto[i, j]) > prange)
-                                prange = Math.Abs(ComparePhoto[i, j]);
                         }
                         else
                         {
@@ -310,19 +306,18 @@ namespace JALLEREN.Module
             lpp = new List<Point_Pair>();
             lpp_all = new List<Point_Pair>();
 
-            int X_now = (int)Math.Round(m * MScale1 - Hmin);
-            int Yzhengfu = 0;
+            int Hnow = (int)Math.Round(m * MScale1 - Hmin);
             for (int W_Now = 0; W_Now < Wmax - Wmin + 1; W_Now++)
             {
 
-                if (Map1_N[W_Now, X_now] > 0)
+                if (Map1_N[W_Now, Hnow] > 0)
                 {
-                    Point_Pair pp1 = new Point_Pair { X1 = Map1_Xs[W_Now, X_now] / MScale2, X2 = 0, Y1 = Map1_Ys[W_Now, X_now] / MScale2, Y2 = 0 };
+                    Point_Pair pp1 = new Point_Pair { X1 = Map1_Xs[W_Now, Hnow] / MScale2, X2 = 0, Y1 = Map1_Ys[W_Now, Hnow] / MScale2, Y2 = 0 };
                     lpp_all.Add(pp1);
                 }
-                if (Map2_N[W_Now, X_now] > 0)
+                if (Map2_N[W_Now, Hnow] > 0)
                 {
-                    Point_Pair pp2 = new Point_Pair { X1 = 0, X2 = Map2_Xs[W_Now, X_now] / MScale2, Y1 = 0, Y2 = Map2_Ys[W_Now, X_now] / MScale2 };
+                    Point_Pair pp2 = new Point_Pair { X1 = 0, X2 = Map2_Xs[W_Now, Hnow] / MScale2, Y1 = 0, Y2 = Map2_Ys[W_Now, Hnow] / MScale2 };
                     lpp_all.Add(pp2);
                 }
              
@@ -331,24 +326,23 @@ namespace JALLEREN.Module
             double Focus_cx = su.Ds.Focus_X;
             double Focus_cy = su.Ds.Focus_Y;
 
-            List<Tunnel_point> Ltp = new List<Tunnel_point>();
             double[] S_Now = new double[Wmax - Wmin + 1];
             double[] Sr1 = new double[Wmax - Wmin+1];
             double[] Sr2 = new double[Wmax - Wmin + 1];
             for (int W_Now = 0; W_Now < Wmax - Wmin+1; W_Now++)
             {
-                if (Map1_N[W_Now, X_now] > 0)
+                if (Map1_N[W_Now, Hnow] > 0)
                 {
-                    double D_2Now = (Map1_Ys[W_Now, X_now] / MScale2 - Focus_cy) * (Map1_Ys[W_Now, X_now] / MScale2 - Focus_cy) + (Map1_Xs[W_Now, X_now] / MScale2 - Focus_cx) * (Map1_Xs[W_Now, X_now] / MScale2 - Focus_cx);
+                    double D_2Now = (Map1_Ys[W_Now, Hnow] / MScale2 - Focus_cy) * (Map1_Ys[W_Now, Hnow] / MScale2 - Focus_cy) + (Map1_Xs[W_Now, Hnow] / MScale2 - Focus_cx) * (Map1_Xs[W_Now, Hnow] / MScale2 - Focus_cx);
 
                     if (Sr1[W_Now] < D_2Now)
                         Sr1[W_Now] = D_2Now;
 
 
                 }
-                if (Map2_N[W_Now, X_now] > 0)
+                if (Map2_N[W_Now, Hnow] > 0)
                 {
-                    double D_2Now = (Map2_Ys[W_Now, X_now]/ MScale2 - Focus_cy) * (Map2_Ys[W_Now, X_now] / MScale2 - Focus_cy) + (Map2_Xs[W_Now, X_now] / MScale2 - Focus_cx) * (Map2_Xs[W_Now, X_now] / MScale2 - Focus_cx);
+                    double D_2Now = (Map2_Ys[W_Now, Hnow]/ MScale2 - Focus_cy) * (Map2_Ys[W_Now, Hnow] / MScale2 - Focus_cy) + (Map2_Xs[W_Now, Hnow] / MScale2 - Focus_cx) * (Map2_Xs[W_Now, Hnow] / MScale2 - Focus_cx);
                     if (Sr2[W_Now] < D_2Now)
                         Sr2[W_Now] = D_2Now;
                 }
@@ -360,11 +354,10 @@ namespace JALLEREN.Module
                 {
                     if (Sr1[W_Now] == 0 || Sr2[W_Now] == 0)
                         continue;
-                    double BBa = Math.Sqrt((Sr2[W_Now] / Sr1[W_Now]));
                     S_Now[W_Now] = S_Now[W_Now] + 1;
                     if (W_Now % 20 == 0)
                     {
-                        Point_Pair pp = new Point_Pair { X1 = Map1_Xs[W_Now, X_now] / MScale2, Y1 = Map1_Ys[W_Now, X_now] / MScale2, X2 = Map2_Xs[W_Now, X_now] / MScale2, Y2 = Map2_Ys[W_Now, X_now] / MScale2, ds = -Math.Sqrt(Sr2[W_Now]) + Math.Sqrt(Sr1[W_Now]) };
+                        Point_Pair pp = new Point_Pair { X1 = Map1_Xs[W_Now, Hnow] / MScale2, Y1 = Map1_Ys[W_Now, Hnow] / MScale2, X2 = Map2_Xs[W_Now, Hnow] / MScale2, Y2 = Map2_Ys[W_Now, Hnow] / MScale2, ds = -Math.Sqrt(Sr2[W_Now]) + Math.Sqrt(Sr1[W_Now]) };
                         lpp.Add(pp);
                     }
                 }

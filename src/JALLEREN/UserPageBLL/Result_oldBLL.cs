@@ -79,24 +79,24 @@ namespace JALLEREN.UserPageBLL
         /// <summary>
         /// 断面面积(内侧)
         /// </summary>
-        public double InArea { get { return inArea; } set { string str = string.Format("{0:N3}", value); inArea = Convert.ToDouble(str); RisPropertyChanged("InArea"); } }
+        public double InArea { get { return inArea; } set { inArea = Convert.ToDouble(string.Format("{0:N3}", value)); RisPropertyChanged("InArea"); } }
         /// <summary>
         /// 断面面积(外侧)
         /// </summary>
-        public double OutArea { get { return outArea; } set { string str = string.Format("{0:N3}", value); outArea = Convert.ToDouble(str); RisPropertyChanged("OutArea"); } }
+        public double OutArea { get { return outArea; } set { outArea = Convert.ToDouble(string.Format("{0:N3}", value)); RisPropertyChanged("OutArea"); } }
         /// <summary>
         /// 断面面积（设计）
         /// </summary>
-        public double DesignArea { get { return designArea; } set { string str = string.Format("{0:N3}", value); designArea = Convert.ToDouble(str); RisPropertyChanged("DesignArea"); } }
-        public double S { get { return s; } set { string str = string.Format("{0:N3}", value); s = Convert.ToDouble(str); RisPropertyChanged("S"); } }
+        public double DesignArea { get { return designArea; } set { designArea = Convert.ToDouble(string.Format("{0:N3}", value)); RisPropertyChanged("DesignArea"); } }
+        public double S { get { return s; } set { s = Convert.ToDouble(string.Format("{0:N3}", value)); RisPropertyChanged("S"); } }
         /// <summary>
         /// 实测面积周长
         /// </summary>
-        public double Perimeter_Real { get { return perimeter_Real; } set { string str = string.Format("{0:N3}", value); perimeter_Real = Convert.ToDouble(str); RisPropertyChanged("Perimeter_Real"); } }
+        public double Perimeter_Real { get { return perimeter_Real; } set { perimeter_Real = Convert.ToDouble(string.Format("{0:N3}", value)); RisPropertyChanged("Perimeter_Real"); } }
         /// <summary>
         /// 设计面积周长
         /// </summary>
-        public double Perimeter_Design { get { return perimeter_Design; } set { string str = string.Format("{0:N3}", value); perimeter_Design = Convert.ToDouble(str); RisPropertyChanged("Perimeter_Design"); } }
+        public double Perimeter_Design { get { return perimeter_Design; } set { perimeter_Design = Convert.ToDouble(string.Format("{0:N3}", value)); RisPropertyChanged("Perimeter_Design"); } }
 
         public double TextValue { get { return textvalue; }set { if (value != textvalue) { textvalue = value; RisPropertyChanged("TextValue"); } } }
         public string TextStr { get { return textstr; } set { if (textstr != value) { textstr = value; RisPropertyChanged("TextStr"); } } }

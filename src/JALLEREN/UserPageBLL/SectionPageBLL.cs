@@ -120,21 +120,18 @@ namespace JALLEREN.UserPageBLL
         {
             try
             {
-                Kind_se ds1 = Kind_se.结束点;
-                Kind_se ds2 = Kind_se.中间点;
-                Kind_se ds3 = Kind_se.开始点;
-                Type_Ds.Add(ds1);
-                Type_Ds.Add(ds2);
-                Type_Ds.Add(ds3);
+                Type_Ds.Add(Kind_se.结束点);
+                Type_Ds.Add(Kind_se.中间点);
+                Type_Ds.Add(Kind_se.开始点);
                 if (LSEU != null)
                 {
-                    List<Section_element> OG_SelementT = LSEU.Sec_elementes;//将检偏线导入编辑列表
-                    if (OG_SelementT != null)
+                    List<Section_element> elements = LSEU.Sec_elementes;//将检偏线导入编辑列表
+                    if (elements != null)
                     {
                         OSecEle = new ObservableCollection<Section_element>();
-                        for (int i = 0; i < OG_SelementT.Count; i++)
+                        for (int i = 0; i < elements.Count; i++)
                         {
-                            Section_element l = OG_SelementT[i];
+                            Section_element l = elements[i];
                             Section_element sec = new Section_element()
                             {
                                 R = l.R,
@@ -159,21 +156,18 @@ namespace JALLEREN.UserPageBLL
         {
             try
             {
-                Kind_se ds1 = Kind_se.结束点;
-                Kind_se ds2 = Kind_se.中间点;
-                Kind_se ds3 = Kind_se.开始点;
-                Type_Ds.Add(ds1);
-                Type_Ds.Add(ds2);
-                Type_Ds.Add(ds3);
+                Type_Ds.Add(Kind_se.结束点);
+                Type_Ds.Add(Kind_se.中间点);
+                Type_Ds.Add(Kind_se.开始点);
                 if (LSEU != null)
                 {
-                    List<Section_element> OG_SelementT = LSEU.Sec_elementes;//将检偏线导入编辑列表
-                    if (OG_SelementT != null)
+                    List<Section_element> elements = LSEU.Sec_elementes;//将检偏线导入编辑列表
+                    if (elements != null)
                     {
                         OSecEle = new ObservableCollection<Section_element>();
-                        for (int i = 0; i < OG_SelementT.Count; i++)
+                        for (int i = 0; i < elements.Count; i++)
                         {
-                            Section_element l = OG_SelementT[i];
+                            Section_element l = elements[i];
                             Section_element sec = new Section_element()
                             {
                                 R = l.R,
@@ -190,16 +184,16 @@ namespace JALLEREN.UserPageBLL
                     if (Lstr != null)
                     {
                         Osec = new ObservableCollection<string>();
-                        int num = 0;
+                        int currentIndex = 0;
                         for (int i = 0; i < Lstr.Count; i++)
                         {
                             Osec.Add(Lstr[i]);
                             if (Lstr[i] == LSEU.Section_Name)
                             {
-                                num = i;
+                                currentIndex = i;
                             }
                         }
-                        NowSecName = Osec[num];
+                        NowSecName = Osec[currentIndex];
                     }
                 }
             }
@@ -233,10 +227,10 @@ namespace JALLEREN.UserPageBLL
 
         public void Update(string secName)
         {
-            Section_Unit tsS = PublicResource.WorldClass.section_set.Find(l => l.Section_Name == secName);
-            if (tsS != null)
+            Section_Unit unit = PublicResource.WorldClass.section_set.Find(l => l.Section_Name == secName);
+            if (unit != null)
             {
-                List<Section_element> L = tsS.Sec_elementes;
+                List<Section_element> L = unit.Sec_elementes;
                 OSecEle = new ObservableCollection<Section_element>();
                 for (int j = 0; j < L.Count; j++)
                 {
@@ -275,7 +269,7 @@ namespace JALLEREN.UserPageBLL
             }
         }
 
-        public void Updata(Section_Unit LSEU, List<Section_Unit> Lstr)
+        public void Updata(Section_Unit LSEU, List<Section_Unit> units)
         {
             List<Section_element> l = LSEU.Sec_elementes;
             OSecEle = new ObservableCollection<Section_element>();
@@ -293,19 +287,19 @@ namespace JALLEREN.UserPageBLL
                 };
                 OSecEle.Add(sec);
             }
-            if (Lstr != null)
+            if (units != null)
             {
                 Osec = new ObservableCollection<string>();
-                int num = 0;
-                for (int i = 0; i < Lstr.Count; i++)
+                int currentIndex = 0;
+                for (int i = 0; i < units.Count; i++)
                 {
-                    Osec.Add(Lstr[i].Section_Name);
-                    if (Lstr[i].Section_Name == LSEU.Section_Name)
+                    Osec.Add(units[i].Section_Name);
+                    if (units[i].Section_Name == LSEU.Section_Name)
                     {
-                        num = i;
+                        currentIndex = i;
                     }
                 }
-                NowSecName = Osec[num];
+                NowSecName = Osec[currentIndex];
             }
             else
             {

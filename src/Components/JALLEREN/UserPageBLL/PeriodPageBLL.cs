@@ -23,8 +23,7 @@ namespace JALLEREN.UserPageBLL
                 PeriodModel = PublicResource.WorldClass.Period_Models;
                 for (int i = 0; i < PublicResource.WorldClass.Period_Models.Count; i++)
                 {
-                    string Name = PeriodModel[i].Model_Name;
-                    Model_Ds.Add(Name);
+                    Model_Ds.Add(PeriodModel[i].Model_Name);
                 }
             }
         }
@@ -78,8 +77,7 @@ namespace JALLEREN.UserPageBLL
             OSecSet = new ObservableCollection<SectionSet_Unit>();
             for (int i = 0; i < SecSet_now.Count; i++)
             {
-                SectionSet_Unit su = SecSet_now[i];
-                OSecSet.Add(su);
+                OSecSet.Add(SecSet_now[i]);
             }
         }
         public void IniSection(out List<string> LSec)
@@ -87,8 +85,7 @@ namespace JALLEREN.UserPageBLL
             LSec = new List<string>();
             for (int i = 0; i < PublicResource.WorldClass.section_set.Count; i++)
             {
-                string str = PublicResource.WorldClass.section_set[i].Section_Name;
-                LSec.Add(str);
+                LSec.Add(PublicResource.WorldClass.section_set[i].Section_Name);
             }
         }
         private ObservableCollection<string> sec_ds  = new ObservableCollection<string>();
@@ -103,8 +100,7 @@ namespace JALLEREN.UserPageBLL
             Sec_Ds = new ObservableCollection<string>();
             for (int i = 0; i < PublicResource.WorldClass.section_set.Count; i++)
             {
-                string str = PublicResource.WorldClass.section_set[i].Section_Name;
-                Sec_Ds.Add(str);
+                Sec_Ds.Add(PublicResource.WorldClass.section_set[i].Section_Name);
             }
         }
         #region 属性&&变量

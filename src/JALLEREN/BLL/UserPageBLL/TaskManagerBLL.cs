@@ -75,16 +75,16 @@ namespace JALLEREN.UserPageBLL
             }
         }
 
-        private ObservableCollection<TaskManagerShow> LPTask = new ObservableCollection<TaskManagerShow>();
+        private ObservableCollection<TaskManagerShow> otm = new ObservableCollection<TaskManagerShow>();
         public ObservableCollection<TaskManagerShow> OTM
         {
             get
             {
-                return LPTask;
+                return otm;
             }
             set
             {
-                LPTask = value;
+                otm = value;
                 RisPropertyChanged("OTM");
             }
         }

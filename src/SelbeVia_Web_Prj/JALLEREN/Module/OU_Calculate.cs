@@ -108,33 +108,33 @@ namespace JALLEREN.Module
             SPS = new List<SectionReport>();
             List<List<OU_point>> lpss = new List<List<OU_point>>();
             var ms1 = new List<double>();
-            int index = 0;
+            int sectionCount = 0;
 
             //划分断面数据
             while ((m - m1) * (m - m2) <= 0)
             {
                 ms1.Add(m);
                 lpss.Add(new List<OU_point>());
-                index++;
-                m = m1 + index * ms;
+                sectionCount++;
+                m = m1 + sectionCount * ms;
             }
 
             for (int i = 0; i < n; i++)
             {
                 if (NT_ps.Ys[i] < h0)
                     continue;//弃用
-                for (int j = 0; j < index; j++)
+                for (int j = 0; j < sectionCount; j++)
                 {
 
                     if (Math.Abs(NT_ps.Mileage[i] - ms1[j])<0.01)
                     {
-                        lpss[j].Add(new OU_point() { Xs =(float) NT_ps.Xs[i],Ys= (float)NT_ps.Ys[i], Mileage = NT_ps.Mileage[i] ,xe=(float) NT_ps.xe[i], ds = (float)NT_ps.ds[i]});
+                        lpss[j].Add(new OU_point() { Xs = NT_ps.Xs[i], Ys = NT_ps.Ys[i], Mileage = NT_ps.Mileage[i], xe = NT_ps.xe[i], ds = NT_ps.ds[i] });
                         break;
                     }
                 }
             }
 
-            for (int k = 0; k < index; k++)
+            for (int k = 0; k < sectionCount; k++)
             {
                 //完成断面数据获取
                 m = ms1[k];
@@ -161,8 +161,7 @@ namespace JALLEREN.Module
                 string faceSavePath = savePath + "//里程：" + m.ToString()+".tiff";//断面图片地址
                 tp_all = tp_all.FindAll(l => l.Y1 > h0+0.001 & l.Y2 > h0+0.001).ToList();
                 tp_all1 = tp_all1.FindAll(l => l.Y1 > h0 + 0.001 & l.Y2 > h0 + 0.001).ToList();
-                string strs = SupportMath.ToMileageStr(m, 3, "K");
-                DP.GetSection_ForAll(tp_all, tp_all1, SU.Sec_elementes, faceSavePath, strs);
+                DP.GetSection_ForAll(tp_all, tp_all1, SU.Sec_elementes, faceSavePath, SupportMath.ToMileageStr(m, 3, "K"));
 
 
 
@@ -233,9 +232,8 @@ namespace JALLEREN.Module
             var ms1 = new List<double>();
 
             int start = 0;
-            int index = 0;
+            int sectionCount = 0;
             //划分断面数据
-            index = 0;
 
             for (int i = 0; i < rowCount; i++)
             {
@@ -245,24 +243,23 @@ namespace JALLEREN.Module
                     m = m2;
                 ms1.Add(m);
                 lpSec.Add(new List<OU_point>());
-                index++;
+                sectionCount++;
             }
             for (int i = 0; i < n; i++)
             {
                 if (NT_ps.Ys[i] < h0)
                     continue;//弃用
-                for (int j = start; j < index; j++)
+                for (int j = start; j < sectionCount; j++)
                 {
                     if (Math.Abs(NT_ps.Mileage[i] - ms1[j])<0.005)
                     {
-                        lpSec[j].Add(new OU_point() { Xs = (float)NT_ps.Xs[i], Ys = (float)NT_ps.Ys[i], Mileage = NT_ps.Mileage[i], xe = (float)NT_ps.xe[i], ds = (float)NT_ps.ds[i] });
+                        lpSec[j].Add(new OU_point() { Xs = NT_ps.Xs[i], Ys = NT_ps.Ys[i], Mileage = NT_ps.Mileage[i], xe = NT_ps.xe[i], ds = NT_ps.ds[i] });
                         break;
                     }
                 }
             }
 
             //完成断面数据获取
-            DrawPhoto DP = new DrawPhoto();
             for (int k = 0; k < rowCount; k++)
             {
                 m = ms1[k + start];
@@ -371,34 +368,33 @@ namespace JALLEREN.Module
         {
             tp = new List<Point_Pair>();
             tps = new List<Tunnel_point>();
-            List<OU_point> lp = new List<OU_point>();
-            lp = lp1.OrderBy(l => l.xe).ToList();
+            List<OU_point> lp = lp1.OrderBy(l => l.xe).ToList();
 
             if (lp.Count < 10)
                 return false;
             double x0 = SU.Ds.Focus_X, y0 = SU.Ds.Focus_Y;
-            int num = 80;
-            var ds = new double[num];
+            int dsNum = 80;
+            var taken = new double[dsNum];
             foreach (var item in lp)
             {
                 //计算幅角
                 var angle = Math.Atan2(item.Ys - y0, item.Xs - x0) * 180 / Math.PI;
                 if (angle < 0)
                     angle += 360;
-                if (Math.Abs(angle - Math.Round(angle * 360 / num) * num / 360) < 0.1)
+                if (Math.Abs(angle - Math.Round(angle * 360 / dsNum) * dsNum / 360) < 0.1)
                 {
                     //根据幅角计算索引
-                    var index = (int)Math.Round((angle * num / 360));
-                    if (index > num - 1)
+                    var index = (int)Math.Round((angle * dsNum / 360));
+                    if (index > dsNum - 1)
                     {
                         continue;
 
                     }
-                    if (ds[index] == 1)
+                    if (taken[index] == 1)
                     {
                         continue;
                     }
-                    ds[index] = 1;
+                    taken[index] = 1;
                     var tp1 = new Tunnel_point() { Xs = item.Xs, Ys = item.Ys, ds = item.ds, xe = item.xe, Mileage = item.Mileage, Color = index };
                     tps.Add(tp1);
                 }
@@ -440,11 +436,11 @@ namespace JALLEREN.Module
                     continue;
                 if (lpys[i] < h0)
                     continue;
-                lp.Add(new Tunnel_point() { Xs = lpxs[i], Ys = lpys[i], xe = lph[i], Mileage = (double)lpmileage[i], ds = lpds[i] });
+                lp.Add(new Tunnel_point() { Xs = lpxs[i], Ys = lpys[i], xe = lph[i], Mileage = lpmileage[i], ds = lpds[i] });
 
                 if (lpmileage[i] < m - dm || lpmileage[i] > m + dm)
                     continue;
-                lp2.Add(new Tunnel_point() { Xs = lpxs[i], Ys = lpys[i], xe = lph[i], Mileage = (double)lpmileage[i], ds = lpds[i] });
+                lp2.Add(new Tunnel_point() { Xs = lpxs[i], Ys = lpys[i], xe = lph[i], Mileage = lpmileage[i], ds = lpds[i] });
 
             }
             
@@ -476,7 +472,7 @@ namespace JALLEREN.Module
                 return false;
             List<Tunnel_point> tps3 = new List<Tunnel_point>();
             double x0 = SU.Ds.Focus_X, y0 = SU.Ds.Focus_Y;
-            var ds = new double[dsNum];
+            var taken = new double[dsNum];
             foreach (var item in lp2)
             {
                 //计算幅角
@@ -492,11 +488,11 @@ namespace JALLEREN.Module
                         continue;
 
                     }
-                    if (ds[index] == 1)
+                    if (taken[index] == 1)
                     {
                         continue;
                     }
-                    ds[index] = 1;
+                    taken[index] = 1;
                     var tp00 = new Tunnel_point() { Xs = item.Xs, Ys = item.Ys, ds = item.ds, xe = item.xe, Mileage = item.Mileage, Color = index };
                     tps3.Add(tp00);
                 }
@@ -547,7 +543,6 @@ namespace JALLEREN.Module
             tp1 = new List<Tunnel_point>();
 
 
-            List<Tunnel_point> tps3 = new List<Tunnel_point>();
             double x0 = SU.Ds.Focus_X, y0 = SU.Ds.Focus_Y;
             tps = GetSec_ShowDs(dsNum, lp2, x0, y0);
 
@@ -560,7 +555,7 @@ namespace JALLEREN.Module
         public List<Point_Pair> GetSec_ShowDs(int dsNum,List<OU_point> lp,double x0,double y0)
         {
             List<Tunnel_point> tps3 = new List<Tunnel_point>();
-            var ds = new double[dsNum];
+            var taken = new double[dsNum];
             foreach (var item in lp)
             {
                 //计算幅角
@@ -576,19 +571,17 @@ namespace JALLEREN.Module
                         continue;
 
                     }
-                    if (ds[index] == 1)
+                    if (taken[index] == 1)
                     {
                         continue;
                     }
-                    ds[index] = 1;
+                    taken[index] = 1;
                     var tp00 = new Tunnel_point() { Xs = item.Xs, Ys = item.Ys, ds = item.ds, xe = item.xe, Mileage = item.Mileage, Color = index };
                     tps3.Add(tp00);
                 }
 
             }
-            List<Point_Pair> tps = Section_calculation.Get_Ls1(SU.Ds, tps3);
-
-            return tps;
+            return Section_calculation.Get_Ls1(SU.Ds, tps3);
         }
 
         public void GetSec_AllShowPoint(List<OU_point> lp, double x0, double y0,out List<Tunnel_point> tp ,out List<Point_Pair> tp_all )
