@@ -38,10 +38,10 @@ namespace JALLEREN.WindowPageBLL
 				}
 			}
 		}
-		public void Ini(List<ControlPoint> lcpy)
+		public void Ini(List<ControlPoint> controlPoints)
 		{
 			Cir_Coordes = new ObservableCollection<ControlPoint>();
-			foreach (var item in lcpy)
+			foreach (var item in controlPoints)
 			{
 				Cir_Coordes.Add(item);
 			}

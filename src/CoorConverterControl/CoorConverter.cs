@@ -14,7 +14,7 @@ namespace JALLEREN.Module
         public string CheckCircle(out List<convert_point> lc, List<Point_xyz> lc1, List<Point_xyz> lc2, double acc = 0.01)
         {
             lc = new List<convert_point>();
-            List<Circle_match> Matchs = new List<Circle_match>();
+            List<Circle_match> allMatchs = new List<Circle_match>();
             List<Circle_match> Dist1 = new List<Circle_match>();
             List<Circle_match> Dist2 = new List<Circle_match>();
             for (int i = 0; i < lc1.Count - 1; i++)
@@ -45,15 +45,15 @@ namespace JALLEREN.Module
                         match.score = 2;
                     else if (match.d < acc * 10)
                         match.score = 1;
-                    Matchs.Add(match);
+                    allMatchs.Add(match);
 
                 }
             }
-            Matchs = Matchs.OrderBy(l => l.d).ToList();
-            List<Circle_match> effective_matchs = Matchs.FindAll(l => l.score == 2).ToList();
+            allMatchs = allMatchs.OrderBy(l => l.d).ToList();
+            List<Circle_match> effective_matchs = allMatchs.FindAll(l => l.score == 2).ToList();
 
             #region   在acc 等级下的有效匹配点数
-            effective_matchs = Matchs.FindAll(l => l.score > 0).ToList();
+            effective_matchs = allMatchs.FindAll(l => l.score > 0).ToList();
             #endregion
 
 
@@ -145,16 +145,16 @@ namespace JALLEREN.Module
                         matchs2.Add(matchs[0]);
                         for (int j = 1; j < matchs.Count; j++)
                         {
-                            bool in_ = true;
+                            bool isNew = true;
                             for (int k = 0; k < matchs2.Count; k++)
                             {
                                 if (matchs[j].i1 == matchs2[k].i1 && matchs[j].i2 == matchs2[k].i2)
                                 {
-                                    in_ = false;
+                                    isNew = false;
                                     break;
                                 }
                             }
-                            if (in_)
+                            if (isNew)
                                 matchs2.Add(matchs[j]);
                         }
                         matchs = matchs2;
@@ -206,17 +206,17 @@ namespace JALLEREN.Module
                                 TargetY = lc2[matchs[j].i2].y,
                                 TargetZ = lc2[matchs[j].i2].z
                             };
-                            bool in_ = true;
+                            bool isNew = true;
                             foreach (var c in lc)
                             {
                                 if (ReferenceEquals(c, c1))
                                 {
-                                    in_ = false;
+                                    isNew = false;
                                     break;
                                 }
 
                             }
-                            if (in_)
+                            if (isNew)
                                 lc.Add(c1);
 
                         }
@@ -269,15 +269,15 @@ namespace JALLEREN.Module
                     Matrix Target = new Matrix(new double[,] { { Point[i].TargetX }, { Point[i].TargetY }, { Point[i].TargetZ } });
                     Matrix T = new Matrix(new double[,] { { dx }, { dy }, { dz } });
 
-                    double sinX = Math.Sin(γ);
-                    double cosX = Math.Cos(γ);
-                    Matrix a1 = new Matrix(new double[,] { { 1, 0, 0 }, { 0, cosX, sinX }, { 0, -sinX, cosX } });
+                    double sinX = Math.Sin(α);
+                    double cosX = Math.Cos(α);
+                    Matrix R_α = new Matrix(new double[,] { { 1, 0, 0 }, { 0, cosX, sinX }, { 0, -sinX, cosX } });
                     double[,] a2 = new double[3, 3];
                     a2[1, 1] = -1 * sinX;
                     a2[1, 2] = cosX;
                     a2[2, 1] = -1 * cosX;
                     a2[2, 2] = -1 * sinX;
-                    Matrix R_α = new Matrix(a2);
+                    Matrix dR_α = new Matrix(a2);
                     double sinY = Math.Sin(β);
                     double cosY = Math.Cos(β);
                     Matrix R_β = new Matrix(new double[,] { { cosY, 0, -sinY }, { 0, 1, 0 }, { sinY, 0, cosY } });
@@ -286,20 +286,20 @@ namespace JALLEREN.Module
                     a4[0, 2] = -1 * cosY;
                     a4[2, 0] = cosY;
                     a4[2, 2] = -1 * sinY;
-                    Matrix R_βα = new Matrix(a4);
-                    double sinZ = Math.Sin(α);
-                    double cosZ = Math.Cos(α);
+                    Matrix dR_β = new Matrix(a4);
+                    double sinZ = Math.Sin(γ);
+                    double cosZ = Math.Cos(γ);
                     Matrix R_γ = new Matrix(new double[,] { { cosZ, sinZ, 0 }, { -sinZ, cosZ, 0 }, { 0, 0, 1 } });
                     double[,] a3 = new double[3, 3];
                     a3[0, 0] = -1 * sinZ;
                     a3[0, 1] = cosZ;
                     a3[1, 0] = -1 * cosZ;
                     a3[1, 1] = -1 * sinZ;
-                    Matrix R_γα = new Matrix(a3);
-                    Matrix Ax = ((1 + k) * R_α * R_β * R_γ * Source);
-                    Matrix Ay = (1 + k) * a1 * R_βα * R_γ * Source;
-                    Matrix Az = (1 + k) * a1 * R_β * R_γα * Source;
-                    v = Target - T - (1 + k) * a1 * R_β * R_γ * Source;
+                    Matrix dR_γ = new Matrix(a3);
+                    Matrix Ax = ((1 + k) * dR_α * R_β * R_γ * Source);
+                    Matrix Ay = (1 + k) * R_α * dR_β * R_γ * Source;
+                    Matrix Az = (1 + k) * R_α * R_β * dR_γ * Source;
+                    v = Target - T - (1 + k) * R_α * R_β * R_γ * Source;
 
                     int j = i * 3;
                     int row1 = j;
@@ -337,9 +337,9 @@ namespace JALLEREN.Module
                 dx = dx + x[0, 0] * 1;
                 dy = dy + x[1, 0] * 1;
                 dz = dz + x[2, 0] * 1;
-                γ = γ + x[3, 0];
+                α = α + x[3, 0];
                 β = β + x[4, 0];
-                α = α + x[5, 0];
+                γ = γ + x[5, 0];
                 if (Math.Abs(x[0, 0]) < 1e-12 && Math.Abs(x[1, 0]) < 1e-12 && Math.Abs(x[2, 0]) < 1e-12 && Math.Abs(x[3, 0]) < 1e-12 && Math.Abs(x[4, 0]) < 1e-12 && Math.Abs(x[5, 0]) < 1e-12)
                 {
                     break;
@@ -350,9 +350,9 @@ namespace JALLEREN.Module
             SevenParameter.dy = dy;
             SevenParameter.dz = dz;
             SevenParameter.k = k * 1e6;
-            SevenParameter.α = γ;   // 解算中 γ 为绕x轴、α 为绕z轴的转角（R_γ 由 α 组成），按 GetR 的约定（α 绕x、γ 绕z）存放
+            SevenParameter.α = α;
             SevenParameter.β = β;
-            SevenParameter.γ = α;
+            SevenParameter.γ = γ;
 
         }
 
@@ -449,7 +449,7 @@ namespace JALLEREN.Module
         public string CheckCircle2(List<ControlPoint> lc1, List<ControlPoint> lc2, double acc, out List<convert_point> lc)
         {
             lc = new List<convert_point>();
-            List<Circle_match> Matchs = new List<Circle_match>();
+            List<Circle_match> allMatchs = new List<Circle_match>();
             List<Circle_match> Dist1 = new List<Circle_match>();
             List<Circle_match> Dist2 = new List<Circle_match>();
             for (int i = 0; i < lc1.Count - 1; i++)
@@ -480,15 +480,15 @@ namespace JALLEREN.Module
                         match.score = 2;
                     else if (match.d < acc * 10)
                         match.score = 1;
-                    Matchs.Add(match);
+                    allMatchs.Add(match);
 
                 }
             }
-            Matchs = Matchs.OrderBy(l => l.d).ToList();
-            List<Circle_match> effective_matchs = Matchs.FindAll(l => l.score == 2).ToList();
+            allMatchs = allMatchs.OrderBy(l => l.d).ToList();
+            List<Circle_match> effective_matchs = allMatchs.FindAll(l => l.score == 2).ToList();
 
             #region   在acc 等级下的有效匹配点数
-            effective_matchs = Matchs.FindAll(l => l.score > 0).ToList();
+            effective_matchs = allMatchs.FindAll(l => l.score > 0).ToList();
             #endregion
 
 
@@ -579,16 +579,16 @@ namespace JALLEREN.Module
                         matchs2.Add(matchs[0]);
                         for (int j = 1; j < matchs.Count; j++)
                         {
-                            bool in_ = true;
+                            bool isNew = true;
                             for (int k = 0; k < matchs2.Count; k++)
                             {
                                 if (matchs[j].i1 == matchs2[k].i1 && matchs[j].i2 == matchs2[k].i2)
                                 {
-                                    in_ = false;
+                                    isNew = false;
                                     break;
                                 }
                             }
-                            if (in_)
+                            if (isNew)
                                 matchs2.Add(matchs[j]);
                         }
                         matchs = matchs2;
@@ -611,12 +611,12 @@ namespace JALLEREN.Module
                         {
                             convert_point c = new convert_point()
                             {
-                                SourceX = ((Point_xyz)lc1[matchs[j].i1]).x,
-                                SourceY = ((Point_xyz)lc1[matchs[j].i1]).y,
-                                SourceZ = ((Point_xyz)lc1[matchs[j].i1]).z,
-                                TargetX = ((Point_xyz)lc2[matchs[j].i2]).x,
-                                TargetY = ((Point_xyz)lc2[matchs[j].i2]).y,
-                                TargetZ = ((Point_xyz)lc2[matchs[j].i2]).z
+                                SourceX = lc1[matchs[j].i1].x,
+                                SourceY = lc1[matchs[j].i1].y,
+                                SourceZ = lc1[matchs[j].i1].z,
+                                TargetX = lc2[matchs[j].i2].x,
+                                TargetY = lc2[matchs[j].i2].y,
+                                TargetZ = lc2[matchs[j].i2].z
                             };
                             lc.Add(c);
                         }
@@ -633,24 +633,24 @@ namespace JALLEREN.Module
                         {
                             convert_point c1 = new convert_point()
                             {
-                                SourceX = ((Point_xyz)lc1[matchs[j].i1]).x,
-                                SourceY = ((Point_xyz)lc1[matchs[j].i1]).y,
-                                SourceZ = ((Point_xyz)lc1[matchs[j].i1]).z,
-                                TargetX = ((Point_xyz)lc2[matchs[j].i2]).x,
-                                TargetY = ((Point_xyz)lc2[matchs[j].i2]).y,
-                                TargetZ = ((Point_xyz)lc2[matchs[j].i2]).z
+                                SourceX = lc1[matchs[j].i1].x,
+                                SourceY = lc1[matchs[j].i1].y,
+                                SourceZ = lc1[matchs[j].i1].z,
+                                TargetX = lc2[matchs[j].i2].x,
+                                TargetY = lc2[matchs[j].i2].y,
+                                TargetZ = lc2[matchs[j].i2].z
                             };
-                            bool in_ = true;
+                            bool isNew = true;
                             foreach (var c in lc)
                             {
                                 if (ReferenceEquals(c, c1))
                                 {
-                                    in_ = false;
+                                    isNew = false;
                                     break;
                                 }
 
                             }
-                            if (in_)
+                            if (isNew)
                                 lc.Add(c1);
 
                         }

@@ -37,16 +37,16 @@ namespace JALLEREN.UserPageBLL
 
             for (int i = 0; i < LSP.Count; i++)
             {
-                bool flag = true;
+                bool isNewType = true;
                 for (int j = 0; j < Scanner_TypeDs.Count; j++)
                 {
                     if (Scanner_TypeDs[j] == LSP[i].Type)
                     {
-                        flag = false;
+                        isNewType = false;
                         break;
                     }
                 }
-                if(flag)
+                if(isNewType)
                     Scanner_TypeDs.Add(LSP[i].Type);
             }
 
@@ -71,16 +71,16 @@ namespace JALLEREN.UserPageBLL
 
         public void ReadScanner()
         {
-            string str2 = PublicResource.DataPath + "ScannerKey.tou";
-            ReadJsonFile.ReadScannerConnectParamSet(str2, out LSP);
+            string path = PublicResource.DataPath + "ScannerKey.tou";
+            ReadJsonFile.ReadScannerConnectParamSet(path, out LSP);
         }
 
         public void UpdateScanner()
         {
-            string str2 = PublicResource.DataPath + "ScannerKey.tou";
-            string str = null;
-            WriteToFile.WriteToJson(LSP, out str);
-            WriteToFile.WriteLine(str, str2, true);
+            string path = PublicResource.DataPath + "ScannerKey.tou";
+            string json = null;
+            WriteToFile.WriteToJson(LSP, out json);
+            WriteToFile.WriteLine(json, path, true);
         }
 
         public ScannerType Scanner_Type
@@ -358,15 +358,15 @@ namespace JALLEREN.UserPageBLL
         /// </summary>
         public void Start_onekey()
         {
-            int num = 3;
-            for (int i = 0; i < num; i++)
+            int maxTries = 3;
+            for (int i = 0; i < maxTries; i++)
             {
                 if (FaroOperator.Start_onekey())
                 {
                     STR = System.DateTime.Now + "成功启动镜头";
                     break;
                 }
-                if (i == (num - 1))
+                if (i == (maxTries - 1))
                 {
                     STR = System.DateTime.Now + "启动镜头失败";
                     return;

@@ -191,8 +191,7 @@ namespace JALLEREN.Cloud
 
         public PointRGB getPickPointInfo()
         {
-            PointRGB point = (PointRGB)Marshal.PtrToStructure(pickPointInfo, typeof(PointRGB));
-            return point;
+            return (PointRGB)Marshal.PtrToStructure(pickPointInfo, typeof(PointRGB));
         }
 
         private bool _isRenderShow =false;

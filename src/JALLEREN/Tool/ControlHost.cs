@@ -47,7 +47,7 @@ namespace JALLEREN.Cloud
 
         [DllImport("C:\\Program Files (x86)\\VTK\\PointCloudViewDLL.dll",
             EntryPoint = "createRenderWindow")]
-        internal static extern IntPtr createWin32Window(IntPtr parentHwnd);
+        internal static extern IntPtr createRenderWindow(IntPtr parentHwnd);
 
         [DllImport("C:\\Program Files (x86)\\VTK\\PointCloudViewDLL.dll",
             EntryPoint = "showRenderWindow")]
@@ -69,8 +69,7 @@ namespace JALLEREN.Cloud
 
         public static void showRenderThread(object renderWindow)
         {
-            IntPtr hwnd = (IntPtr)renderWindow;
-            showRenderWindow(hwnd);
+            showRenderWindow((IntPtr)renderWindow);
         }
         /// <summary>
         /// 这一步应该给窗口创建操作添加 'WS_CHILD'标记 调用CreateWindow时传递 ‘WS_CHILD’参数
@@ -101,7 +100,7 @@ namespace JALLEREN.Cloud
                     0);
 
             //创建 Render Window 子窗口
-            IntPtr renderWindow = createWin32Window(_hwndHost);
+            IntPtr renderWindow = createRenderWindow(_hwndHost);
 
             //新建一个线程，显示窗口
             Thread showThread = new Thread(new ParameterizedThreadStart(showRenderThread));

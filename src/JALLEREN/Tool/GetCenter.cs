@@ -189,13 +189,13 @@ namespace JALLEREN.Tool
         {
             for (int i = 0; i < PTotalList.Count; i++)
             {
-                int temp_P = (int)Math.Floor(PTotalList[i].Count / ballPointRate);
+                int stride = (int)Math.Floor(PTotalList[i].Count / ballPointRate);
                 if (PTotalList[i].Count > ballPointRate)
                 {
                     List<Faro_point_withR> Ps = new List<Faro_point_withR>();
                     for (int j = 0; j < PTotalList[i].Count; j++)
                     {
-                        if (j % temp_P == 0)
+                        if (j % stride == 0)
                             Ps.Add(PTotalList[i][j]);
                     }
                     PTotalList[i] = Ps;
@@ -273,20 +273,20 @@ namespace JALLEREN.Tool
             {
                 double[] vec_norm = new double[3] { PLineList[i].X, PLineList[i].Y, PLineList[i].Z };
                 double[] vec = Normalized(vec_norm);
-                List<double> lp = new List<double>();
+                List<double> centerDistances = new List<double>();
                 for (int j = 0; j < PTotalList[i].Count; j++)
                 {
                     double points_R = PTotalList[i][j].R;
-                    double ss = vec[0] * PTotalList[i][j].X + vec[1] * PTotalList[i][j].Y + vec[2] * PTotalList[i][j].Z;
-                    double temp = R * R + ss * ss - points_R * points_R;
-                    if (temp > 0)
-                        temp = Math.Sqrt(temp);
+                    double along = vec[0] * PTotalList[i][j].X + vec[1] * PTotalList[i][j].Y + vec[2] * PTotalList[i][j].Z;
+                    double halfChord = R * R + along * along - points_R * points_R;
+                    if (halfChord > 0)
+                        halfChord = Math.Sqrt(halfChord);
                     else
-                        temp = 0;
-                    lp.Add(ss + temp);
+                        halfChord = 0;
+                    centerDistances.Add(along + halfChord);
                 }
-                lp.Sort();
-                double average = AverageList(lp, 0.3, 0.7);
+                centerDistances.Sort();
+                double average = AverageList(centerDistances, 0.3, 0.7);
                 Faro_point_withR p_temp = PointInit(average * vec[0], average * vec[1], average * vec[2]);
                 CenterList.Add(p_temp);
 
@@ -383,7 +383,7 @@ namespace JALLEREN.Tool
                         {
                             if (MaybeCenter.Count > 0)
                             {
-                                deltak = 50.0 / (double)MaybeCenter.Count;	// 缩放倍数
+                                deltak = 50.0 / MaybeCenter.Count;	// 缩放倍数
                             }
                             else
                                 deltaR = 0.02;
@@ -414,7 +414,7 @@ namespace JALLEREN.Tool
                         }
                         else
                         {
-                            if (StepTemp > 0.002)
+                            if (StepTemp > stepLen)
                                 isRightValue = false;
                             MaybeCenter = MaybeCenterTemp;
                             RList = RListTemp;
@@ -424,11 +424,11 @@ namespace JALLEREN.Tool
                     // 满足条件，可以确定球心结果
                     if (isRightValue)
                     {
-                        bool boolValue;
+                        bool isRight;
                         Faro_point_withR centerRight;
                         double rRight;
-                        JudgeCenter(MaybeCenter, RList, out boolValue, out centerRight, out rRight);
-                        if (boolValue)
+                        JudgeCenter(MaybeCenter, RList, out isRight, out centerRight, out rRight);
+                        if (isRight)
                         {
                             RightCenter.Add(centerRight);
                             RightR.Add(rRight);
@@ -451,9 +451,9 @@ namespace JALLEREN.Tool
         /// <summary>
         ///  判断某段内的中心是否为满足遍历标准的中心
         /// </summary>
-        public static void JudgeCenter(List<Faro_point_withR> MaybeCenter, List<double> RList, out bool boolValue, out Faro_point_withR center, out double r)
+        public static void JudgeCenter(List<Faro_point_withR> MaybeCenter, List<double> RList, out bool isRight, out Faro_point_withR center, out double r)
         {
-            boolValue = false;
+            isRight = false;
             center = new Faro_point_withR();
             r = 0;
             if (MaybeCenter.Count == 0)
@@ -479,7 +479,7 @@ namespace JALLEREN.Tool
             r = rSum / RList.Count;
             if (Math.Abs(r - GetCenter.R) < 0.005)
             {
-                boolValue = true;
+                isRight = true;
             }
 
         }
