@@ -71,8 +71,8 @@ static class Program
         var calc = new OU_Calculate { PCE = pce, VCE = vce, SU = section };
         var rnd = new Random(1);
         var results = new List<Tunnel_point>();
-        double m = 0;
-        int i1 = 0, i2 = 0, i3 = 0, pointsIn = 0;
+        double lastMileage = 0;
+        int planeIndex = 0, sectionIndex = 0, profileIndex = 0, pointsIn = 0;
         for (double mileage = 120; mileage <= 130; mileage += 1)
         {
             for (int k = 0; k < 200; k++)
@@ -82,7 +82,7 @@ static class Program
                 Curve_element_calculation.Get_NEZ(pce, vce, mileage, xs, ys, out double x, out double y, out double z);
                 var p = new Faro_point { X = x + (rnd.NextDouble() - 0.5) * 0.002, Y = y + (rnd.NextDouble() - 0.5) * 0.002, Z = z };
                 pointsIn++;
-                Tunnel_point t = calc.Cal_CQ(p, ref m, ref i1, ref i2, ref i3, PublicResource.Setting.Max_Underbreak, PublicResource.Setting.Max_Over);
+                Tunnel_point t = calc.Cal_CQ(p, ref lastMileage, ref planeIndex, ref sectionIndex, ref profileIndex, PublicResource.Setting.Max_Underbreak, PublicResource.Setting.Max_Over);
                 if (t.Mileage != 0)
                     results.Add(t);
             }

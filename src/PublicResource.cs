@@ -43,32 +43,32 @@ namespace JALLEREN
 
 		public static double Start_Mileage = -999;
 		public static double End_Mileage = -999;
-		public static void DeleteDir(string file)
+		public static void DeleteDir(string dir)
 		{
 
 			try
 			{
 				//去除文件夹和子文件的只读属性
 				//去除文件夹的只读属性
-				System.IO.DirectoryInfo fileInfo = new DirectoryInfo(file);
-				fileInfo.Attributes = FileAttributes.Normal & FileAttributes.Directory;
+				System.IO.DirectoryInfo dirInfo = new DirectoryInfo(dir);
+				dirInfo.Attributes = FileAttributes.Normal & FileAttributes.Directory;
 
 				//去除文件的只读属性
-				System.IO.File.SetAttributes(file, System.IO.FileAttributes.Normal);
+				System.IO.File.SetAttributes(dir, System.IO.FileAttributes.Normal);
 
-				if (Directory.Exists(file))//如果文件夹存在
+				if (Directory.Exists(dir))//如果文件夹存在
 				{
-					foreach (string f in Directory.GetFileSystemEntries(file))//遍历文件夹
+					foreach (string entry in Directory.GetFileSystemEntries(dir))//遍历文件夹
 					{
-						if (File.Exists(f))//判断是否文件还是文件夹
+						if (File.Exists(entry))//判断是否文件还是文件夹
 											 //如果是文件,则调用删除文件方法删除文件
-							File.Delete(f);
+							File.Delete(entry);
 						//否则调用递归方法 传入相应参数
 						else
-							DeleteDir(f);
+							DeleteDir(entry);
 					}
 					//删除文件夹
-					Directory.Delete(file);
+					Directory.Delete(dir);
 				}
 			}
 			catch
@@ -126,8 +126,7 @@ namespace JALLEREN
         }
 		public static void SaveProjectSet()
 		{
-			string paratemer_path = PublicResource.ParameterPath + "Project.tou";
-			CodeProject(paratemer_path);
+			CodeProject(PublicResource.ParameterPath + "Project.tou");
         }
 		public static void SaveProjectSet_UpdateProject(Project p)
 		{
@@ -137,8 +136,7 @@ namespace JALLEREN
 				WorldClass.project_set.Remove(project_orign);
 			}
 			WorldClass.project_set.Add(p);
-			string paratemer_path = PublicResource.ParameterPath + "Project.tou";
-			CodeProject(paratemer_path);
+			CodeProject(PublicResource.ParameterPath + "Project.tou");
         }
 		public static void SaveProjectSet_UpdateTask(PTask pTask)
 		{
@@ -161,8 +159,7 @@ namespace JALLEREN
 		}
 		public static void SaveCenterLineSet()
 		{
-			string paratemer_path = PublicResource.ParameterPath + "CenterLineSet.tou";
-			CodeCenterLineSet(paratemer_path);
+			CodeCenterLineSet(PublicResource.ParameterPath + "CenterLineSet.tou");
 		}
 		public static void SaveSectionSet()
 		{
@@ -183,13 +180,11 @@ namespace JALLEREN
 					}
 				}
 			}
-            string paratemer_path = PublicResource.ParameterPath + "SectionSet.tou";
-            CodeSectionSet(paratemer_path);
+            CodeSectionSet(PublicResource.ParameterPath + "SectionSet.tou");
         }
         public static void SavePeriodModelsSet()
         {
-            string ppath=PublicResource.ParameterPath + "PeriodModels.tou";
-            CodePeriodModels(ppath);
+            CodePeriodModels(PublicResource.ParameterPath + "PeriodModels.tou");
         }
         #endregion
         #region 数据读取
@@ -233,9 +228,9 @@ namespace JALLEREN
 		
 		public static void DecodePeriodModels(string path)
 		{
-			ReadFile.ReadPara(path, out string flag, out string json);
+			ReadFile.ReadPara(path, out string paraType, out string json);
             JToken jToken;
-            if (flag == "PMS")
+            if (paraType == "PMS")
 			{
 				ReadJsonFile.ReadTextToJToken(json, out jToken);
 			}

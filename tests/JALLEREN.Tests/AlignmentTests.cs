@@ -12,7 +12,7 @@ using Xunit;
 
 namespace JALLEREN.Tests
 {
-    /// <summary>Issue 3 [alignment]: the center line (Curve_element_calculation, LandXML/JSON import, center-line pages)</summary>
+    /// <summary>The center line (Curve_element_calculation, LandXML/JSON import, center-line pages)</summary>
     public class AlignmentTests
     {
         // X north, Y east, azimuth from +X towards +Y (radians). Start (3000, 5000), azimuth 0.5.

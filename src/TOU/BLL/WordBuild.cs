@@ -30,11 +30,11 @@ namespace JALLEREN.Tool
         /// 写出断面报告表
         /// </summary>
         /// <param name="savepath">文件名</param>
-        /// <param name="LSPM">断面报告列表</param>
+        /// <param name="reports">断面报告列表</param>
         /// <param name="data">方量数据</param>
         /// <param name="dta_num">数据段数</param>
         /// <returns></returns>
-        public bool WriteReport(string savepath, List<SectionReport> LSPM, string[,] data, int dta_num)
+        public bool WriteReport(string savepath, List<SectionReport> reports, string[,] data, int dta_num)
         {
             string path = System.Windows.Forms.Application.StartupPath + "\\TOU报告模板.doc";
             try
@@ -51,61 +51,61 @@ namespace JALLEREN.Tool
             try
             {
 
-                int CountSECS = LSPM.Count;
+                int sectionCount = reports.Count;
                 //创建Word空白文档
                 this.CreateNewDocument(savepath);
                 //生成断面照片表格
 
-                this.InsertTable_sec("SecPhoto", CountSECS, 3, 700f);
+                this.InsertTable_sec("SecPhoto", sectionCount, 3, 700f);
                 int n;
                 this.SetParagraph_Table_last(out n, -1, 0);
-                for (int i = 0; i < CountSECS; i++)
+                for (int i = 0; i < sectionCount; i++)
                 {
-                    this.MergeCell(n, i * 13 + 1, 1, i * 13 + 1, 3);
-                    this.MergeCell(n, i * 13 + 2, 1, i * 13 + 13, 1);
+                    this.MergeCell(n, i * SecReportRows + 1, 1, i * SecReportRows + 1, 3);
+                    this.MergeCell(n, i * SecReportRows + 2, 1, i * SecReportRows + 13, 1);
                 }
                 //循环输入断面报告
-                for (int i = 0; i < CountSECS; i++)
+                for (int i = 0; i < sectionCount; i++)
                 {
-                    SectionReport SPM = LSPM[i];
-                    string mess = "项目：" + SPM.Project + "   线路：" + SPM.Road + "    备注信息：" + SPM.ProMessage;
-                    this.InsertCell_photo(n, 13 * i + 2, 1, SPM.SavePhotoPath);
-                    this.InsertCell(n, 13 * i + 1, 1, mess);
-                    this.InsertCell(n, 13 * i + 2, 2, "里程：");
-                    this.InsertCell(n, 13 * i + 2, 3, string.Format("{0:N3}", SPM.Mileage) + "m");
+                    SectionReport report = reports[i];
+                    string header = "项目：" + report.Project + "   线路：" + report.Road + "    备注信息：" + report.ProMessage;
+                    this.InsertCell_photo(n, SecReportRows * i + 2, 1, report.SavePhotoPath);
+                    this.InsertCell(n, SecReportRows * i + 1, 1, header);
+                    this.InsertCell(n, SecReportRows * i + 2, 2, "里程：");
+                    this.InsertCell(n, SecReportRows * i + 2, 3, string.Format("{0:N3}", report.Mileage) + "m");
 
-                    this.InsertCell(n, 13 * i + 3, 2, "实测断面面积：");
-                    this.InsertCell(n, 13 * i + 3, 3, string.Format("{0:N3}", SPM.Area_Real) + "㎡");
+                    this.InsertCell(n, SecReportRows * i + 3, 2, "实测断面面积：");
+                    this.InsertCell(n, SecReportRows * i + 3, 3, string.Format("{0:N3}", report.Area_Real) + "㎡");
 
-                    this.InsertCell(n, 13 * i + 4, 2, "理论断面面积：");
-                    this.InsertCell(n, 13 * i + 4, 3, string.Format("{0:N3}", SPM.Area_Design) + "㎡");
+                    this.InsertCell(n, SecReportRows * i + 4, 2, "理论断面面积：");
+                    this.InsertCell(n, SecReportRows * i + 4, 3, string.Format("{0:N3}", report.Area_Design) + "㎡");
 
-                    this.InsertCell(n, 13 * i + 5, 2, "超挖断面面积：");
-                    this.InsertCell(n, 13 * i + 5, 3, string.Format("{0:N3}", SPM.Area_More) + "㎡");
+                    this.InsertCell(n, SecReportRows * i + 5, 2, "超挖断面面积：");
+                    this.InsertCell(n, SecReportRows * i + 5, 3, string.Format("{0:N3}", report.Area_More) + "㎡");
 
-                    this.InsertCell(n, 13 * i + 6, 2, "欠挖断面面积：");
-                    this.InsertCell(n, 13 * i + 6, 3, string.Format("{0:N3}", SPM.Area_Less) + "㎡");
+                    this.InsertCell(n, SecReportRows * i + 6, 2, "欠挖断面面积：");
+                    this.InsertCell(n, SecReportRows * i + 6, 3, string.Format("{0:N3}", report.Area_Less) + "㎡");
 
-                    this.InsertCell(n, 13 * i + 7, 2, "平均超欠偏差：");
-                    this.InsertCell(n, 13 * i + 7, 3, string.Format("{0:N3}", SPM.CQ_mean * 1000) + "mm");
+                    this.InsertCell(n, SecReportRows * i + 7, 2, "平均超欠偏差：");
+                    this.InsertCell(n, SecReportRows * i + 7, 3, string.Format("{0:N3}", report.CQ_mean * 1000) + "mm");
 
-                    this.InsertCell(n, 13 * i + 8, 2, "最大超挖值：");
-                    this.InsertCell(n, 13 * i + 8, 3, string.Format("{0:N3}", SPM.C_max * 1000) + "mm");
+                    this.InsertCell(n, SecReportRows * i + 8, 2, "最大超挖值：");
+                    this.InsertCell(n, SecReportRows * i + 8, 3, string.Format("{0:N3}", report.C_max * 1000) + "mm");
 
-                    this.InsertCell(n, 13 * i + 9, 2, "最大欠挖值：");
-                    this.InsertCell(n, 13 * i + 9, 3, string.Format("{0:N3}", SPM.Q_max * 1000) + "mm");
+                    this.InsertCell(n, SecReportRows * i + 9, 2, "最大欠挖值：");
+                    this.InsertCell(n, SecReportRows * i + 9, 3, string.Format("{0:N3}", report.Q_max * 1000) + "mm");
 
-                    this.InsertCell(n, 13 * i + 10, 2, "测量人员：");
-                    this.InsertCell(n, 13 * i + 10, 3, SPM.DoPerson);
+                    this.InsertCell(n, SecReportRows * i + 10, 2, "测量人员：");
+                    this.InsertCell(n, SecReportRows * i + 10, 3, report.DoPerson);
 
-                    this.InsertCell(n, 13 * i + 11, 2, "测量单位：");
-                    this.InsertCell(n, 13 * i + 11, 3, SPM.DoCompany);
+                    this.InsertCell(n, SecReportRows * i + 11, 2, "测量单位：");
+                    this.InsertCell(n, SecReportRows * i + 11, 3, report.DoCompany);
 
-                    this.InsertCell(n, 13 * i + 12, 2, "测量日期：");
-                    this.InsertCell(n, 13 * i + 12, 3, SPM.DoDate);
+                    this.InsertCell(n, SecReportRows * i + 12, 2, "测量日期：");
+                    this.InsertCell(n, SecReportRows * i + 12, 3, report.DoDate);
 
-                    this.InsertCell(n, 13 * i + 13, 2, "备注：");
-                    this.InsertCell(n, 13 * i + 13, 3, SPM.DoMessage);
+                    this.InsertCell(n, SecReportRows * i + 13, 2, "备注：");
+                    this.InsertCell(n, SecReportRows * i + 13, 3, report.DoMessage);
                 }
 
                 //生成一个(数据段数+2)行9列的方量表格
@@ -121,13 +121,13 @@ namespace JALLEREN.Tool
                 this.InsertCell(1, 1, 2, "面积");
                 this.InsertCell(1, 1, 3, "方量");
 
-                string[] vs = new string[] { "掘进里程（m）", "实测（㎡）", "参考（㎡）", "超挖（㎡）", "欠挖（㎡）", "掘进里程差（m）", "参考(m³)", "超挖(m³)", "欠挖(m³)" };
-                this.InsertCell(1, 2, 9, vs);
+                string[] rowValues = new string[] { "掘进里程（m）", "实测（㎡）", "参考（㎡）", "超挖（㎡）", "欠挖（㎡）", "掘进里程差（m）", "参考(m³)", "超挖(m³)", "欠挖(m³)" };
+                this.InsertCell(1, 2, 9, rowValues);
                 //循环输入
                 for (int i = 0; i < dta_num; i++)
                 {
-                    vs = new string[] { data[i, 0], data[i, 1], data[i, 2], data[i, 3], data[i, 4], data[i, 5], data[i, 6], data[i, 7], data[i, 8] };
-                    this.InsertCell(1, 3 + i, 9, vs);
+                    rowValues = new string[] { data[i, 0], data[i, 1], data[i, 2], data[i, 3], data[i, 4], data[i, 5], data[i, 6], data[i, 7], data[i, 8] };
+                    this.InsertCell(1, 3 + i, 9, rowValues);
                 }
                 //保存Word
                 this.SaveDocument(savepath);
@@ -501,8 +501,8 @@ namespace JALLEREN.Tool
         /// </summary>
         public void killWinWordProcess()
         {
-            Process[] myproc = Process.GetProcessesByName("WINWORD");
-            foreach (Process item in myproc)
+            Process[] wordProcesses = Process.GetProcessesByName("WINWORD");
+            foreach (Process item in wordProcesses)
             {
                 if (item.MainWindowTitle == "")
                 {

@@ -208,7 +208,6 @@ namespace JALLEREN.WindowPageBLL
 
         public void Ini()
         {
-            SP = new Setting_Parameter();
             SP = PublicResource.Setting;
             IsAutoSaveCloud = PublicResource.Setting.IsAutoSaveCloud;
             BallRidus = PublicResource.Setting.BallRidus;
