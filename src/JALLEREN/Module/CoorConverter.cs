@@ -67,8 +67,8 @@ namespace JALLEREN.Module
             for (int i = 0; i < jj; i++)
             {
                 #region
-                List<int> u1 = new List<int>();
-                List<int> u2 = new List<int>();
+                List<int> shared1 = new List<int>();
+                List<int> shared2 = new List<int>();
 
 
 
@@ -80,53 +80,53 @@ namespace JALLEREN.Module
                     {
                         if (effective_matchs[j].i1 == effective_matchs[k].i1)
                         {
-                            u1.Add(effective_matchs[j].i1);
+                            shared1.Add(effective_matchs[j].i1);
                         }
                         else if (effective_matchs[j].i1 == effective_matchs[k].j1)
                         {
-                            u1.Add(effective_matchs[j].i1);
+                            shared1.Add(effective_matchs[j].i1);
                         }
                         else if (effective_matchs[j].j1 == effective_matchs[k].i1)
                         {
-                            u1.Add(effective_matchs[j].j1);
+                            shared1.Add(effective_matchs[j].j1);
                         }
                         else if (effective_matchs[j].j1 == effective_matchs[k].j1)
                         {
-                            u1.Add(effective_matchs[j].j1);
+                            shared1.Add(effective_matchs[j].j1);
                         }
                         else
                         {
-                            u1.Add(999);
+                            shared1.Add(999);
                         }
 
                         if (effective_matchs[j].i2 == effective_matchs[k].i2)
                         {
-                            u2.Add(effective_matchs[j].i2);
+                            shared2.Add(effective_matchs[j].i2);
                         }
                         else if (effective_matchs[j].i2 == effective_matchs[k].j2)
                         {
-                            u2.Add(effective_matchs[j].i2);
+                            shared2.Add(effective_matchs[j].i2);
                         }
                         else if (effective_matchs[j].j2 == effective_matchs[k].i2)
                         {
-                            u2.Add(effective_matchs[j].j2);
+                            shared2.Add(effective_matchs[j].j2);
                         }
                         else if (effective_matchs[j].j2 == effective_matchs[k].j2)
                         {
-                            u2.Add(effective_matchs[j].j2);
+                            shared2.Add(effective_matchs[j].j2);
                         }
                         else
                         {
-                            u2.Add(999);
+                            shared2.Add(999);
                         }
                     }
                 }
 
                 for (int j = 0; j < (i + 3) * (i + 2) / 2; j++)
                 {
-                    if (u1[j] == 998 || u1[j] == 999 || u2[j] == 999)
+                    if (shared1[j] == 998 || shared1[j] == 999 || shared2[j] == 999)
                         continue;
-                    Circle_match m = new Circle_match() { i1 = u1[j], i2 = u2[j] };
+                    Circle_match m = new Circle_match() { i1 = shared1[j], i2 = shared2[j] };
                     matchs.Add(m);
                 }
 
@@ -245,28 +245,28 @@ namespace JALLEREN.Module
         }
 
         #region 大角度解算
-        public static void LargeAnlge_SevenParameter_Adjustment(List<convert_point> Point, out SevenParameter SevenParameter, out double Q)
+        public static void LargeAnlge_SevenParameter_Adjustment(List<convert_point> pairs, out SevenParameter SevenParameter, out double Q)
         {
             double dx = 0, dy = 0, dz = 0, k = 0, α = 0, β = 0, γ = 0;
             Q = 0;
             int count = 0;
-            int NumPoints = Point.Count;
+            int NumPoints = pairs.Count;
             Matrix x = new Matrix(new double[6, 1]);
-            Matrix L = new Matrix(new double[Point.Count * 3, 1]);
+            Matrix L = new Matrix(new double[pairs.Count * 3, 1]);
 
-            while (count < Math.Pow(10, 4))
+            while (count < 10000)
             {
                 count++;
-                Matrix B = new Matrix(new double[Point.Count * 3, 6]);
-                Matrix Lb = new Matrix(new double[Point.Count * 3, 1]);
-                Matrix P = new Matrix(new double[Point.Count * 3, Point.Count * 3]);
+                Matrix B = new Matrix(new double[pairs.Count * 3, 6]);
+                Matrix Lb = new Matrix(new double[pairs.Count * 3, 1]);
+                Matrix P = new Matrix(new double[pairs.Count * 3, pairs.Count * 3]);
 
                 Matrix v;
 
-                for (int i = 0; i < Point.Count; i++)
+                for (int i = 0; i < pairs.Count; i++)
                 {
-                    Matrix Source = new Matrix(new double[,] { { Point[i].SourceX }, { Point[i].SourceY }, { Point[i].SourceZ } });
-                    Matrix Target = new Matrix(new double[,] { { Point[i].TargetX }, { Point[i].TargetY }, { Point[i].TargetZ } });
+                    Matrix Source = new Matrix(new double[,] { { pairs[i].SourceX }, { pairs[i].SourceY }, { pairs[i].SourceZ } });
+                    Matrix Target = new Matrix(new double[,] { { pairs[i].TargetX }, { pairs[i].TargetY }, { pairs[i].TargetZ } });
                     Matrix T = new Matrix(new double[,] { { dx }, { dy }, { dz } });
 
                     double sinX = Math.Sin(α);
@@ -282,7 +282,7 @@ namespace JALLEREN.Module
                     double cosY = Math.Cos(β);
                     Matrix R_β = new Matrix(new double[,] { { cosY, 0, -sinY }, { 0, 1, 0 }, { sinY, 0, cosY } });
                     double[,] a4 = new double[3, 3];
-                    a4[0, 0] = -1 * sinY; ;
+                    a4[0, 0] = -1 * sinY;
                     a4[0, 2] = -1 * cosY;
                     a4[2, 0] = cosY;
                     a4[2, 2] = -1 * sinY;
@@ -333,7 +333,7 @@ namespace JALLEREN.Module
                 LT = Matrix_Method.T(L);
                 Matrix LTPL;
                 LTPL = LT * P * L;
-                Q = Math.Sqrt(LTPL[0, 0] / (3 * Point.Count - 6));
+                Q = Math.Sqrt(LTPL[0, 0] / (3 * pairs.Count - 6));
                 dx = dx + x[0, 0] * 1;
                 dy = dy + x[1, 0] * 1;
                 dz = dz + x[2, 0] * 1;
@@ -501,8 +501,8 @@ namespace JALLEREN.Module
             for (int i = 0; i < jj; i++)
             {
                 #region
-                List<int> u1 = new List<int>();
-                List<int> u2 = new List<int>();
+                List<int> shared1 = new List<int>();
+                List<int> shared2 = new List<int>();
 
 
 
@@ -514,53 +514,53 @@ namespace JALLEREN.Module
                     {
                         if (effective_matchs[j].i1 == effective_matchs[k].i1)
                         {
-                            u1.Add(effective_matchs[j].i1);
+                            shared1.Add(effective_matchs[j].i1);
                         }
                         else if (effective_matchs[j].i1 == effective_matchs[k].j1)
                         {
-                            u1.Add(effective_matchs[j].i1);
+                            shared1.Add(effective_matchs[j].i1);
                         }
                         else if (effective_matchs[j].j1 == effective_matchs[k].i1)
                         {
-                            u1.Add(effective_matchs[j].j1);
+                            shared1.Add(effective_matchs[j].j1);
                         }
                         else if (effective_matchs[j].j1 == effective_matchs[k].j1)
                         {
-                            u1.Add(effective_matchs[j].j1);
+                            shared1.Add(effective_matchs[j].j1);
                         }
                         else
                         {
-                            u1.Add(999);
+                            shared1.Add(999);
                         }
 
                         if (effective_matchs[j].i2 == effective_matchs[k].i2)
                         {
-                            u2.Add(effective_matchs[j].i2);
+                            shared2.Add(effective_matchs[j].i2);
                         }
                         else if (effective_matchs[j].i2 == effective_matchs[k].j2)
                         {
-                            u2.Add(effective_matchs[j].i2);
+                            shared2.Add(effective_matchs[j].i2);
                         }
                         else if (effective_matchs[j].j2 == effective_matchs[k].i2)
                         {
-                            u2.Add(effective_matchs[j].j2);
+                            shared2.Add(effective_matchs[j].j2);
                         }
                         else if (effective_matchs[j].j2 == effective_matchs[k].j2)
                         {
-                            u2.Add(effective_matchs[j].j2);
+                            shared2.Add(effective_matchs[j].j2);
                         }
                         else
                         {
-                            u2.Add(999);
+                            shared2.Add(999);
                         }
                     }
                 }
 
                 for (int j = 0; j < (i + 3) * (i + 2) / 2; j++)
                 {
-                    if (u1[j] == 998 || u1[j] == 999 || u2[j] == 999)
+                    if (shared1[j] == 998 || shared1[j] == 999 || shared2[j] == 999)
                         continue;
-                    Circle_match m = new Circle_match() { i1 = u1[j], i2 = u2[j] };
+                    Circle_match m = new Circle_match() { i1 = shared1[j], i2 = shared2[j] };
                     matchs.Add(m);
                 }
 

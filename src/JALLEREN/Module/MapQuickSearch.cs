@@ -31,8 +31,8 @@ namespace JALLEREN.Module
         private int Wmax = 0;
         private int Hmin = 0;
         private int Hmax = 0;
-        private double MScale1 =200;
-        private double MScale2 = 1000;
+        private double CellsPerMetre =200;
+        private double ValueScale = 1000;
 
 
         //初始化--数组结果
@@ -42,10 +42,10 @@ namespace JALLEREN.Module
             {
                 this.centerLine_Unit = PublicResource.project_now.centerLine_Now;
 
-                this.Wmin = (int)Math.Floor(PublicResource.task_Result.DataMessage.xmin_all * MScale1);
-                this.Wmax = (int)Math.Ceiling(PublicResource.task_Result.DataMessage.xmax_all * MScale1);
-                this.Hmin = (int)Math.Floor(PublicResource.task_Result.DataMessage.ymin_all * MScale1);
-                this.Hmax = (int)Math.Ceiling(PublicResource.task_Result.DataMessage.ymax_all * MScale1);
+                this.Wmin = (int)Math.Floor(PublicResource.task_Result.DataMessage.xmin_all * CellsPerMetre);
+                this.Wmax = (int)Math.Ceiling(PublicResource.task_Result.DataMessage.xmax_all * CellsPerMetre);
+                this.Hmin = (int)Math.Floor(PublicResource.task_Result.DataMessage.ymin_all * CellsPerMetre);
+                this.Hmax = (int)Math.Ceiling(PublicResource.task_Result.DataMessage.ymax_all * CellsPerMetre);
                 int w = Wmax - Wmin + 1;
                 int h = Hmax - Hmin + 1;
                 this.Map1_M = new int[w, h];
@@ -54,12 +54,12 @@ namespace JALLEREN.Module
                 this.Map1_Ds = new int[w, h];
                 for (int i = 0; i < PublicResource.task_Result.DataMessage.lp_num; i++)
                 {
-                    int Wnow = (int)(Math.Round(PublicResource.task_Result.DataMessage.lp_Xe[i] * MScale1) - Wmin);
-                    int Hnow = (int)(Math.Round(PublicResource.task_Result.DataMessage.lp_M[i] * MScale1) - Hmin);
-                    this.Map1_M[Wnow, Hnow] = (int)(PublicResource.task_Result.DataMessage.lp_M[i] * MScale2);
-                    this.Map1_Xs[Wnow, Hnow] = (int)(PublicResource.task_Result.DataMessage.lp_Xs[i] * MScale2);
-                    this.Map1_Ys[Wnow, Hnow] = (int)(PublicResource.task_Result.DataMessage.lp_Ys[i] * MScale2);
-                    this.Map1_Ds[Wnow, Hnow] = (int)(PublicResource.task_Result.DataMessage.lp_Ds[i] * MScale2);
+                    int Wnow = (int)(Math.Round(PublicResource.task_Result.DataMessage.lp_Xe[i] * CellsPerMetre) - Wmin);
+                    int Hnow = (int)(Math.Round(PublicResource.task_Result.DataMessage.lp_M[i] * CellsPerMetre) - Hmin);
+                    this.Map1_M[Wnow, Hnow] = (int)(PublicResource.task_Result.DataMessage.lp_M[i] * ValueScale);
+                    this.Map1_Xs[Wnow, Hnow] = (int)(PublicResource.task_Result.DataMessage.lp_Xs[i] * ValueScale);
+                    this.Map1_Ys[Wnow, Hnow] = (int)(PublicResource.task_Result.DataMessage.lp_Ys[i] * ValueScale);
+                    this.Map1_Ds[Wnow, Hnow] = (int)(PublicResource.task_Result.DataMessage.lp_Ds[i] * ValueScale);
                 }
             }
             catch
@@ -81,13 +81,13 @@ namespace JALLEREN.Module
             AY = 0;
             try
             {
-                int Wnow = (int)Math.Round(xnow * MScale1) - Wmin;
-                int Hnow = (int)Math.Round(ynow * MScale1) - Hmin;
+                int Wnow = (int)Math.Round(xnow * CellsPerMetre) - Wmin;
+                int Hnow = (int)Math.Round(ynow * CellsPerMetre) - Hmin;
                 if (Map1_M[Wnow, Hnow] != 0 || Map1_Ds[Wnow, Hnow] != 0)
                 {
                     AX = Wnow;
                     AY = Hnow;
-                    Math_House.Curve_element_calculation.Get_NEZ(PublicResource.project_now.centerLine_Now.P_cef, PublicResource.project_now.centerLine_Now.V_cef, ynow, Map1_Xs[Wnow, Hnow] / MScale2, Map1_Ys[Wnow, Hnow] / MScale2, out x0, out  y0, out  z0);
+                    Math_House.Curve_element_calculation.Get_NEZ(PublicResource.project_now.centerLine_Now.P_cef, PublicResource.project_now.centerLine_Now.V_cef, ynow, Map1_Xs[Wnow, Hnow] / ValueScale, Map1_Ys[Wnow, Hnow] / ValueScale, out x0, out  y0, out  z0);
                     return true;
                 }
                 else
@@ -101,7 +101,7 @@ namespace JALLEREN.Module
                             {
                                 AX = i;
                                 AY = j;
-                                Math_House.Curve_element_calculation.Get_NEZ(PublicResource.project_now.centerLine_Now.P_cef, PublicResource.project_now.centerLine_Now.V_cef, ynow, Map1_Xs[i, j] / MScale2, Map1_Ys[i, j] / MScale2, out x0, out  y0, out  z0);
+                                Math_House.Curve_element_calculation.Get_NEZ(PublicResource.project_now.centerLine_Now.P_cef, PublicResource.project_now.centerLine_Now.V_cef, ynow, Map1_Xs[i, j] / ValueScale, Map1_Ys[i, j] / ValueScale, out x0, out  y0, out  z0);
                                 return true;
                             }
 
@@ -150,50 +150,50 @@ namespace JALLEREN.Module
         }
         public double GetDs(int Axnow, int Aynow)
         {
-            return this.Map1_Ds[Axnow, Aynow]/MScale2;
+            return this.Map1_Ds[Axnow, Aynow]/ValueScale;
         }
         public double GetM(int Axnow, int Aynow)
         {
-            return this.Map1_M[Axnow, Aynow] / MScale2;
+            return this.Map1_M[Axnow, Aynow] / ValueScale;
         }
         public double GetValue(string type, double xnow, double ynow)
         {
-            int Wnow = (int)Math.Round(xnow * MScale1) - Wmin;
-            int Hnow = (int)Math.Round(ynow * MScale1) - Hmin;
+            int Wnow = (int)Math.Round(xnow * CellsPerMetre) - Wmin;
+            int Hnow = (int)Math.Round(ynow * CellsPerMetre) - Hmin;
             double Value = double.NaN;
             try
             {
                 switch (type)
                 {
                     case "Xs":
-                        Value = this.Map1_Xs[Wnow,Hnow]/MScale2;
+                        Value = this.Map1_Xs[Wnow,Hnow]/ValueScale;
                         break;
                     case "Ys":
-                        Value = this.Map1_Ys[Wnow, Hnow] / MScale2;
+                        Value = this.Map1_Ys[Wnow, Hnow] / ValueScale;
                         break;
                     case "M":
-                        Value = this.Map1_M[Wnow, Hnow] / MScale2;
+                        Value = this.Map1_M[Wnow, Hnow] / ValueScale;
                         break;
                     case "Ds":
-                        Value = this.Map1_Ds[Wnow, Hnow] / MScale2;
+                        Value = this.Map1_Ds[Wnow, Hnow] / ValueScale;
                         break;
                     case "Xe":
-                        Value = this.Map1_Xe[Wnow, Hnow] / MScale2;
+                        Value = this.Map1_Xe[Wnow, Hnow] / ValueScale;
                         break;
                     case "Xs2":
-                        Value = this.Map2_Xs[Wnow, Hnow] / MScale2;
+                        Value = this.Map2_Xs[Wnow, Hnow] / ValueScale;
                         break;
                     case "Ys2":
-                        Value = this.Map2_Ys[Wnow, Hnow] / MScale2;
+                        Value = this.Map2_Ys[Wnow, Hnow] / ValueScale;
                         break;
                     case "M2":
-                        Value = this.Map2_M[Wnow, Hnow] / MScale2;
+                        Value = this.Map2_M[Wnow, Hnow] / ValueScale;
                         break;
                     case "Ds2":
-                        Value = this.Map2_Ds[Wnow, Hnow] / MScale2;
+                        Value = this.Map2_Ds[Wnow, Hnow] / ValueScale;
                         break;
                     case "Xe2":
-                        Value = this.Map2_Xe[Wnow, Hnow] / MScale2;
+                        Value = this.Map2_Xe[Wnow, Hnow] / ValueScale;
                         break;
                 }
                 
@@ -210,14 +210,14 @@ namespace JALLEREN.Module
   
             try
             {
-                double W1min = Math.Floor(dM1.xmin_all * MScale1);
-                double W2min = Math.Floor(dM2.xmin_all * MScale1);
-                double W1max = Math.Ceiling(dM1.xmax_all * MScale1);
-                double W2max = Math.Ceiling(dM2.xmax_all * MScale1);
+                double W1min = Math.Floor(dM1.xmin_all * CellsPerMetre);
+                double W2min = Math.Floor(dM2.xmin_all * CellsPerMetre);
+                double W1max = Math.Ceiling(dM1.xmax_all * CellsPerMetre);
+                double W2max = Math.Ceiling(dM2.xmax_all * CellsPerMetre);
                 this.Wmin = (int)Math.Min(W1min, W2min);
                 this.Wmax = (int)Math.Max(W1max, W2max);
-                this.Hmin = (int)Math.Floor(startM * MScale1);
-                this.Hmax = (int)Math.Ceiling(endM * MScale1);
+                this.Hmin = (int)Math.Floor(startM * CellsPerMetre);
+                this.Hmax = (int)Math.Ceiling(endM * CellsPerMetre);
                 int w = Wmax - Wmin + 1;
                 int h = Hmax - Hmin + 1;
                 this.Map1_M = new int[w, h];
@@ -237,36 +237,36 @@ namespace JALLEREN.Module
                 for (int i = 0; i < dM1.lp_num; i++)
                 {
                  
-                    int Wnow = (int)(Math.Round(dM1.lp_Xe[i] * MScale1) - Wmin);
-                    int Hnow = (int)(Math.Round(dM1.lp_M[i] * MScale1) - Hmin);
+                    int Wnow = (int)(Math.Round(dM1.lp_Xe[i] * CellsPerMetre) - Wmin);
+                    int Hnow = (int)(Math.Round(dM1.lp_M[i] * CellsPerMetre) - Hmin);
                     if (Wnow >= 0 && Wnow < w && Hnow >= 0 && Hnow < h)
                     {
-                        this.Map1_M[Wnow, Hnow] = (int)(dM1.lp_M[i] * MScale2);
-                        this.Map1_Xs[Wnow, Hnow] = (int)(dM1.lp_Xs[i] * MScale2);
-                        this.Map1_Ys[Wnow, Hnow] = (int)(dM1.lp_Ys[i] * MScale2);
+                        this.Map1_M[Wnow, Hnow] = (int)(dM1.lp_M[i] * ValueScale);
+                        this.Map1_Xs[Wnow, Hnow] = (int)(dM1.lp_Xs[i] * ValueScale);
+                        this.Map1_Ys[Wnow, Hnow] = (int)(dM1.lp_Ys[i] * ValueScale);
                         this.Map1_N[Wnow, Hnow] = Wnow + 1;
-                        this.Map1_Ds[Wnow, Hnow] = (int)(dM1.lp_Ds[i] * MScale2);
+                        this.Map1_Ds[Wnow, Hnow] = (int)(dM1.lp_Ds[i] * ValueScale);
                     }
                     
                 }
                 for (int i = 0; i < dM2.lp_num; i++)
                 {
-                    int Wnow = (int)Math.Round(dM2.lp_Xe[i] * MScale1) - Wmin;
-                    int Hnow = (int)Math.Round(dM2.lp_M[i] * MScale1) - Hmin;
+                    int Wnow = (int)Math.Round(dM2.lp_Xe[i] * CellsPerMetre) - Wmin;
+                    int Hnow = (int)Math.Round(dM2.lp_M[i] * CellsPerMetre) - Hmin;
                     if (Wnow >= 0 && Wnow < w && Hnow >= 0 && Hnow < h)
                     {
-                        this.Map2_Xs[Wnow, Hnow] = (int)(dM2.lp_Xs[i] * MScale2);
-                        this.Map2_Ys[Wnow, Hnow] = (int)(dM2.lp_Ys[i] * MScale2);
+                        this.Map2_Xs[Wnow, Hnow] = (int)(dM2.lp_Xs[i] * ValueScale);
+                        this.Map2_Ys[Wnow, Hnow] = (int)(dM2.lp_Ys[i] * ValueScale);
                         this.Map2_N[Wnow, Hnow] = Wnow + 1;
-                        this.Map2_Ds[Wnow, Hnow] = (int)(dM2.lp_Ds[i] * MScale2);
+                        this.Map2_Ds[Wnow, Hnow] = (int)(dM2.lp_Ds[i] * ValueScale);
                     }
                 }
 
                   //统筹获取舱的范围
-                PublicResource.task_now1.DataMessage.xmin =Wmin /MScale1;
-                PublicResource.task_now1.DataMessage.xmax = Wmax / MScale1;
-                PublicResource.task_now1.DataMessage.ymin = Hmin / MScale1;
-                PublicResource.task_now1.DataMessage.ymax = Hmax / MScale1;
+                PublicResource.task_now1.DataMessage.xmin =Wmin /CellsPerMetre;
+                PublicResource.task_now1.DataMessage.xmax = Wmax / CellsPerMetre;
+                PublicResource.task_now1.DataMessage.ymin = Hmin / CellsPerMetre;
+                PublicResource.task_now1.DataMessage.ymax = Hmax / CellsPerMetre;
 
                 for (int i = 0; i < w; i++)
                 {
@@ -274,7 +274,7 @@ namespace JALLEREN.Module
                     {
                         if (Map1_N[i, j] == Map2_N[i, j] && Map1_N[i, j] > 0)
                         {
-                            this.ComparePhoto[i, j] = (float)((Map1_Ds[i, j] - Map2_Ds[i, j]) / MScale2);
+                            this.ComparePhoto[i, j] = (float)((Map1_Ds[i, j] - Map2_Ds[i, j]) / ValueScale);
                         }
                         else
                         {
@@ -306,18 +306,18 @@ namespace JALLEREN.Module
             lpp = new List<Point_Pair>();
             lpp_all = new List<Point_Pair>();
 
-            int Hnow = (int)Math.Round(m * MScale1 - Hmin);
+            int Hnow = (int)Math.Round(m * CellsPerMetre - Hmin);
             for (int W_Now = 0; W_Now < Wmax - Wmin + 1; W_Now++)
             {
 
                 if (Map1_N[W_Now, Hnow] > 0)
                 {
-                    Point_Pair pp1 = new Point_Pair { X1 = Map1_Xs[W_Now, Hnow] / MScale2, X2 = 0, Y1 = Map1_Ys[W_Now, Hnow] / MScale2, Y2 = 0 };
+                    Point_Pair pp1 = new Point_Pair { X1 = Map1_Xs[W_Now, Hnow] / ValueScale, X2 = 0, Y1 = Map1_Ys[W_Now, Hnow] / ValueScale, Y2 = 0 };
                     lpp_all.Add(pp1);
                 }
                 if (Map2_N[W_Now, Hnow] > 0)
                 {
-                    Point_Pair pp2 = new Point_Pair { X1 = 0, X2 = Map2_Xs[W_Now, Hnow] / MScale2, Y1 = 0, Y2 = Map2_Ys[W_Now, Hnow] / MScale2 };
+                    Point_Pair pp2 = new Point_Pair { X1 = 0, X2 = Map2_Xs[W_Now, Hnow] / ValueScale, Y1 = 0, Y2 = Map2_Ys[W_Now, Hnow] / ValueScale };
                     lpp_all.Add(pp2);
                 }
              
@@ -333,7 +333,7 @@ namespace JALLEREN.Module
             {
                 if (Map1_N[W_Now, Hnow] > 0)
                 {
-                    double D_2Now = (Map1_Ys[W_Now, Hnow] / MScale2 - Focus_cy) * (Map1_Ys[W_Now, Hnow] / MScale2 - Focus_cy) + (Map1_Xs[W_Now, Hnow] / MScale2 - Focus_cx) * (Map1_Xs[W_Now, Hnow] / MScale2 - Focus_cx);
+                    double D_2Now = (Map1_Ys[W_Now, Hnow] / ValueScale - Focus_cy) * (Map1_Ys[W_Now, Hnow] / ValueScale - Focus_cy) + (Map1_Xs[W_Now, Hnow] / ValueScale - Focus_cx) * (Map1_Xs[W_Now, Hnow] / ValueScale - Focus_cx);
 
                     if (Sr1[W_Now] < D_2Now)
                         Sr1[W_Now] = D_2Now;
@@ -342,7 +342,7 @@ namespace JALLEREN.Module
                 }
                 if (Map2_N[W_Now, Hnow] > 0)
                 {
-                    double D_2Now = (Map2_Ys[W_Now, Hnow]/ MScale2 - Focus_cy) * (Map2_Ys[W_Now, Hnow] / MScale2 - Focus_cy) + (Map2_Xs[W_Now, Hnow] / MScale2 - Focus_cx) * (Map2_Xs[W_Now, Hnow] / MScale2 - Focus_cx);
+                    double D_2Now = (Map2_Ys[W_Now, Hnow]/ ValueScale - Focus_cy) * (Map2_Ys[W_Now, Hnow] / ValueScale - Focus_cy) + (Map2_Xs[W_Now, Hnow] / ValueScale - Focus_cx) * (Map2_Xs[W_Now, Hnow] / ValueScale - Focus_cx);
                     if (Sr2[W_Now] < D_2Now)
                         Sr2[W_Now] = D_2Now;
                 }
@@ -357,7 +357,7 @@ namespace JALLEREN.Module
                     S_Now[W_Now] = S_Now[W_Now] + 1;
                     if (W_Now % 20 == 0)
                     {
-                        Point_Pair pp = new Point_Pair { X1 = Map1_Xs[W_Now, Hnow] / MScale2, Y1 = Map1_Ys[W_Now, Hnow] / MScale2, X2 = Map2_Xs[W_Now, Hnow] / MScale2, Y2 = Map2_Ys[W_Now, Hnow] / MScale2, ds = -Math.Sqrt(Sr2[W_Now]) + Math.Sqrt(Sr1[W_Now]) };
+                        Point_Pair pp = new Point_Pair { X1 = Map1_Xs[W_Now, Hnow] / ValueScale, Y1 = Map1_Ys[W_Now, Hnow] / ValueScale, X2 = Map2_Xs[W_Now, Hnow] / ValueScale, Y2 = Map2_Ys[W_Now, Hnow] / ValueScale, ds = -Math.Sqrt(Sr2[W_Now]) + Math.Sqrt(Sr1[W_Now]) };
                         lpp.Add(pp);
                     }
                 }

@@ -167,7 +167,7 @@ namespace JALLEREN.Module
 
 
                 //计算断面面积体积信息
-                var SPMM = new SectionReport()
+                var report = new SectionReport()
                 {
                     Project = SPM.Project,
                     Road = SPM.Road,
@@ -183,19 +183,19 @@ namespace JALLEREN.Module
                 var C_max = tp_all.Max(l => l.ds);
                 if (C_max < 0) C_max = 0;
                 if (Q_max > 0) Q_max = 0;
-                SPMM.Mileage = m;
-                SPMM.C_max = C_max;
-                SPMM.Q_max = Math.Abs(Q_max);
-                SPMM.CQ_mean = CQ_mean;
-                SPMM.Area_Design = Section_calculation.Get_DesignArea_up(SU.Ds, h0);
+                report.Mileage = m;
+                report.C_max = C_max;
+                report.Q_max = Math.Abs(Q_max);
+                report.CQ_mean = CQ_mean;
+                report.Area_Design = Section_calculation.Get_DesignArea_up(SU.Ds, h0);
                 Section_calculation.Get_ActualArea(SU.Sec_elementes, tps_Area, out double S, out double S1, out double S2, h0);
                 Section_calculation.Get_Perimeter(SU.Sec_elementes, tps_Area, h0, out double Length, out double Length1);
-                SPMM.Area_Real = S;
-                SPMM.Area_More = S1;
-                SPMM.Area_Less = -S2;
-                SPMM.Perimeter_Design = Length;
-                SPMM.Perimeter_Real = Length1;
-                SPS.Add(SPMM);
+                report.Area_Real = S;
+                report.Area_More = S1;
+                report.Area_Less = -S2;
+                report.Perimeter_Design = Length;
+                report.Perimeter_Real = Length1;
+                SPS.Add(report);
             }
             if(SPS.Count==0)
             {
@@ -220,13 +220,13 @@ namespace JALLEREN.Module
 
             var n = NT_ps.Num;
             strMessage = "获取断面失败里程：";
-            double ms = m2 - m1;
-            int rowCount = (int)Math.Ceiling(ms / mq) + 1;
+            double span = m2 - m1;
+            int rowCount = (int)Math.Ceiling(span / mq) + 1;
 
             //Excel
             table = new string[rowCount + 1, 9];
             double s_last=0, pm_last=0, wj_last=0, s = 0, m_last = double.NaN;
-            double[] a = new double[9];
+            double[] totals = new double[9];
             var m = m1;
 
             var ms1 = new List<double>();
@@ -283,20 +283,20 @@ namespace JALLEREN.Module
                 table[k, 3] = s1.ToString("N3");//s1
                 table[k, 4] = (-s2).ToString("N3");//s2
 
-                a[1] += s;
-                a[2] += perdesign;
-                a[3] += s1;
-                a[4] -= s2;
+                totals[1] += s;
+                totals[2] += perdesign;
+                totals[3] += s1;
+                totals[4] -= s2;
                 if (!double.IsNaN(m_last))
                 {
                     table[k, 5] = (m - m_last).ToString("N3");//s_len
-                    a[5] += m - m_last;
+                    totals[5] += m - m_last;
                     table[k, 6] = ((s_last + s) * (m - m_last) / 2).ToString("N3");//s_V
-                    a[6] += (s_last + s) * (m - m_last) / 2;
+                    totals[6] += (s_last + s) * (m - m_last) / 2;
                     table[k, 7] = ((pm_last + s1) * (m - m_last) / 2).ToString("N3");//s_V1
-                    a[7] += (pm_last + s1) * (m - m_last) / 2;
+                    totals[7] += (pm_last + s1) * (m - m_last) / 2;
                     table[k, 8] = ((wj_last - s2) * (m - m_last) / 2).ToString("N3");//s_V2
-                    a[8] += (wj_last - s2) * (m - m_last) / 2;
+                    totals[8] += (wj_last - s2) * (m - m_last) / 2;
                 }           
                 m_last = m;
                 s_last = s;
@@ -307,14 +307,14 @@ namespace JALLEREN.Module
             lpSec = new List<List<OU_point>>();
 
             table[rowCount, 0] = "合计";
-            table[rowCount, 1] = a[1].ToString("N3");
-            table[rowCount, 2] = a[2].ToString("N3");
-            table[rowCount, 3] = a[3].ToString("N3");
-            table[rowCount, 4] = a[4].ToString("N3");
-            table[rowCount, 5] = a[5].ToString("N3");
-            table[rowCount, 6] = a[6].ToString("N3");
-            table[rowCount, 7] = a[7].ToString("N3");
-            table[rowCount, 8] = a[8].ToString("N3");            
+            table[rowCount, 1] = totals[1].ToString("N3");
+            table[rowCount, 2] = totals[2].ToString("N3");
+            table[rowCount, 3] = totals[3].ToString("N3");
+            table[rowCount, 4] = totals[4].ToString("N3");
+            table[rowCount, 5] = totals[5].ToString("N3");
+            table[rowCount, 6] = totals[6].ToString("N3");
+            table[rowCount, 7] = totals[7].ToString("N3");
+            table[rowCount, 8] = totals[8].ToString("N3");            
         }
         /// <summary>
         /// 断面计算

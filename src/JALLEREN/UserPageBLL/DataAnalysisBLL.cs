@@ -19,19 +19,19 @@ namespace JALLEREN.UserPageBLL
             RisMessageBoxBroadCastEvent(str);
         }
 
-        private long l = 0;
+        private long len = 0;
 
         public long Len
         {
             get
             {
-                return l;
+                return len;
             }
             set
             {
-                if (l == value)
+                if (len == value)
                     return;
-                l = value;
+                len = value;
                 RisPropertyChanged("Len");
                 Updatapro(value);
             }

@@ -145,16 +145,16 @@ namespace JALLEREN.UserPageBLL
                 }
             }
         }
-        private List<Period_Model> operiodmodel = new List<TOUModel.Period_Model>();
+        private List<Period_Model> periodModel = new List<TOUModel.Period_Model>();
 
         public List<Period_Model> PeriodModel
         {
-            get { return operiodmodel; }
+            get { return periodModel; }
             set
             {
-                if (operiodmodel != value)
+                if (periodModel != value)
                 {
-                    operiodmodel = value;
+                    periodModel = value;
                     RisPropertyChanged("OperiodModel");
                 }
             }

@@ -42,24 +42,24 @@ namespace JALLEREN.WindowPageBLL
         /// <param name="inputname">名称</param>
         public void AddSec(string inputname)
         {
-            var li = OSU.OrderBy(l => l.ID).ToList();
-            var n = new Section_Unit
+            var byId = OSU.OrderBy(l => l.ID).ToList();
+            var added = new Section_Unit
             {
                 Section_Name = inputname,
-                ID = li.Count,
+                ID = byId.Count,
                 Sec_elementes = new List<Section_element>(),
                 Ds = new DesignSection(),
             };
-            for(int i = 0;i < li.Count; i++)
+            for(int i = 0;i < byId.Count; i++)
             {
-                if (li[i].ID != i)
+                if (byId[i].ID != i)
                 {
-                    n.ID = i;
+                    added.ID = i;
                     break;
                 }
             }
-            OSU.Add(n);
-            PublicResource.WorldClass.section_set.Add(n);
+            OSU.Add(added);
+            PublicResource.WorldClass.section_set.Add(added);
             IniSec();
         }
 
