@@ -105,8 +105,7 @@ namespace JALLEREN
 				UpdateNowPage(nowpage);
 			}
 		}
+        #endregion
 
 	}
-
-    #endregion
 }

@@ -445,6 +445,7 @@ namespace JALLEREN.Module
 
 
         #endregion
+        #endregion
 
         public string CheckCircle2(List<ControlPoint> lc1, List<ControlPoint> lc2, double acc, out List<convert_point> lc)
         {
@@ -679,4 +680,3 @@ namespace JALLEREN.Module
 
     }
 }
-#endregion
