@@ -443,7 +443,7 @@ namespace Math_House
                     j = i;
             }
             index = j;
-            if (m > vce[n - 1].Mileage)
+            if (m >= vce[n - 1].Mileage)
                 index = n - 1;
             double h = vce[j].h + Grade(vce, j + 1) * (m - vce[j].Mileage);
             // 竖曲线：j 处（m 在变坡点之后）或 j+1 处（m 在变坡点之前）

@@ -109,9 +109,9 @@ namespace JALLEREN.Module
             double angle = GetTriangleAngle(M1.sd, M2.sd, M1.var, M2.var, M1.x - M2.x, M1.y - M2.y);
             double Ti = GetTi(arctan(M1.y - M2.y, M1.x - M2.x), angle);
             if (Ti < 0)
-                Ti += 180;
-            else if (Ti > 180)
-                Ti -= 180;
+                Ti += 360;
+            else if (Ti >= 360)
+                Ti -= 360;
             Xs0 = GetX0(M1.x, M1.sd, M1.var, Ti);
             Ys0 = GetY0(M1.y, M1.sd, M1.var, Ti);
             Zs0 = GetZ0(M1.z, M1.sd, M1.var);

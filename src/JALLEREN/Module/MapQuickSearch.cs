@@ -52,6 +52,7 @@ namespace JALLEREN.Module
                 this.Map1_Xs = new int[w, h];
                 this.Map1_Ys = new int[w, h];
                 this.Map1_Ds = new int[w, h];
+                this.Map1_Xe = new int[w, h];
                 for (int i = 0; i < PublicResource.task_Result.DataMessage.lp_num; i++)
                 {
                     int Wnow = (int)(Math.Round(PublicResource.task_Result.DataMessage.lp_Xe[i] * CellsPerMetre) - Wmin);
@@ -60,6 +61,7 @@ namespace JALLEREN.Module
                     this.Map1_Xs[Wnow, Hnow] = (int)(PublicResource.task_Result.DataMessage.lp_Xs[i] * ValueScale);
                     this.Map1_Ys[Wnow, Hnow] = (int)(PublicResource.task_Result.DataMessage.lp_Ys[i] * ValueScale);
                     this.Map1_Ds[Wnow, Hnow] = (int)(PublicResource.task_Result.DataMessage.lp_Ds[i] * ValueScale);
+                    this.Map1_Xe[Wnow, Hnow] = (int)(PublicResource.task_Result.DataMessage.lp_Xe[i] * ValueScale);
                 }
             }
             catch
@@ -231,6 +233,9 @@ namespace JALLEREN.Module
                 this.Map2_N = new int[w, h];
                 this.Map1_Ds = new int[w, h];
                 this.Map2_Ds = new int[w, h];
+                this.Map2_M = new int[w, h];
+                this.Map1_Xe = new int[w, h];
+                this.Map2_Xe = new int[w, h];
 
                 this.ComparePhoto = new float[w, h];
 
@@ -246,6 +251,7 @@ namespace JALLEREN.Module
                         this.Map1_Ys[Wnow, Hnow] = (int)(dM1.lp_Ys[i] * ValueScale);
                         this.Map1_N[Wnow, Hnow] = Wnow + 1;
                         this.Map1_Ds[Wnow, Hnow] = (int)(dM1.lp_Ds[i] * ValueScale);
+                        this.Map1_Xe[Wnow, Hnow] = (int)(dM1.lp_Xe[i] * ValueScale);
                     }
                     
                 }
@@ -259,6 +265,8 @@ namespace JALLEREN.Module
                         this.Map2_Ys[Wnow, Hnow] = (int)(dM2.lp_Ys[i] * ValueScale);
                         this.Map2_N[Wnow, Hnow] = Wnow + 1;
                         this.Map2_Ds[Wnow, Hnow] = (int)(dM2.lp_Ds[i] * ValueScale);
+                        this.Map2_M[Wnow, Hnow] = (int)(dM2.lp_M[i] * ValueScale);
+                        this.Map2_Xe[Wnow, Hnow] = (int)(dM2.lp_Xe[i] * ValueScale);
                     }
                 }
 
@@ -285,7 +293,7 @@ namespace JALLEREN.Module
                     }
 
                 }
-                LCP = PublicResource.LCP.ToList<ColorPicker>();
+                LCP = LCP.ToList<ColorPicker>();
                 GetPhoto GP = new GetPhoto();
                 GP.GetComparePic(savephotopath, w, h, ComparePhoto, LCP);
 

@@ -376,23 +376,23 @@ namespace JALLEREN.Module
                 {
                     if (A0[index[j], i] != 0.0f)
                     {
-                        temp = index[i];
-                        index[i] = index[j];
+                        temp = index[times];
+                        index[times] = index[j];
                         index[j] = temp;
                         for (int k = 0; k < m; k++)
                         {
-                            double factor = A0[k, times],
-                                pivot = A0[index[i], times];
+                            double factor = A0[k, i],
+                                pivot = A0[index[times], i];
                             if (factor == 0.0f)
                                 continue;
                             for (int l = times; l < n + 1; l++)
                             {
-                                if (k == index[i])
+                                if (k == index[times])
                                 {
                                     A0[k, l] = A0[k, l] / pivot;
                                     continue;
                                 }
-                                A0[k, l] = A0[k, l] - factor / pivot * A0[index[i], l];
+                                A0[k, l] = A0[k, l] - factor / pivot * A0[index[times], l];
 
                             }
                         }
@@ -401,9 +401,10 @@ namespace JALLEREN.Module
                     }
                 }
             }
-            for (i = 0; i < n; i++)
+            for (i = 0, times = 0; i < n; i++)
             {
-                X[i] = A0[index[i], n];
+                if (times < m && A0[index[times], i] != 0.0f)
+                    X[i] = A0[index[times++], n];
             }
         }
     }

@@ -381,7 +381,7 @@ namespace JALLEREN.Module
                 var angle = Math.Atan2(item.Ys - y0, item.Xs - x0) * 180 / Math.PI;
                 if (angle < 0)
                     angle += 360;
-                if (Math.Abs(angle - Math.Round(angle * 360 / dsNum) * dsNum / 360) < 0.1)
+                if (Math.Abs(angle - Math.Round(angle * dsNum / 360) * 360 / dsNum) < 0.1)
                 {
                     //根据幅角计算索引
                     var index = (int)Math.Round((angle * dsNum / 360));
@@ -479,7 +479,7 @@ namespace JALLEREN.Module
                 var angle = Math.Atan2(item.Ys - y0, item.Xs - x0) * 180 / Math.PI;
                 if (angle < 0)
                     angle += 360;
-                if (Math.Abs(angle - Math.Round(angle * 360 / dsNum) * dsNum / 360) < 0.1)
+                if (Math.Abs(angle - Math.Round(angle * dsNum / 360) * 360 / dsNum) < 0.1)
                 {
                     //根据幅角计算索引
                     var index = (int)Math.Round((angle * dsNum / 360));
@@ -562,7 +562,7 @@ namespace JALLEREN.Module
                 var angle = Math.Atan2(item.Ys - y0, item.Xs - x0) * 180 / Math.PI;
                 if (angle < 0)
                     angle += 360;
-                if (Math.Abs(angle - Math.Round(angle * 360 / dsNum) * dsNum / 360) < 0.1)
+                if (Math.Abs(angle - Math.Round(angle * dsNum / 360) * 360 / dsNum) < 0.1)
                 {
                     //根据幅角计算索引
                     var index = (int)Math.Round((angle * dsNum / 360));

@@ -222,7 +222,7 @@ namespace JALLEREN.Module
                     vce[i].E = vce[i].T1 * vce[i].T1 / 2 / vce[i].R;
                 if (i > 0 && vce[i].Line_Length == 0)
                 {
-                    vce[i].Line_Length = vce[i].Mileage - vce[i - 1].Mileage - vce[i].T1 - vce[i - 1].T1;
+                    vce[i].Line_Length = vce[i].Mileage - vce[i - 1].Mileage - vce[i].T1 - vce[i - 1].T2;
                 }
             }
             return vce;
