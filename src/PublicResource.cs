@@ -51,7 +51,7 @@ namespace JALLEREN
 				//去除文件夹和子文件的只读属性
 				//去除文件夹的只读属性
 				System.IO.DirectoryInfo dirInfo = new DirectoryInfo(dir);
-				dirInfo.Attributes = FileAttributes.Normal & FileAttributes.Directory;
+				dirInfo.Attributes = FileAttributes.Normal | FileAttributes.Directory;
 
 				//去除文件的只读属性
 				System.IO.File.SetAttributes(dir, System.IO.FileAttributes.Normal);
@@ -94,7 +94,10 @@ namespace JALLEREN
 			}
 
 			if (LCP.Count == 0)
+			{
 				LCP_Ini();
+				Setting.OU_ColorMap = LCP;
+			}
 		}
 
 		public static List<ColorPicker> LCP = new List<ColorPicker>();

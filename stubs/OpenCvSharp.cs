@@ -1,5 +1,5 @@
 // Stand-in for OpenCvSharp 2.x (OpenCvSharp.CPlusPlus): the library and its native OpenCV are not served here.
-// Only the members GetPhoto calls, plus Mat.Get for the ball finder that reads GetPhoto's picture.
+// Only the members GetPhoto calls (Mat is disposable, as there), plus Mat.Get for the ball finder that reads GetPhoto's picture.
 // 8-bit images only; the pixels are kept in a byte[] of rows*cols*channels, channels in OpenCV's B,G,R order.
 using System;
 using System.Drawing;
@@ -66,7 +66,7 @@ namespace OpenCvSharp.CPlusPlus
         }
     }
 
-    public class Mat
+    public class Mat : IDisposable
     {
         internal int Rows, Cols, Channels;
         internal byte[] Data;
@@ -128,6 +128,12 @@ namespace OpenCvSharp.CPlusPlus
             m.Cols = Cols;
             m.Channels = Channels;
             m.Data = (byte[])Data.Clone();
+        }
+
+        // Releases the pixels, as OpenCvSharp's Mat releases its native buffer.
+        public void Dispose()
+        {
+            Data = null;
         }
 
         private int Offset(int row, int col)

@@ -17,7 +17,7 @@ namespace JALLEREN.Tool
         /// </summary>
         public void GetPic(byte[,] Color, int width, int height, string saveFirstPhoto, out double xScale, out double yScale)
         {
-            Mat photo = new Mat(new Size(width, height), MatType.CV_8UC1);
+            using Mat photo = new Mat(new Size(width, height), MatType.CV_8UC1);
             photo.SetArray(0, 0, Color);
             int step = Math.Max(width / 36, height / 15);
             var dsize = new Size() { Height = step * 15, Width = step * 36 };
@@ -29,10 +29,10 @@ namespace JALLEREN.Tool
 
         public void GetPic(byte[,] Color, int width, int height, double[,] R, string saveFirstPhoto, out double xScale, out double yScale, out List<ball> lball)
         {
-            Mat photo = new Mat(new Size(width, height), MatType.CV_8UC1);
+            using Mat photo = new Mat(new Size(width, height), MatType.CV_8UC1);
             photo.SetArray(0, 0, Color);
             LookBall lb = new LookBall();
-            Mat MatInput = new Mat(new Size(width, height), MatType.CV_8UC1);
+            using Mat MatInput = new Mat(new Size(width, height), MatType.CV_8UC1);
             photo.CopyTo(MatInput);
             lb.GetBall(MatInput, width, height, R, out lball);
             int step = Math.Max(width / 36, height / 15);
@@ -44,7 +44,7 @@ namespace JALLEREN.Tool
         }
         public void GetPic(byte[,] Color, int width, int height, string savepath)
         {
-            Mat photo = new Mat(new Size(width, height), MatType.CV_8UC1);
+            using Mat photo = new Mat(new Size(width, height), MatType.CV_8UC1);
             photo.SetArray(0, 0, Color);
             Cv2.ImWrite(savepath, photo);
         }
@@ -57,7 +57,7 @@ namespace JALLEREN.Tool
             int xOffSet = (int)(XY[0] * expand + .5);
             int picHeight = (int)(XY[3] * expand + .5) - yOffSet;
             int picWidth = (int)(XY[2] * expand + .5) - xOffSet;
-            Mat photo = new Mat(new Size(picWidth + 1, picHeight + 1), MatType.CV_8UC3, Scalar.White);
+            using Mat photo = new Mat(new Size(picWidth + 1, picHeight + 1), MatType.CV_8UC3, Scalar.White);
             Vec3b lastColor = new Vec3b(255, 255, 255);
             var colorMap = PublicResource.Setting.OU_ColorMap.OrderBy(l => l.left_limit).ToList();
             for (int i = 0; i < XY[4]; i++)
@@ -83,7 +83,7 @@ namespace JALLEREN.Tool
 
         public void GetComparePic(string savepath, int width, int height, float[,] Ds, List<ColorPicker> lcp)
         {
-            Mat photo = new Mat(new Size(width + 1, height + 1), MatType.CV_8UC3, Scalar.White);
+            using Mat photo = new Mat(new Size(width + 1, height + 1), MatType.CV_8UC3, Scalar.White);
             Vec3b lastColor = new Vec3b(255, 255, 255);
             for (int x = 0; x < width; x++)
             {

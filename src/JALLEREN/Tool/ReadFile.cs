@@ -30,7 +30,7 @@ namespace JALLEREN.Tool
             if (s_head[0] == '[' && s_head[7] == ']')
             {
                 Head_Text = s_head;
-                File_Text = text.Replace(s_head, "");
+                File_Text = text.Substring(8);
             }
             else
             {
@@ -117,6 +117,7 @@ namespace JALLEREN.Tool
             }
             catch
             {
+                l.Clear();
             }
         }
         public static void ReadAXML2File(string path, out List<Vertical_ce> l)
@@ -207,6 +208,7 @@ namespace JALLEREN.Tool
             }
             catch
             {
+                l.Clear();
             }
         }
        /// <summary>
@@ -225,7 +227,7 @@ namespace JALLEREN.Tool
             dataType = "";
             dataMean = "";
             dataFormat = "";
-            FileStream file = new FileStream(readpath, FileMode.Open);
+            FileStream file = new FileStream(readpath, FileMode.Open, FileAccess.Read);
             BinaryReader reader = new BinaryReader(file, Encoding.Default);
             try
             {
@@ -251,7 +253,7 @@ namespace JALLEREN.Tool
         {
             Pata_type = "UnknowedFormat";
             Str = "";
-            FileStream file = new FileStream(readpath, FileMode.Open);
+            FileStream file = new FileStream(readpath, FileMode.Open, FileAccess.Read);
             BinaryReader reader = new BinaryReader(file, Encoding.Default);
             try
             {
@@ -280,7 +282,7 @@ namespace JALLEREN.Tool
         /// </summary>
         public static void ReadCQW(string readpath,out int num,out float[]Xs,out float[]Ys,out float[]Xe,out double[]Mileage,out float[]Ds)
         {
-            FileStream file = new FileStream(readpath, FileMode.Open);
+            using FileStream file = new FileStream(readpath, FileMode.Open, FileAccess.Read);
             BinaryReader reader = new BinaryReader(file, Encoding.Default);
             string header = reader.ReadString();       
             num = reader.ReadInt32();
@@ -316,7 +318,7 @@ namespace JALLEREN.Tool
         {
             try
             {
-                FileStream fs = new FileStream(path, FileMode.Open);//设置文件类型                                         
+                using FileStream fs = new FileStream(path, FileMode.Open, FileAccess.Read);//设置文件类型                                         
 
                 BinaryReader br = new BinaryReader(fs);//设置读取文件中的数据类型
                 string str_header = br.ReadString();//读进第一个标识头文件说明   
@@ -404,7 +406,7 @@ namespace JALLEREN.Tool
                     }
                 }
 
-                FileStream fs = new FileStream(path, FileMode.Open);
+                FileStream fs = new FileStream(path, FileMode.Open, FileAccess.Read);
                 BinaryReader br = new BinaryReader(fs);
                 int MaxSize = 50000000;
                     fs.Seek(index_nowpoint + 8, SeekOrigin.Begin);
@@ -473,7 +475,7 @@ namespace JALLEREN.Tool
             else if (path.Contains(".tsd"))
             {
                 long filesize = GetFileSize(path) / 1024 / 1024;
-                FileStream fs = new FileStream(path, FileMode.Open);//设置文件类型                                         
+                FileStream fs = new FileStream(path, FileMode.Open, FileAccess.Read);//设置文件类型                                         
                 BinaryReader br = new BinaryReader(fs);
                 int MaxSize = 50000000;
                 l = new Cloud.PointRGB[MaxSize];
@@ -534,7 +536,7 @@ namespace JALLEREN.Tool
             {
                 try
                 {
-                    FileStream fs = new FileStream(path, FileMode.Open);//设置文件类型                                         
+                    using FileStream fs = new FileStream(path, FileMode.Open, FileAccess.Read);//设置文件类型                                         
                     BinaryReader br = new BinaryReader(fs);//设置读取文件中的数据类型
                     string str_header = "";
                     try
@@ -776,7 +778,7 @@ namespace JALLEREN.Tool
             {
                 string path2 = System.IO.Path.GetDirectoryName(path) + @"//Scans";
                 DirectoryInfo di = new DirectoryInfo( path2);
-                DirectoryInfo[] dir = di.GetDirectories();
+                DirectoryInfo[] dir = di.Exists ? di.GetDirectories() : new DirectoryInfo[0];
                 if (dir.Length != 0)
                 {
                     for (int j = 0; j < dir.Length; j++)
@@ -851,6 +853,8 @@ namespace JALLEREN.Tool
                 {
                     sectionDistance[w, 0] = rmean;
                 }
+                else
+                    sectionDistance[w, 0] = ListID[w1 + w, 0].Average(j => LD[j][2]);
                 for (int h = 1; h < h_wide; h++)
                 {
                     if (ListID[w1 + w, h] == null)

@@ -103,7 +103,7 @@ namespace JALLEREN.Tool
         //直接读取成浮点类型
         public static void ReadTest2(string readpath, out int num, out float[] Xs, out float[] Ys, out float[] Xe, out double[] Mileage, out float[] Ds)
         {
-            FileStream fs = new FileStream(readpath, System.IO.FileMode.Open);
+            using FileStream fs = new FileStream(readpath, System.IO.FileMode.Open, System.IO.FileAccess.Read);
             BinaryReader br = new BinaryReader(fs);
             num = br.ReadInt32();
             Xs = new float[num];
@@ -130,7 +130,7 @@ namespace JALLEREN.Tool
         //读取为字符串再转换
         public static void ReadTest3(string readpath, out int num, out float[] Xs, out float[] Ys, out float[] Xe, out double[] Mileage, out float[] Ds)
         {
-            FileStream fs = new FileStream(readpath, System.IO.FileMode.Open);
+            using FileStream fs = new FileStream(readpath, System.IO.FileMode.Open, System.IO.FileAccess.Read);
             BinaryReader br = new BinaryReader(fs);
             num = br.ReadInt32();
             Xs = new float[num];

@@ -109,7 +109,7 @@ namespace JALLEREN.Tool
             foreach (var item in lp)
             {
                 string str = item.name + " " + string.Format("{0:N4}", item.x).Replace(",", "") + " " + string.Format("{0:N4}", item.y).Replace(",", "") + " " + string.Format("{0:N4}", item.z).Replace(",", "") + " " + string.Format("{0:N4}", item.Har) + " "
-               + string.Format("{0:N4}", item.Var) + " " + string.Format("{0:N4}", item.SD) + " " + item.ID.ToString();
+               + string.Format("{0:N4}", item.Var) + " " + string.Format("{0:N4}", item.SD).Replace(",", "") + " " + item.ID.ToString();
                 if (sb.Length + str.Length < 104857600)//在机器内存中字符数组可支持的范围内能装下此行，先放置
                 {
                     sb.AppendLine(str);
@@ -202,7 +202,7 @@ namespace JALLEREN.Tool
             StringBuilder sb = new StringBuilder();
             for (int ii = 0; ii < X.Length; ii++)
             {
-                string str = string.Format("{0:N3}", X[ii]) + " " + string.Format("{0:N3}", Y[ii]) + " " + string.Format("{0:N3}", Z[ii]);
+                string str = string.Format("{0:N3}", X[ii]).Replace(",", "") + " " + string.Format("{0:N3}", Y[ii]).Replace(",", "") + " " + string.Format("{0:N3}", Z[ii]).Replace(",", "");
                 if (sb.Length + str.Length < 104857600)//在机器内存中字符数组可支持的范围内能装下此行，先放置
                 {
                     sb.AppendLine(str);
@@ -234,7 +234,7 @@ namespace JALLEREN.Tool
             {
                 for (int jj = 0; jj < height; jj++)
                 {
-                    string str = string.Format("{0:N3}", X[ii, jj]) + " " + string.Format("{0:N3}", Y[ii, jj]) + " " + string.Format("{0:N3}", Z[ii, jj]);
+                    string str = string.Format("{0:N3}", X[ii, jj]).Replace(",", "") + " " + string.Format("{0:N3}", Y[ii, jj]).Replace(",", "") + " " + string.Format("{0:N3}", Z[ii, jj]).Replace(",", "");
                     if (sb.Length + str.Length < 104857600)//在机器内存中字符数组可支持的范围内能装下此行，先放置
                     {
                         sb.AppendLine(str);
@@ -265,7 +265,7 @@ namespace JALLEREN.Tool
             StringBuilder sb = new StringBuilder();
             for (int ii = 0; ii < num; ii++)
             {
-                string str = string.Format("{0:N3}", P[ii].x) + " " + string.Format("{0:N3}", P[ii].y) + " " + string.Format("{0:N3}", P[ii].z) + " "
+                string str = string.Format("{0:N3}", P[ii].x).Replace(",", "") + " " + string.Format("{0:N3}", P[ii].y).Replace(",", "") + " " + string.Format("{0:N3}", P[ii].z).Replace(",", "") + " "
                     + P[ii].r + " " + P[ii].g + " " + P[ii].b;
                 if (sb.Length + str.Length < 104857600)//在机器内存中字符数组可支持的范围内能装下此行，先放置
                 {
