@@ -358,6 +358,7 @@ namespace JALLEREN.Cloud
                 closeRenderWindow(renderWindow);
             }
             Marshal.FreeHGlobal(pickPointInfo);
+            Marshal.FreeHGlobal(drawLineInfo);
             DestroyWindow(hwnd.Handle);
         }
 

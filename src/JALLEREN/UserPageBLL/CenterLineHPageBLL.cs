@@ -43,7 +43,6 @@ namespace JALLEREN.UserPageBLL
 
         public void Ini()
         {
-            isChangeVce = false;
             if (PublicResource.centerline_unit != null)
             {
                 if (PublicResource.centerline_unit.V_cef != null)
@@ -75,6 +74,7 @@ namespace JALLEREN.UserPageBLL
                     }
                 }
             }
+            isChangeVce = false;
         }
 
         public void Delete_vce()
@@ -91,8 +91,10 @@ namespace JALLEREN.UserPageBLL
                 Vertical_Cefs.Clear();
 
             }
-            RisMessageBoxBroadCastEvent("删除成功!");
-            Vertical_Cefs.Remove(Selection_ve);
+            if (Selection_ve == null || Vertical_Cefs.Remove(Selection_ve))
+                RisMessageBoxBroadCastEvent("删除成功!");
+            else
+                RisMessageBoxBroadCastEvent("请选择需要删除的信息!");
         }
 
         private ObservableCollection<Vertical_ce> vertical_Cefs = new ObservableCollection<Vertical_ce>();
@@ -294,7 +296,7 @@ namespace JALLEREN.UserPageBLL
                 if (kind_vce == value)
                     return;
                 kind_vce = value;
-                RisPropertyChanged("K");
+                RisPropertyChanged("Kind_vce");
             }
         }
 

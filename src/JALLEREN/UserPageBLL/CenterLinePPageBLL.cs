@@ -136,8 +136,10 @@ namespace JALLEREN.UserPageBLL
                 }
                
             }
-           RisMessageBoxBroadCastEvent("删除成功!");
-            Oplance_ce_Showing.Remove(Selection_ce2);
+            if (Selection_ce2 == null || Oplance_ce_Showing.Remove(Selection_ce2))
+                RisMessageBoxBroadCastEvent("删除成功!");
+            else
+                RisMessageBoxBroadCastEvent("请选择需要删除的信息!");
         }
         public void Delete_pjd()
         {
@@ -156,8 +158,10 @@ namespace JALLEREN.UserPageBLL
                 }
 
             }
-            RisMessageBoxBroadCastEvent("删除成功!");
-            Oplane_Jdf.Remove(Selection_jd);
+            if (Selection_jd == null || Oplane_Jdf.Remove(Selection_jd))
+                RisMessageBoxBroadCastEvent("删除成功!");
+            else
+                RisMessageBoxBroadCastEvent("请选择需要删除的信息!");
         }
 
         public void MessageShow(string str)

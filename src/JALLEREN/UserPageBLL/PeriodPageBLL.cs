@@ -155,7 +155,7 @@ namespace JALLEREN.UserPageBLL
                 if (periodModel != value)
                 {
                     periodModel = value;
-                    RisPropertyChanged("OperiodModel");
+                    RisPropertyChanged("PeriodModel");
                 }
             }
         }

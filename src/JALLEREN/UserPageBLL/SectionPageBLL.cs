@@ -304,7 +304,7 @@ namespace JALLEREN.UserPageBLL
             else
             {
                 Osec.Add(LSEU.Section_Name);
-                NowSecName = Osec[0];
+                NowSecName = Osec[Osec.Count - 1];
             }
 
         }

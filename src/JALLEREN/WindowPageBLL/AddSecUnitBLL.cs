@@ -70,17 +70,20 @@ namespace JALLEREN.WindowPageBLL
 		{
 			try
 			{
-				Sec.Start_x = Convert.ToDouble(Start_x);
-				Sec.Start_y = Convert.ToDouble(Start_y);
-				Sec.End_x = Convert.ToDouble(End_x);
-				Sec.End_y = Convert.ToDouble(End_y);
+				double start_x = Convert.ToDouble(Start_x), start_y = Convert.ToDouble(Start_y);
+				double end_x = Convert.ToDouble(End_x), end_y = Convert.ToDouble(End_y);
+				double radius = Type == "直线" ? Sec.R : Convert.ToDouble(R);
+				Sec.Start_x = start_x;
+				Sec.Start_y = start_y;
+				Sec.End_x = end_x;
+				Sec.End_y = end_y;
 				if (Type == "直线")
 				{
 					Sec.kind = Kind_se.strlin;
 				}
 				else
 				{
-					Sec.R = Convert.ToDouble(R);
+					Sec.R = radius;
 					if (Isover180)
 						Sec.kind = Kind_se.cicur2;
 					else

@@ -101,7 +101,7 @@ namespace TOUPublic.Protocol
         public override void GoTo(int number, string har, string var, GoToCallBack callBack)
         {
             Send(new[] { "GOTO", har, var },
-                f => { callBack(number, har, var, Sender, true); return true; },
+                f => { if (f.Length < 3) return false; callBack(number, f[1], f[2], Sender, true); return true; },
                 s => callBack(number, har, var, s, false));
         }
 
