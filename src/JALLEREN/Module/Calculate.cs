@@ -110,7 +110,7 @@ namespace JALLEREN.Module
             double Ti = GetTi(arctan(M1.y - M2.y, M1.x - M2.x), angle);
             if (Ti < 0)
                 Ti += 360;
-            else if (Ti >= 360)
+            else if (Ti > 180)
                 Ti -= 360;
             Xs0 = GetX0(M1.x, M1.sd, M1.var, Ti);
             Ys0 = GetY0(M1.y, M1.sd, M1.var, Ti);
